@@ -1,0 +1,22 @@
+using Zenterel.Engine.License;
+
+namespace Zenterel.App.Ui.Services.License;
+
+/// <summary>Builds the production <see cref="LicenseService"/> with the embedded verifier and resolved hardware id.</summary>
+internal static class LicenseServiceFactory
+{
+    /// <summary>Creates a <see cref="LicenseService"/> from machine code, persisted files, and local signature verification.</summary>
+    /// <returns>The configured license service.</returns>
+    public static LicenseService CreateForProduction()
+    {
+        // Throws PlatformNotSupportedException on non-Windows hosts, so the factory fails before
+        // any licence state is built.
+        string hwid = WindowsHardwareIdProvider.Resolve();
+        string machineCode = MachineCodeProvider.FromHardwareId(hwid);
+        LicenseService service = new(LicenseStore.GetDefaultDirectoryPath(), machineCode, LicensePublicKey.CreateVerifier());
+        // Loads and checks stored licences now, so callers receive a service whose entitlement is
+        // already evaluated.
+        service.RefreshEntitlement();
+        return service;
+    }
+}

@@ -1,0 +1,3 @@
+namespace Zenterel.Models.Filters;
+
+public sealed record FileAttributesTarget : FilterTarget;

@@ -1,0 +1,6 @@
+namespace Zenterel.Models.Tags.Image;
+
+public sealed record JpegCommentBlock
+{
+	public string? Comment { get; init; }
+}

@@ -1,0 +1,3 @@
+namespace Zenterel.Models.Tags.Image;
+
+public sealed record PngTextField(string Key, string Keyword, string Label, string Tip);

@@ -1,0 +1,13 @@
+namespace Zenterel.Filters.Formatting.FormatString;
+
+/// <summary>
+/// When <see cref="FormatStringCompiler.Compile"/>-style validation runs for the Replace/Insert template.
+/// </summary>
+public enum FormatStringValidationMode
+{
+    /// <summary>Always parse the string (strict syntax checking).</summary>
+    Always,
+
+    /// <summary>Only when the string matches the same conservative heuristic as <see cref="Tokens.FormatTokenCatalog.ExpandLikelyTokensOnly"/>.</summary>
+    WhenLikelyTokens
+}
