@@ -28,12 +28,12 @@ internal sealed class NativeAudioOverlayRenameListField : RenameListField
 		: base(
 			groupId: groupId,
 			groupPath: groupPath,
-			key: key,
+			propertyKey: key,
 			displayName: displayName,
 			defaultWidth: defaultWidth,
-			isEditable: true,
-			isIncludedInOutput: true,
-			requires: RenameListMetadataRequirement.TagLib,
+			isWriteSupported: true,
+			isSortable: true,
+			metadataRequirement: RenameListMetadataRequirement.TagLib,
 			writeTarget: writeTarget,
 			tip: AppendGroupTip(tipDetail, groupLabel))
 	{

@@ -30,7 +30,7 @@ internal sealed class GifCommentRenameListField : RenameListField
             isSortable: true,
             RenameListMetadataRequirement.ImageTags,
             new GifCommentTarget(),
-            writeTip: "Read and write on GIF.")
+            tip: "Read and write on GIF.")
     {
     }
 

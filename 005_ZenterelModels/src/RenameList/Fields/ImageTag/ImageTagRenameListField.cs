@@ -10,6 +10,15 @@ internal sealed class ImageTagRenameListField : RenameListField
 
     private readonly ImageTagFieldInfo catalogField;
 
+    public ImageTagRenameListField(ImageTagFieldInfo catalogField, int defaultWidth)
+        : base(ImageTagRenameListFields.Group, ImageTagRenameListFields.GroupPath, catalogField.Key, catalogField.Label,
+            defaultWidth, isWriteSupported: true, isSortable: true, _MetadataRequirement(catalogField),
+            new Zenterel.Models.Filters.ImageTagFieldTarget(catalogField.Field), catalogField.Tip)
+    {
+        Field = catalogField.Field;
+        this.catalogField = catalogField;
+    }
+
     public override string Resolve(FileMeta meta)
     {
         if (catalogField.Kind == ImageTagFieldKind.DateTaken)

@@ -42,7 +42,7 @@ internal sealed class JpegExifCameraRenameListField(
         ExifPropertyField.Make => "ExifDirectory*271",
         ExifPropertyField.CameraFolderNumber => "CameraFolderNumber",
         ExifPropertyField.CameraFileNumber => "CameraFileNumber",
-        other => throw new System.Diagnostics.UnreachableException()
+        _ => throw new System.Diagnostics.UnreachableException()
     };
 
     public override string Resolve(FileMeta meta) => ExifDataFormatting.Format(meta.Exif, Field);

@@ -8,6 +8,14 @@ internal sealed class JpegExifEditableRenameListField : JpegRenameListField
 {
     public string FieldKey { get; }
 
+    public JpegExifEditableRenameListField(ExifTagField field)
+        : base(field.Key, field.Label, defaultWidth: field.Kind == ExifTagFieldKind.Text ? 160 : 80, supportsPreview: true,
+            metadataRequirement: RenameListMetadataRequirement.ImageTags | RenameListMetadataRequirement.ImageProperties,
+            writeTarget: new Zenterel.Models.Filters.ExifFieldTarget(field.Key), tip: field.Tip)
+    {
+        FieldKey = field.Key;
+    }
+
     public override string Resolve(FileMeta meta) =>
         ExifTagFieldDisplay.Format(meta.ImageTagOverlay, meta.Exif, FieldKey);
 

@@ -23,8 +23,8 @@ internal abstract class JpegRenameListField(
     string? tip = null)
     : RenameListField("Jpeg", @"Image\EXIF", propertyKey, displayName,
         defaultWidth: defaultWidth,
-        supportsList: true,
-        supportsPreview: supportsPreview,
+        isWriteSupported: supportsPreview,
+        isSortable: true,
         metadataRequirement: metadataRequirement,
         writeTarget: writeTarget,
         tip: tip);

@@ -31,7 +31,7 @@ internal sealed class JpegCommentRenameListField : RenameListField
             isSortable: true,
             RenameListMetadataRequirement.ImageTags,
             new JpegCommentTarget(),
-            writeTip: "Read and write on JPEG. File comment, not EXIF Comment.")
+            tip: "Read and write on JPEG. File comment, not EXIF Comment.")
     {
     }
 

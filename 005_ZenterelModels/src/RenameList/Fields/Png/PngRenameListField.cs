@@ -10,6 +10,14 @@ internal sealed class PngRenameListField : RenameListField
 {
 	public string FieldKey { get; }
 
+	public PngRenameListField(PngTextField field, int? defaultWidth)
+		: base(PngRenameListFields.Group, PngRenameListFields.GroupPath, field.Key, field.Label, defaultWidth,
+			isWriteSupported: true, isSortable: true, RenameListMetadataRequirement.ImageTags,
+			new Zenterel.Models.Filters.PngTextFieldTarget(field.Key), field.Tip)
+	{
+		FieldKey = field.Key;
+	}
+
 	public override string Resolve(FileMeta meta)
 		=> PngTagFieldDisplay.Format(meta.ImageTagOverlay, FieldKey);
 

@@ -12,6 +12,14 @@ internal sealed class XiphRenameListField : RenameListField
 {
   public string Key { get; }
 
+  public XiphRenameListField(string key)
+    : base(XiphRenameListFields.Group, XiphRenameListFields.GroupPath, key, XiphKeyLabels.For(key), 160,
+      isWriteSupported: true, isSortable: true, RenameListMetadataRequirement.TagLib,
+      new Zenterel.Models.Filters.XiphFieldTarget(key), _Tip(key))
+  {
+    Key = key;
+  }
+
   public override string? Resolve(FileMeta meta)
   {
     return AudioOverlayBlockFieldIo.GetXiphFieldString(meta.AudioTagOverlay, Key);

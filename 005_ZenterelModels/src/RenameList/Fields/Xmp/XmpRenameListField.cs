@@ -10,6 +10,14 @@ internal sealed class XmpRenameListField : RenameListField
 {
 	public string FieldKey { get; }
 
+	public XmpRenameListField(XmpTagField field, int? defaultWidth)
+		: base(XmpRenameListFields.Group, XmpRenameListFields.GroupPath, field.Key, field.Label, defaultWidth,
+			isWriteSupported: true, isSortable: true, RenameListMetadataRequirement.ImageTags,
+			new Zenterel.Models.Filters.XmpFieldTarget(field.Key), field.Tip)
+	{
+		FieldKey = field.Key;
+	}
+
 	public override string Resolve(FileMeta meta)
 		=> XmpTagFieldDisplay.Format(meta.ImageTagOverlay, FieldKey);
 

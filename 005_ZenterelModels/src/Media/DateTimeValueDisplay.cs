@@ -3,8 +3,8 @@ using System.Globalization;
 
 namespace Zenterel.Models.Media;
 
-/// <summary>Formats <see cref="MediaItem.DateTaken" /> for shell and diagnostics token strings.</summary>
-public static class DateTakenDisplay
+/// <summary>Formats a date taken (or any date) for the Rename List columns and token strings.</summary>
+public static class DateTimeValueDisplay
 {
 	public static string FormatColumn(DateTime? dateTaken)
 	{
