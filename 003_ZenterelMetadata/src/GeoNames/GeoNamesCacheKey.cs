@@ -11,7 +11,7 @@ public static class GeoNamesCacheKey
     /// <summary>
     /// Builds a stable key from coordinates rounded to 4 decimals (~11 m) and the exact
     /// language string sent to GeoNames. Use the same <see
-    /// cref="GeoNamesLanguage.EffectiveValue"/> here and for the HTTP request.
+    /// cref="GeoNamesClient.EffectiveLanguage"/> here and for the HTTP request.
     /// </summary>
     public static string Create(double latitude, double longitude, string effectiveLanguage)
     {

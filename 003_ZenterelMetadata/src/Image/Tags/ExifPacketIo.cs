@@ -101,7 +101,7 @@ public static class ExifPacketIo
                 case ExifTagFieldKind.Rational:
                     _PatchRational(image, tag, original is null ? null : ExifTagFields.GetRational(original, field.Key), ExifTagFields.GetRational(preview, field.Key));
                     break;
-                case ExifTagFieldKind.Ascii:
+                case ExifTagFieldKind.Text:
                     var origAscii = original is null ? null : ExifTagFields.GetText(original, field.Key);
                     _PatchString(image, tag, origAscii, ExifTagFields.GetText(preview, field.Key));
                     break;
@@ -312,7 +312,7 @@ public static class ExifPacketIo
                 ExifTagFieldKind.DateTime => ExifTagFields.WithDateTime(block, field.Key, _ReadDateTime(image, tag)),
                 ExifTagFieldKind.Integer => ExifTagFields.WithInteger(block, field.Key, _ReadMappedInteger(image, tag, field.Key)),
                 ExifTagFieldKind.Rational => ExifTagFields.WithRational(block, field.Key, _ReadRational(image, tag)),
-                ExifTagFieldKind.Ascii => ExifTagFields.WithText(block, field.Key, _ReadString(image, tag)),
+                ExifTagFieldKind.Text => ExifTagFields.WithText(block, field.Key, _ReadString(image, tag)),
                 _ => throw new ArgumentOutOfRangeException(nameof(field), field.Kind, "Unrecognized EXIF field kind."),
             };
         }

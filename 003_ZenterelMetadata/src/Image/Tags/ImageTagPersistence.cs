@@ -38,7 +38,7 @@ public static class ImageTagPersistence
 				_ReadGif(absolutePath, overlay);
 				break;
 
-			case ImageTagFileKind.None:
+			case ImageTagFileKind.Unknown:
 				throw new UnreachableException("ImageTags whitelist and FileKindFromExtension drifted.");
 
 			default:
@@ -126,7 +126,7 @@ public static class ImageTagPersistence
 		ImageTagFileKind.Jpeg => _PatchJpeg(bytes, original, preview),
 		ImageTagFileKind.Png => _PatchPng(bytes, original, preview),
 		ImageTagFileKind.Gif => ExifPacketIo.ApplyGifComment(bytes, original.GifComment?.Comment, preview.GifComment?.Comment),
-		ImageTagFileKind.None => throw new UnreachableException("ImageTags whitelist and FileKindFromExtension drifted."),
+		ImageTagFileKind.Unknown => throw new UnreachableException("ImageTags whitelist and FileKindFromExtension drifted."),
 		_ => throw new UnreachableException($"Unexpected image tag file kind '{fileKind}'."),
 	};
 

@@ -63,9 +63,9 @@ public static class XmpPacketIo
         {
             block = field.Kind switch
             {
-                XmpTagFieldKind.Text => XmpTagFields.WithText(block, field.Key,
+                XmpTagFieldKind.LocalizedText => XmpTagFields.WithText(block, field.Key,
                     _LocalizedOrNull(meta, field.SchemaNs, field.PropertyName)),
-                XmpTagFieldKind.List or XmpTagFieldKind.ListNoDedup =>
+                XmpTagFieldKind.UnorderedArray or XmpTagFieldKind.OrderedArray =>
                     XmpTagFields.WithText(block, field.Key,
                         _JoinArray(meta, field.SchemaNs, field.PropertyName)),
                 XmpTagFieldKind.DateTaken => XmpTagFields.WithDateTaken(block, field.Key,
@@ -241,7 +241,7 @@ public static class XmpPacketIo
         {
             switch (field.Kind)
             {
-                case XmpTagFieldKind.Text:
+                case XmpTagFieldKind.LocalizedText:
                 {
                     _PatchLocalized(meta, field.SchemaNs, field.PropertyName,
                             original is null ? null : XmpTagFields.GetText(original, field.Key),
@@ -249,11 +249,11 @@ public static class XmpPacketIo
                     );
                     break;
                 }
-                case XmpTagFieldKind.List or XmpTagFieldKind.ListNoDedup:
+                case XmpTagFieldKind.UnorderedArray or XmpTagFieldKind.OrderedArray:
                 {
                     _PatchArray(meta, field.SchemaNs, field.PropertyName,
                             original is null ? null : XmpTagFields.GetText(original, field.Key),
-                            XmpTagFields.GetText(preview, field.Key), isOrdered: field.Kind == XmpTagFieldKind.ListNoDedup
+                            XmpTagFields.GetText(preview, field.Key), isOrdered: field.Kind == XmpTagFieldKind.OrderedArray
                     );
                     break;
                 }
