@@ -76,11 +76,9 @@ public static class AudioTagPersistence
             IReadOnlyDictionary<string, string>? after = preview.GetBlock(kind);
             if (after is null)
             {
-                if (before is not null)
-                {
-                    file.RemoveTags(type);
-                }
-
+                // Also drops the empty tags TagLib# adds on open (e.g. ID3v2 in WAV), so that saving
+                // does not write blocks the overlay does not hold.
+                file.RemoveTags(type);
                 continue;
             }
 
