@@ -9,9 +9,8 @@ internal static class LicenseServiceFactory
     /// <returns>The configured license service.</returns>
     public static LicenseService CreateForProduction()
     {
-        // Throws PlatformNotSupportedException on non-Windows hosts, so the factory fails before
-        // any licence state is built.
-        string hwid = WindowsHardwareIdProvider.Resolve();
+        // Windows reads WMI; other hosts read the machine-id file (empty id -> fallback machine code).
+        string hwid = OperatingSystem.IsWindows() ? WindowsHardwareIdProvider.Resolve() : LinuxHardwareIdProvider.Resolve();
         string machineCode = MachineCodeProvider.FromHardwareId(hwid);
         LicenseService service = new(LicenseStore.GetDefaultDirectoryPath(), machineCode, LicensePublicKey.CreateVerifier());
         // Loads and checks stored licences now, so callers receive a service whose entitlement is
