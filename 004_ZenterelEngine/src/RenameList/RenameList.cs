@@ -265,8 +265,7 @@ public sealed class RenameList
             {
                 if (!options.DryRun)
                 {
-                    RenameRunEntryApplier.Apply(entry);
-                    // Tags (image, audio, Office) are written through Metadata (003) once it is merged; see the report.
+                    RenameRunEntryApplier.Apply(entry, RenameItemTagWriter.HasTagChanges(item) ? path => RenameItemTagWriter.Write(item, path) : null);
                     entries.Add(entry);
                 }
 

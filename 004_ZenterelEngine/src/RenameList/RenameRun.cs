@@ -62,7 +62,8 @@ internal static class RenameRunEntryApplier
 
     public static string FormatDate(DateTime value) => value.ToString(DateFormat, CultureInfo.InvariantCulture);
 
-    public static void Apply(RenameRunEntry entry)
+    /// <summary><paramref name="afterMove"/> (GO's tag writing) runs on the new path before the timestamps; it is not undone.</summary>
+    public static void Apply(RenameRunEntry entry, Action<string>? afterMove = null)
     {
         bool moved = false;
         var applied = new List<RenamePropertyChange>();
@@ -73,6 +74,8 @@ internal static class RenameRunEntryApplier
                 Move(entry.OldPath, entry.NewPath, entry.IsDirectory);
                 moved = true;
             }
+
+            afterMove?.Invoke(entry.NewPath);
 
             // Attributes last: a read-only bit set first would block the timestamps.
             foreach (RenamePropertyChange change in entry.Changes.OrderBy(c => c.PropertyName == Attributes))
