@@ -2,6 +2,7 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
 using Zenterel.Models;
+using Zenterel.Engine.Update;
 using Zenterel.Models.Config;
 
 namespace Zenterel.Engine.Config;
@@ -33,6 +34,8 @@ public static class ConfigStore
     public static FileListSettings? FileList => s_file.FileList;
 
     public static LogOptions Log => s_file.Log;
+
+    public static UpdateSettings Update => s_file.Update;
 
     /// <summary>Per-filter saved defaults, keyed by <c>BaseFilter.Type</c> (read through FilterDefaultsStore).</summary>
     internal static Dictionary<string, JsonObject> FilterDefaults => s_file.FilterDefaults;
@@ -91,6 +94,8 @@ public static class ConfigStore
 
         public LogOptions Log { get; set; } = new();
 
+        public UpdateSettings Update { get; set; } = new();
+
         public Dictionary<string, JsonObject> FilterDefaults { get; set; } = new(StringComparer.Ordinal);
     }
 }
@@ -138,8 +143,6 @@ public sealed class AppOptions
     public List<ConfirmationKind> SuppressedConfirmations { get; set; } = [];
     public RenameLogRetention RenameLogRetention { get; set; } = RenameLogRetention.Unlimited;
     public int RenameLogLimitedCount { get; set; } = 10;
-    public bool AutoCheckUpdates { get; set; }
-    public string UpdateFeedUrl { get; set; } = "https://www.updates.example/zenterel/update.json";
     public string GeoNamesBaseUrl { get; set; } = "http://api.geonames.org";
     public string GeoNamesUsername { get; set; } = string.Empty;
     public string GeoNamesLanguage { get; set; } = "en";

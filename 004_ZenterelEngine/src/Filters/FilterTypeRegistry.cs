@@ -33,7 +33,11 @@ public static class FilterTypeRegistry
     {
         lock (s_lock)
         {
-            _LoadReferencedZenterelAssemblies();
+            if (s_typeToClass is null || rescan)
+            {
+                _LoadReferencedZenterelAssemblies();
+            }
+
             Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
             if (s_typeToClass is not null && !(rescan && assemblies.Length != s_assemblyCount))
             {
@@ -48,7 +52,14 @@ public static class FilterTypeRegistry
                     continue;
                 }
 
-                map.TryAdd(CreateDefault(type).Type, type);
+                try
+                {
+                    map.TryAdd(CreateDefault(type).Type, type);
+                }
+                catch (Exception ex) when (ex is TargetInvocationException or MissingMethodException)
+                {
+                    // A filter whose defaults cannot be built is left out of presets.
+                }
             }
 
             s_assemblyCount = assemblies.Length;

@@ -1,4 +1,7 @@
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Wordprocessing;
 using Zenterel.Engine.RenameList;
+using Zenterel.Metadata.Documents;
 using Zenterel.Models.Config;
 using Zenterel.Models.Rename;
 
@@ -79,5 +82,27 @@ public class RenameListPreviewAndGoTests
         upper.Preview(TempFolder.Chain(new UpperNameTestFilter()));
         Assert.Equal(1, upper.Commit(new RenameCommitOptions(ContinueOnError: true)).Successes);
         Assert.True(File.Exists(Path.Combine(temp.Path, "D.TXT")));
+    }
+
+    [Fact]
+    public void GoWritesTheOfficeTitleOnTheRenamedFile()
+    {
+        using var temp = new TempFolder();
+        string path = Path.Combine(temp.Path, "letter.docx");
+        using (WordprocessingDocument doc = WordprocessingDocument.Create(path, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+        {
+            doc.AddMainDocumentPart().Document = new Document(new Body(new Paragraph(new Run(new Text("Hello")))));
+            doc.PackageProperties.Title = "Letter";
+        }
+
+        var list = new RenameList();
+        list.Add([path], TempFolder.AddAll);
+        RenameItem item = list.Items[0];
+        item.SetOfficeDocumentInfo(OfficeDocumentInfoIo.Read(path));
+        list.Preview(TempFolder.Chain(new UpperNameTestFilter()));
+        item.Preview.Office = item.Preview.Office! with { Title = "Reply" };
+
+        Assert.Equal(1, list.Commit(new RenameCommitOptions()).Successes);
+        Assert.Equal("Reply", OfficeDocumentInfoIo.Read(Path.Combine(temp.Path, "LETTER.DOCX")).Title);
     }
 }
