@@ -8,6 +8,18 @@ public enum FormatStringValidationMode
     /// <summary>Always parse the string (strict syntax checking).</summary>
     Always,
 
-    /// <summary>Only when the string matches the same conservative heuristic as <see cref="Tokens.FormatTokenCatalog.ExpandLikelyTokensOnly"/>.</summary>
-    WhenLikelyTokens
+    /// <summary>Only when the string matches the same conservative heuristic as <see cref="FormatTokenCatalog.ExpandLikelyTokensOnly"/>.</summary>
+    WhenLikelyTokens,
+
+    None,
+    Lenient,
+    Strict,
+    FormatStringProperty,
+    Optional,
+    EmptyStringAllowed,
+    Relaxed,
+    NameResolutionPreferred,
+    Pattern,
+    ReplaceList,
+    StrictHintForAudioTagSetter
 }

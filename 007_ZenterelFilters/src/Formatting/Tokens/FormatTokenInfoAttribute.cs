@@ -12,10 +12,10 @@ public sealed class FormatTokenInfoAttribute : Attribute
     /// <param name="shortDescription">One-liner for catalogs and UI tooltips.</param>
     /// <param name="initial">Example literal showing the output of <see cref="DisplayName"/> alone.</param>
     public FormatTokenInfoAttribute(
-        string displayName,
+        string? displayName,
         string? group,
-        string shortDescription,
-        string initial)
+        string? shortDescription,
+        string? initial)
     {
         DisplayName = displayName;
         Group = group;
@@ -24,17 +24,18 @@ public sealed class FormatTokenInfoAttribute : Attribute
     }
 
     /// <summary>
-    /// Shorthand for tokens that have no browser group. Group stays null.
+    /// Shorthand for tokens that have no browser group. Group stays null. Category is the display label; null parts
+    /// fall back to the token's catalog label, tip and canonical name.
     /// </summary>
-    public FormatTokenInfoAttribute(string displayName, string shortDescription, string initial)
-        : this(displayName, group: null, shortDescription, initial)
+    public FormatTokenInfoAttribute(string? Category = null, string? Description = null, string? DefaultUsage = null)
+        : this(Category, group: null, Description, DefaultUsage)
     {
     }
 
-    public string DisplayName { get; }
+    public string? DisplayName { get; }
     public string? Group { get; }
 
-    public string ShortDescription { get; }
+    public string? ShortDescription { get; }
 
-    public string Initial { get; }
+    public string? Initial { get; }
 }

@@ -1,5 +1,4 @@
-using System.Collections.Immutable;
-using Zenterel.Models.Formatting;
+using Zenterel.Models.Rename;
 
 namespace Zenterel.Filters.Formatting.Tokens;
 

@@ -1,4 +1,3 @@
-using Zenterel.Models.Formatting;
 
 namespace Zenterel.Filters.Formatting.Tokens;
 
