@@ -13,8 +13,8 @@ internal static class RenameItemEpubExtensions
         // family and the message used for directories.
         RenameItemMetadataEnsure.EnsureSupportedThenLoaded(
             item,
-            RenameListMetadataRequirement.EpubDocument,
-            MediaExtensionFamily.Document,
+            RenameListMetadataRequirement.Epub,
+            MediaExtensionFamily.Epub,
             "Cannot read EPUB document Info for a directory.",
             () => item.SetEpubDocumentInfo(EpubFileReader.Read(item.Original.FullPath)));
     }

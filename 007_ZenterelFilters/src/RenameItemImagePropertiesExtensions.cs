@@ -11,7 +11,7 @@ internal static class RenameItemImagePropertiesExtensions
     {
         RenameItemMetadataEnsure.EnsureSupportedThenLoaded(
             item,
-            RenameListMetadataRequirement.Image,
+            RenameListMetadataRequirement.ImageProperties,
             MediaExtensionFamily.Image,
             "Cannot read image properties for a directory.",
             () =>

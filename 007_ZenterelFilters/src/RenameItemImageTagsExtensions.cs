@@ -48,8 +48,8 @@ internal static class RenameItemImageTagsExtensions
             throw new System.InvalidOperationException(_DirectoryImageTagsMessage);
 
         MediaExtensionPolicy.EnsureSupported(
-            MediaExtensionFamily.ImageTag,
-            item.Original.Extension);
+            MediaExtensionFamily.ImageTags,
+            item.Original.Extension.TrimStart('.'));
 
         item.EnsureImageTagsLoaded();
         _StampFileKindFromExtensionWhenUnknown(item);

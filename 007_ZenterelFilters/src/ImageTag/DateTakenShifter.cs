@@ -1,6 +1,5 @@
 using Zenterel.Models.Filters;
 using Zenterel.Models.Media;
-using Zenterel.Models.Metadata;
 using Zenterel.Models.Rename;
 using Zenterel.Models.Tags.Image;
 using System;
@@ -38,7 +37,7 @@ public sealed record DateTakenShifterFilter(DateTakenShifterOptions Options) : B
     public override string Type => "DateTakenShifter";
 
     /// <inheritdoc />
-    public DateTakenShifterFilter() : this(new DateTakenShifterOptions(0, TimeShiftUnit.Seconds)) { }
+    public DateTakenShifterFilter() : this(new DateTakenShifterOptions(0, TimeShiftUnit.Second)) { }
 
     /// <inheritdoc />
     public string FixedApplyToLabel => "Date Taken";
@@ -54,16 +53,16 @@ public sealed record DateTakenShifterFilter(DateTakenShifterOptions Options) : B
         var overlay = item.Preview.ImageTagOverlay;
         var fileKind = overlay.FileKind;
 
-        if (fileKind == ImageTagFileKind.Unsupported) return;
+        if (fileKind == ImageTagFileKind.Unknown) return;
 
         var fieldInfo = ImageTagFields.For(ImageTagField.DateTaken);
         List<(ImageTagFieldSlot Slot, DateTime Next)>? writes = null;
 
         foreach (var slot in fieldInfo.Slots)
         {
-            if (!overlay.IsPresent(slot, ImageTagFieldKind.DateTaken)) continue;
-            if (!overlay.IsBlockWritable(slot)) continue;
-            var existing = overlay.GetDateTaken(slot);
+            if (!ImageTagFieldSlotIo.IsPresent(overlay, slot, ImageTagFieldKind.DateTaken)) continue;
+            if (!ImageTagFieldSlotIo.IsBlockWritable(overlay, slot)) continue;
+            var existing = ImageTagFieldSlotIo.GetDateTaken(overlay, slot);
             if (existing is not { } current) continue;
             (writes ??= []).Add((slot, TimeShift.Add(current, Options.Amount, Options.Unit)));
         }
@@ -78,6 +77,6 @@ public sealed record DateTakenShifterFilter(DateTakenShifterOptions Options) : B
         }
 
         foreach (var (slot, next) in writes)
-            overlay.Write(slot, ImageTagFieldKind.DateTaken, dateTaken: next);
+            ImageTagFieldSlotIo.Write(overlay, slot, ImageTagFieldKind.DateTaken, null, next, null, createIfMissing: false);
     }
 }

@@ -42,7 +42,6 @@ public sealed record ImageCommentSetterFilter(
 			CommentFieldKey,
 			target,
 			x => x.Comment,
-			(x, v) => x with { Comment = v },
-			requiresRawHexMetadata: false
+			(x, v) => x with { Comment = v }
 		);
 }

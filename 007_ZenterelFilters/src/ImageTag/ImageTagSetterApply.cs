@@ -17,7 +17,7 @@ internal static class ImageTagSetterApply
     internal static Formatter CreateFormatter(ImageTagStringFieldOptions spec)
     {
         ArgumentNullException.ThrowIfNull(spec);
-        return FormatString.FormatStringCompiler.CompileOrLiteral(spec.Text);
+        return Formatting.FormatString.FormatStringCompiler.CompileOrLiteral(spec.Text);
     }
 
     internal static void Apply(
