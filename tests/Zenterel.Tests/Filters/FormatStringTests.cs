@@ -31,4 +31,22 @@ public class FormatStringTests
         Assert.Equal(broken, FormatStringCompiler.CompileOrLiteral(broken)(Item("/tmp/a.txt", 0)));
         Assert.Throws<FormatStringException>(() => FormatStringCompiler.Compile(broken));
     }
+
+    [Fact]
+    public void MetadataTokensReadThroughTheItemLoaders()
+    {
+        string path = Path.Combine(Path.GetTempPath(), $"fmt-{Guid.NewGuid():N}.txt");
+        File.WriteAllText(path, "abc");
+        try
+        {
+            var item = new RenameItem(new FileMeta(path) { Length = 3 });
+            var formatter = FormatStringCompiler.Compile("<checksum:md5,8,upper>_<file-size:unit=bytes>");
+
+            Assert.Equal("90015098_3", formatter(item));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
 }
