@@ -47,7 +47,8 @@ public static class FormatStringCompiler
         return formatters.Count switch
         {
             0 => EmptyFormatter,
-            1 => formatters[0],
+            1 when parts[0] is string => formatters[0],
+            1 => item => formatters[0](item) ?? string.Empty,
             _ => item =>
             {
                 var pieces = new string[formatters.Count];
