@@ -55,7 +55,7 @@ internal abstract class ExifOverlayFieldTokenBase : ImageOverlayFieldTokenBase
 
   private static string _MapPropertyKey(string fieldKey)
   {
-    if (!JpegRenameListFields.TryGetEditablePropertyKey(fieldKey, out var propertyKey))
+    if (JpegRenameListFields.All.OfType<JpegExifEditableRenameListField>().FirstOrDefault(f => f.FieldKey == fieldKey)?.PropertyKey is not { } propertyKey)
       throw new InvalidOperationException($"Missing EXIF column for overlay key '{fieldKey}'.");
     return propertyKey;
   }
