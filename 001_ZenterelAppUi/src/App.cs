@@ -136,7 +136,7 @@ public class App : Application
     {
       return (UiStartupArgsParser.Parse(args), null);
     }
-    catch (Models.UserException ex)
+    catch (Zenterel.Models.UserException ex)
     {
       Log.Warning(ex, "Desktop startup arguments could not be parsed.");
       return (UiStartupArgs.Empty, ex.Message);
