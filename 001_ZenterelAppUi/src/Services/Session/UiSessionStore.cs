@@ -2,7 +2,7 @@ using System.Text.Json;
 
 using Serilog;
 
-using Zenterel.Models;
+using Zenterel.Engine.Config;
 
 namespace Zenterel.App.Ui.Services.Session;
 
@@ -24,7 +24,7 @@ internal static class UiSessionStore
 {
   private static Dictionary<string, WindowGeometry>? _cache;
 
-  internal static string FilePath => Path.Combine(AppDataPaths.RoamingRoot(), "ui-session.json");
+  internal static string FilePath => Path.Combine(EngineDataPaths.Root(), "ui-session.json");
 
   internal static WindowGeometry? Get(string key) =>
     _Load().TryGetValue(key, out var geometry) ? geometry : null;
