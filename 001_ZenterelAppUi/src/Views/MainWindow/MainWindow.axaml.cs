@@ -45,7 +45,8 @@ public partial class MainWindow : Window
   protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
   {
     base.OnPropertyChanged(change);
-    if (change.Property == StatusHintProperty || change.Property == ActualThemeVariantProperty)
+    // The theme variant changes while the base constructor runs, before the named controls exist.
+    if ((change.Property == StatusHintProperty || change.Property == ActualThemeVariantProperty) && StatusHintText is not null)
       StyledTextInlines.Apply(this, StatusHintText, StatusHint);
   }
 

@@ -1,0 +1,71 @@
+using CommunityToolkit.Mvvm.Input;
+
+using Zenterel.App.Ui.Services.Update;
+using Zenterel.App.Ui.ViewModels.About;
+using Zenterel.App.Ui.ViewModels.FileList;
+using Zenterel.App.Ui.ViewModels.FilterChainPane;
+using Zenterel.App.Ui.ViewModels.FilterPalette;
+using Zenterel.App.Ui.ViewModels.RenameList;
+using Zenterel.Engine.License;
+using Zenterel.Engine.Presets;
+using Zenterel.Metadata.GeoNames;
+
+namespace Zenterel.App.Ui.ViewModels.MainWindow;
+
+/// <summary>
+/// The constructor App calls: the pane view models, the services the commands use, the licence
+/// menu header and the Free status hint. The command bodies live in MainWindowViewModel.Commands.cs
+/// (issues 12 and 16).
+/// </summary>
+public sealed partial class MainWindowViewModel
+{
+  public MainWindowViewModel(LicenseService licenseService,
+                             string? seedFolder,
+                             FilterDefaultsStore defaults,
+                             PresetManager presetManager,
+                             GeoNamesClient geoNamesClient,
+                             IUpdateChecker updateChecker)
+  {
+    LicenseService = licenseService;
+    PresetManager = presetManager;
+    UpdateChecker = updateChecker;
+    FileListViewModel = new FileListViewModel(seedFolder);
+    RenameListViewModel = new RenameListViewModel(geoNamesClient);
+    FilterPaletteViewModel = new FilterPaletteViewModel(defaults);
+    FilterChainViewModel = new FilterChainViewModel(presetManager, defaults);
+    FilterEditorViewModel = new FilterEditors.FilterEditorViewModel(FilterChainViewModel, RenameListViewModel);
+
+    OpenFilesCommand = new AsyncRelayCommand(_OpenFilesAsync);
+    CheckForUpdatesCommand = new AsyncRelayCommand(_CheckForUpdatesAsync);
+    CopyPortableSettingsCommand = new RelayCommand(_CopyPortableSettings);
+    ShowPresetsCommand = new RelayCommand(_ShowPresets);
+    OpenFilterWikiCommand = new RelayCommand(_OpenFilterWiki);
+    ShowTipsCommand = new RelayCommand(_ShowTips);
+    ShowAboutCommand = new RelayCommand(_ShowAbout);
+    ShowUnlockProCommand = new RelayCommand(_ShowUnlockPro);
+    OpenWebSiteCommand = new RelayCommand(_OpenWebSite);
+    GenerateRenameScriptCommand = new AsyncRelayCommand(_GenerateRenameScriptAsync);
+    ShowConsoleCommandCommand = new RelayCommand(_ShowConsoleCommand);
+    ResetConfigurationCommand = new RelayCommand(_ResetConfiguration);
+
+    RefreshLicenseState();
+  }
+
+  public LicenseService LicenseService { get; }
+
+  public PresetManager PresetManager { get; }
+
+  public IUpdateChecker UpdateChecker { get; }
+
+  public FileListViewModel FileListViewModel { get; }
+
+  public RenameListViewModel RenameListViewModel { get; }
+
+  /// <summary>Menu header and status hint follow the entitlement (after start-up and after Unlock/Clear).</summary>
+  public void RefreshLicenseState()
+  {
+    var isPro = LicenseService.Entitlement.IsPro;
+    LicenseMenuHeader = LicenseTierText.FormatLicenseMenuHeader(isPro);
+    StatusHint = isPro ? StyledTextDisplay.Plain : LicenseTierText.FormatFreeStatusHint();
+  }
+}
