@@ -42,6 +42,26 @@ public class ExistingFiltersTests
     }
 
     [Fact]
+    public void Exif_and_png_setters_each_write_only_the_file_kind_that_has_their_block()
+    {
+        using var files = new FilterTestFiles();
+        RenameItem jpeg = files.Jpeg("a.jpg");
+        RenameItem png = files.Png("b.png");
+
+        FilterTestFiles.Run(
+            [jpeg, png],
+            new ExifTagSetterFilter(new ExifTagSetterOptions(Artist: new("Ann"))),
+            new PngTagSetterFilter(new PngTagSetterOptions(Title: new("Sun"))));
+
+        Assert.Null(jpeg.PreviewError);
+        Assert.Null(png.PreviewError);
+        Assert.Equal("Ann", ImageOverlayTargetIo.GetTargetString(jpeg.Preview.ImageTagOverlay, new Zenterel.Models.Filters.ExifFieldTarget("Artist")));
+        Assert.Null(jpeg.Preview.ImageTagOverlay.PngText);
+        Assert.Equal("Sun", ImageOverlayTargetIo.GetTargetString(png.Preview.ImageTagOverlay, new Zenterel.Models.Filters.PngTextFieldTarget("Title")));
+        Assert.Null(png.Preview.ImageTagOverlay.Exif);
+    }
+
+    [Fact]
     public void Image_tag_remover_clears_the_chosen_block_and_refuses_a_text_file()
     {
         using var files = new FilterTestFiles();

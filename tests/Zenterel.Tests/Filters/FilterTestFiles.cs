@@ -23,6 +23,34 @@ internal sealed class FilterTestFiles : IDisposable
 
     public RenameItem Jpeg(string name) => Item(name, s_TinyJpeg);
 
+    /// <summary>A 1x1 grey PNG: signature, IHDR, one zlib IDAT row, IEND, each chunk with its CRC.</summary>
+    public RenameItem Png(string name)
+    {
+        using var zlib = new MemoryStream();
+        using (var z = new System.IO.Compression.ZLibStream(zlib, System.IO.Compression.CompressionLevel.Optimal))
+        {
+            z.Write([0x00, 0x80]);
+        }
+
+        using var png = new MemoryStream();
+        png.Write([0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A]);
+        _Chunk(png, "IHDR", [0, 0, 0, 1, 0, 0, 0, 1, 8, 0, 0, 0, 0]);
+        _Chunk(png, "IDAT", zlib.ToArray());
+        _Chunk(png, "IEND", []);
+        return Item(name, png.ToArray());
+    }
+
+    private static void _Chunk(Stream png, string type, byte[] data)
+    {
+        byte[] typeAndData = [.. System.Text.Encoding.ASCII.GetBytes(type), .. data];
+        Span<byte> number = stackalloc byte[4];
+        System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(number, (uint)data.Length);
+        png.Write(number);
+        png.Write(typeAndData);
+        System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(number, System.IO.Hashing.Crc32.HashToUInt32(typeAndData));
+        png.Write(number);
+    }
+
     public RenameItem Item(string relativePath, byte[]? content = null)
     {
         string path = Path.Combine(Folder, relativePath);
