@@ -410,7 +410,7 @@ public sealed class RenameList
     private static Regex? _MaskRegex(IEnumerable<string> masks)
     {
         string[] parts = [.. masks.SelectMany(m => m.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
-            .Select(m => "^" + Regex.Escape(m).Replace(@"\*", ".*").Replace(@"\?", ".") + "$")];
+            .Select(m => "^" + WildcardMask.ToPattern(m) + "$")];
         return parts.Length == 0 ? null : new Regex(string.Join('|', parts), RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
     }
 }
