@@ -17,9 +17,9 @@ internal static class IfFormatTokenCondCodec
    /// </summary>
    public static bool ShouldSwapBranches(TextConditionTest test)
    {
-      return test is TextConditionTest.NotEquals
+      return test is TextConditionTest.NotEqual
          or TextConditionTest.NotContains
-         or TextConditionTest.NotStartsWith;
+         or TextConditionTest.DoesNotStartWith;
    }
 
    public static string BuildCond(TextCondition condition)
@@ -32,12 +32,12 @@ internal static class IfFormatTokenCondCodec
 
       return test switch
       {
-         TextConditionTest.NotIsEmpty => value,
+         TextConditionTest.IsNotEmpty => value,
          TextConditionTest.IsEmpty => _BuildHelperToken("isempty", [ ("value", value) ]),
-         TextConditionTest.Equals => _BuildCompareHelper("equals", [ ("a", value), ("b", compare) ], condition.CaseSensitive),
+         TextConditionTest.Equal => _BuildCompareHelper("equals", [ ("a", value), ("b", compare) ], condition.CaseSensitive),
          TextConditionTest.Contains => _BuildCompareHelper("contains", [ ("text", value), ("value", compare) ], condition.CaseSensitive),
          TextConditionTest.StartsWith => _BuildCompareHelper("startswith", [ ("text", value), ("prefix", compare) ], condition.CaseSensitive),
-         TextConditionTest.NotEquals or TextConditionTest.NotContains or TextConditionTest.NotStartsWith =>
+         TextConditionTest.NotEqual or TextConditionTest.NotContains or TextConditionTest.DoesNotStartWith =>
             throw new InvalidOperationException("Negative tests must be normalized before BuildCond."),
          _ => throw new ArgumentOutOfRangeException(nameof(test), test, null)
       };
@@ -45,7 +45,7 @@ internal static class IfFormatTokenCondCodec
 
    public static bool TryParseIfArgs(string? args, out TextCondition condition, out string then, out string elseBranch)
    {
-      condition = new TextCondition(string.Empty, TextConditionTest.NotIsEmpty, string.Empty, false);
+      condition = new TextCondition(string.Empty, TextConditionTest.IsNotEmpty, string.Empty, false);
       then = string.Empty;
       elseBranch = string.Empty;
 
@@ -71,7 +71,7 @@ internal static class IfFormatTokenCondCodec
    {
       // This is the result for any cond that is not exactly one token, such as plain text or text
       // with several tokens. Non-empty text counts as true.
-      condition = new TextCondition(cond, TextConditionTest.NotIsEmpty, string.Empty, false);
+      condition = new TextCondition(cond, TextConditionTest.IsNotEmpty, string.Empty, false);
       if (!_TryGetSingleToken(cond, out FormatTokenSpan? token))
       {
          return true;
@@ -89,7 +89,7 @@ internal static class IfFormatTokenCondCodec
       return token.CanonicalName switch
       {
          "isempty" => _TryParseIsEmpty(tokenMap, out condition),
-         "equals" => _TryParseCompareHelper(tokenMap, "a", "b", TextConditionTest.Equals, out condition),
+         "equals" => _TryParseCompareHelper(tokenMap, "a", "b", TextConditionTest.Equal, out condition),
          "contains" => _TryParseCompareHelper(tokenMap, "text", "value", TextConditionTest.Contains, out condition),
          "startswith" => _TryParseCompareHelper(tokenMap, "text", "prefix", TextConditionTest.StartsWith, out condition),
          // Nested if/default cond helpers are not user-editable condition shapes.
@@ -102,12 +102,12 @@ internal static class IfFormatTokenCondCodec
    {
       return test switch
       {
-         TextConditionTest.NotEquals => TextConditionTest.Equals,
+         TextConditionTest.NotEqual => TextConditionTest.Equal,
          TextConditionTest.NotContains => TextConditionTest.Contains,
-         TextConditionTest.NotStartsWith => TextConditionTest.StartsWith,
+         TextConditionTest.DoesNotStartWith => TextConditionTest.StartsWith,
          TextConditionTest.IsEmpty => TextConditionTest.IsEmpty,
-         TextConditionTest.NotIsEmpty => TextConditionTest.NotIsEmpty,
-         TextConditionTest.Equals => TextConditionTest.Equals,
+         TextConditionTest.IsNotEmpty => TextConditionTest.IsNotEmpty,
+         TextConditionTest.Equal => TextConditionTest.Equal,
          TextConditionTest.Contains => TextConditionTest.Contains,
          TextConditionTest.StartsWith => TextConditionTest.StartsWith,
          _ => test
