@@ -29,7 +29,7 @@ public sealed record IfElseFilter(FilterTarget Target, IfElseOptions Options, St
 
     protected override void _Setup()
     {
-        _test = Options.Condition.Compile();
+        _test = Options.Condition?.Compile() ?? (static _ => false);
         _then = FormatStringCompiler.CompileOrLiteral(Options.ThenTemplate);
         _else = FormatStringCompiler.CompileOrLiteral(Options.ElseTemplate);
     }

@@ -16,7 +16,7 @@ public sealed record ReplaceListOptions(IReadOnlyList<ReplaceListEntry> Entries,
 [FilterPalette(FilterGroup.Replace, "Replace List")]
 public sealed record ReplaceListFilter(FilterTarget Target, ReplaceListOptions Options, StringApplyScope Scope) : StringFilter(Target, Scope)
 {
-    private (Regex Regex, Formatter Replacement)[] _steps = [];
+    private (Regex? Regex, string? PatternError, Formatter Replacement)[] _steps = [];
 
     public ReplaceListFilter()
         : this(new FileNameTarget(), new ReplaceListOptions([], ReplacerMatchOptions.ForReplaceList), StringApplyScope.Whole)
@@ -27,13 +27,17 @@ public sealed record ReplaceListFilter(FilterTarget Target, ReplaceListOptions O
 
     protected override void _Setup() =>
         _steps = [.. (Options.Entries ?? []).Where(entry => !string.IsNullOrEmpty(entry.Search))
-            .Select(entry => (Options.Match.ToRegex(entry.Search), FormatStringCompiler.CompileOrLiteral(entry.Replace)))];
+            .Select(entry =>
+            {
+                (Regex? regex, string? error) = Options.Match.TryToRegex(entry.Search);
+                return (regex, error, FormatStringCompiler.CompileOrLiteral(entry.Replace));
+            })];
 
     protected override string Transform(string text, RenameItem item)
     {
-        foreach ((Regex regex, Formatter replacement) in _steps)
+        foreach ((Regex? regex, string? error, Formatter replacement) in _steps)
         {
-            text = Options.Match.Replace(regex, text, replacement(item));
+            text = Options.Match.Replace(regex ?? throw new ArgumentException(error), text, replacement(item));
         }
 
         return text;

@@ -14,6 +14,7 @@ public sealed record ReplacerOptions(string Search, string Replace, ReplacerMatc
 public sealed record ReplacerFilter(FilterTarget Target, ReplacerOptions Options, StringApplyScope Scope) : StringFilter(Target, Scope)
 {
     private Regex? _regex;
+    private string? _patternError;
     private Formatter _replacement = FormatStringCompiler.EmptyFormatter;
 
     public ReplacerFilter()
@@ -25,10 +26,11 @@ public sealed record ReplacerFilter(FilterTarget Target, ReplacerOptions Options
 
     protected override void _Setup()
     {
-        _regex = string.IsNullOrEmpty(Options.Search) ? null : Options.Match.ToRegex(Options.Search);
+        (_regex, _patternError) = string.IsNullOrEmpty(Options.Search) ? (null, null) : Options.Match.TryToRegex(Options.Search);
         _replacement = FormatStringCompiler.CompileOrLiteral(Options.Replace);
     }
 
     protected override string Transform(string text, RenameItem item) =>
-        _regex is null ? text : Options.Match.Replace(_regex, text, _replacement(item));
+        _patternError is not null ? throw new ArgumentException(_patternError)
+        : _regex is null ? text : Options.Match.Replace(_regex, text, _replacement(item));
 }

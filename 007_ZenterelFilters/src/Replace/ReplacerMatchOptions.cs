@@ -14,8 +14,11 @@ public sealed record ReplacerMatchOptions(ReplacerMode Mode, bool CaseSensitive,
 
     public static ReplacerMatchOptions ForReplaceList { get; } = new(ReplacerMode.Literal, CaseSensitive: true, ReplaceAll: true, WholeWord: false);
 
-    /// <summary>The regex that finds <paramref name="search"/> under these options.</summary>
-    internal Regex ToRegex(string search)
+    /// <summary>
+    /// The regex that finds <paramref name="search"/> under these options, or (for a pattern that does not parse) the
+    /// message to report on each item, so a half-typed regular expression does not stop the whole preview.
+    /// </summary>
+    internal (Regex? Regex, string? Error) TryToRegex(string search)
     {
         string pattern = Mode switch
         {
@@ -28,7 +31,14 @@ public sealed record ReplacerMatchOptions(ReplacerMode Mode, bool CaseSensitive,
             pattern = @"(?<![\p{L}\p{N}])(?:" + pattern + @")(?![\p{L}\p{N}])";
         }
 
-        return new Regex(pattern, RegexOptions.CultureInvariant | (CaseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase));
+        try
+        {
+            return (new Regex(pattern, RegexOptions.CultureInvariant | (CaseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase)), null);
+        }
+        catch (ArgumentException error)
+        {
+            return (null, $"Search pattern '{search}': {error.Message}");
+        }
     }
 
     /// <summary>

@@ -65,6 +65,11 @@ public class TextFiltersReplaceFormatMiscTests
         Assert.Equal("X X.txt", Run("ab Ab.txt", Replacer("Ab", "X")));
         Assert.Equal("baa.txt", Run("aaa.txt", Replacer("a", "b", replaceAll: false)));
         Assert.Equal("aaa.txt", Run("aaa.txt", Replacer("", "b")));
+
+        List<RenameItem> halfTyped = Items("a(b.txt");
+        FilterTestFiles.Run(halfTyped, Replacer("(", "-", ReplacerMode.Regex));
+        Assert.Equal(RenameStatus.PreviewError, halfTyped[0].Status);
+        Assert.Equal("a-b.txt", Run("a(b.txt", Replacer("(", "-", ReplacerMode.Wildcard)));
     }
 
     [Fact]
