@@ -14,5 +14,6 @@ public enum FilterGroup
     Audio,
     ImageTag,
     Attributes,
+    Document,
     Misc
 }

@@ -49,6 +49,12 @@ internal static class RenameItemAudioTagsExtensions
             });
     }
 
+    /// <summary>The block a new tag goes to when the file has none: the container's first format other than ID3v1.</summary>
+    internal static AudioTagBlockKind? MainAudioTagBlock(this RenameItem item) =>
+        s_ExtensionToBlocks.TryGetValue(item.Original.Extension.TrimStart('.'), out AudioTagBlockKind[]? blocks)
+            ? blocks.First(kind => kind != AudioTagBlockKind.Id3v1)
+            : null;
+
     /// <summary>
     /// Loads the tags, then refuses a tag format the file cannot carry unless the file already has such a block.
     /// </summary>

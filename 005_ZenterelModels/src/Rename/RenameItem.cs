@@ -746,7 +746,8 @@ public sealed class RenameItem
             || StripAllEmbeddedTagsOnCommit
             || StripAllImageTagsOnCommit
             || !Original.AudioTagOverlay.Equals(Preview.AudioTagOverlay)
-            || !Original.ImageTagOverlay.Equals(Preview.ImageTagOverlay);
+            || !Original.ImageTagOverlay.Equals(Preview.ImageTagOverlay)
+            || Original.Office != Preview.Office;
 
         return result;
     }
