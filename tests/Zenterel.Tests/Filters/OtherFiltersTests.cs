@@ -2,12 +2,15 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using Zenterel.Filters.Attributes;
 using Zenterel.Filters.Audio;
+using Zenterel.Engine.RenameList;
 using Zenterel.Filters.Document;
+using Zenterel.Metadata.Documents;
 using Zenterel.Metadata.Audio;
 using Zenterel.Metadata.Audio.Tags;
 using Zenterel.Models.Media;
 using Zenterel.Models.Rename;
 using Zenterel.Models.Tags.Audio;
+using Zenterel.Tests.Engine;
 using Zenterel.Tests.Metadata;
 
 namespace Zenterel.Tests.Filters;
@@ -144,5 +147,42 @@ public class OtherFiltersTests
         Assert.Equal(("Letter", "letter", new DateTime(2024, 5, 1, 9, 30, 0)), (office.Title, office.Author, office.Created));
         Assert.Null(item.Original.Office!.Author);
         Assert.True(item.HasPreviewChanges());
+    }
+
+    [Fact]
+    public void Go_turns_read_only_into_write_permission_and_writes_audio_and_office_tags_without_a_rename()
+    {
+        using var temp = new TempFolder();
+        string text = temp.File("notes.txt");
+        string wav = Path.Combine(temp.Path, "take.wav");
+        File.WriteAllBytes(wav, SampleFiles.Wav());
+        string docx = Path.Combine(temp.Path, "letter.docx");
+        using (WordprocessingDocument doc = WordprocessingDocument.Create(docx, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+        {
+            doc.AddMainDocumentPart().Document = new Document(new Body(new Paragraph(new Run(new Text("Hello")))));
+        }
+
+        static int Go(string path, Zenterel.Models.Filters.BaseFilter filter)
+        {
+            var list = new RenameList();
+            list.Add([path], TempFolder.AddAll);
+            list.Preview(TempFolder.Chain(filter));
+            return list.Commit(new RenameCommitOptions()).Successes;
+        }
+
+        static AttributesSetterFilter ReadOnly(AttributeTriState state) =>
+            new(new AttributesSetterOptions(state, AttributeTriState.Keep, AttributeTriState.Keep, AttributeTriState.Keep));
+
+        Assert.Equal(1, Go(text, ReadOnly(AttributeTriState.Set)));
+        Assert.Equal((UnixFileMode)0, File.GetUnixFileMode(text) & (UnixFileMode.UserWrite | UnixFileMode.GroupWrite | UnixFileMode.OtherWrite));
+        Assert.Equal(1, Go(text, ReadOnly(AttributeTriState.Clear)));
+        Assert.Equal(UnixFileMode.UserWrite, File.GetUnixFileMode(text) & UnixFileMode.UserWrite);
+
+        Assert.Equal(1, Go(wav, new AudioTagSetterFilter(new AudioTagSetterOptions(
+            null, null, Title: new("Take one"), null, null, null, null, null, null, null, null, null, null, null, null, null, null, false))));
+        Assert.Equal("Take one", TagLibFileAccess.Read(wav).Overlay.GetField(AudioTagBlockKind.RiffInfo, "INAM"));
+        Assert.Equal(1, Go(docx, new OfficeDocumentInfoSetterFilter(new OfficeDocumentInfoSetterOptions(
+            new("Reply"), null, null, null, null, null, null, null, null))));
+        Assert.Equal("Reply", OfficeDocumentInfoIo.Read(docx).Title);
     }
 }
