@@ -3,5 +3,5 @@ namespace Zenterel.App.Ui.Services.Shell;
 public static class FileShellOpener
 {
     public static IFileShellOpener CreateDefault() =>
-        OperatingSystem.IsWindows() ? new WindowsFileShellOpener() : NullFileShellOpener.Instance;
+        OperatingSystem.IsWindows() ? new WindowsFileShellOpener() : new LinuxFileShellOpener();
 }

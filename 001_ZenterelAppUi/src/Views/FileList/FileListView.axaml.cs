@@ -12,6 +12,7 @@ using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using Avalonia.Styling;
 using Zenterel.App.Ui.ViewModels.FileList;
+using Zenterel.App.Ui.Views.MaskListView;
 
 namespace Zenterel.App.Ui.Views.FileList;
 
@@ -34,6 +35,7 @@ public partial class FileListView : UserControl {
       ["DataGridRowSelectedHoveredUnfocusedBackgroundOpacity"] = 1d,
       ["DataGridTextColumnCellTextBlockMargin"] = new Thickness(6, 0, 6, 0),
     };
+    FileListIconTemplates.AddTo(Resources);
 
     AddFileListStyles();
 
@@ -190,7 +192,7 @@ public partial class FileListView : UserControl {
     AutomationProperties.SetName(thumbnailsList, "File List Thumbnails");
     AutomationProperties.SetAutomationId(thumbnailsList, "ui.file-list-thumbnails");
     thumbnailsList.ItemsPanel = new FuncTemplate<Panel>(CreateThumbnailsPanel);
-    thumbnailsList.ItemTemplate = new FuncDataTemplate<FileListEntry>((_, _) => CreateThumbnailItem());
+    thumbnailsList.ItemTemplate = new FuncDataTemplate<FileListEntry>((_, ns) => _BuildThumbnailItem(ns));
 
     var errorText = new TextBlock {
       Name = "ListingErrorText",
@@ -486,19 +488,19 @@ public partial class FileListView : UserControl {
     // focused selected row keeps the selection fill instead of the hover brush.
     Styles.Add(new Style(x => x.OfType<DataGrid>().Class("file-report").Descendant().OfType<DataGridRow>().Class(":selected")
         .Template().OfType<Rectangle>().Name("BackgroundRectangle")) {
-      Setters = SelectedRowSetters(),
+      Setters = { SelectedRowSetters() },
     });
     Styles.Add(new Style(x => x.OfType<DataGrid>().Class("file-report").Descendant().OfType<DataGridRow>().Class(":selected").Class(":pointerover")
         .Template().OfType<Rectangle>().Name("BackgroundRectangle")) {
-      Setters = SelectedRowSetters(),
+      Setters = { SelectedRowSetters() },
     });
     Styles.Add(new Style(x => x.OfType<DataGrid>().Class("file-report").Descendant().OfType<DataGridRow>().Class(":selected").Class(":focus")
         .Template().OfType<Rectangle>().Name("BackgroundRectangle")) {
-      Setters = SelectedRowSetters(),
+      Setters = { SelectedRowSetters() },
     });
     Styles.Add(new Style(x => x.OfType<DataGrid>().Class("file-report").Descendant().OfType<DataGridRow>().Class(":selected").Class(":pointerover").Class(":focus")
         .Template().OfType<Rectangle>().Name("BackgroundRectangle")) {
-      Setters = SelectedRowSetters(),
+      Setters = { SelectedRowSetters() },
     });
     Styles.Add(new Style(x => x.OfType<ComboBox>().Class("mask-filter")) {
       Setters = {
