@@ -120,7 +120,7 @@ public partial class FileListView : UserControl {
     reportGrid.Sorting += OnEntriesSorting;
     reportGrid.AddHandler(LoadedEvent, OnReportGridLoaded);
     reportGrid.AddHandler(DoubleTappedEvent, OnEntriesDoubleTapped);
-    reportGrid.AddHandler(KeyDownEvent, OnEntriesKeyDown);
+    reportGrid.AddHandler(KeyDownEvent, OnEntriesKeyDown, Avalonia.Interactivity.RoutingStrategies.Tunnel);
     reportGrid.AddHandler(DataGrid.SelectionChangedEvent, OnEntriesSelectionChanged);
     AutomationProperties.SetName(reportGrid, "File List");
     AutomationProperties.SetAutomationId(reportGrid, "ui.file-list");
