@@ -27,6 +27,16 @@ public partial class FileListView : UserControl
     BuildLayout();
     Bind(AddSelectedCommandProperty, new Binding(nameof(FileListViewModel.AddSelectedCommand)));
     Bind(AddAllCommandProperty, new Binding(nameof(FileListViewModel.AddAllCommand)));
+    // A mask picked from the history list applies at once, as Enter does for a typed one.
+    if (NameScope.GetNameScope(this)?.Find<ComboBox>("MaskCombo") is { } maskCombo)
+      maskCombo.SelectionChanged += (_, _) =>
+      {
+        if (maskCombo.SelectedItem is string mask && ViewModel is { } vm && mask != vm.Mask)
+        {
+          vm.MaskText = mask;
+          _ = vm.ApplyMaskAsync();
+        }
+      };
   }
 
   public ICommand? AddSelectedCommand
