@@ -406,11 +406,6 @@ public sealed class RenameList
         item.ResetState();
     }
 
-    /// <summary>One regex for wildcard masks (* and ?; several per entry separated by ';'), matched case-insensitively; null for none.</summary>
-    private static Regex? _MaskRegex(IEnumerable<string> masks)
-    {
-        string[] parts = [.. masks.SelectMany(m => m.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
-            .Select(m => "^" + WildcardMask.ToPattern(m) + "$")];
-        return parts.Length == 0 ? null : new Regex(string.Join('|', parts), RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
-    }
+    private static Regex? _MaskRegex(IEnumerable<string> masks) => WildcardMask.ToRegex(masks);
+
 }

@@ -1,3 +1,4 @@
+using Zenterel.Utils;
 using System.Text.RegularExpressions;
 
 namespace Zenterel.App.Ui.Services.FileList;
@@ -30,15 +31,8 @@ public static class FileListPath
     public static IReadOnlyList<string> SplitMask(string? mask) =>
         (mask ?? string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 
-    /// <summary>A case-insensitive matcher for wildcard masks (* any run, ? one character); "*.*" also takes names without a dot; none gives null.</summary>
-    public static Regex? MaskRegex(IEnumerable<string> masks)
-    {
-        string[] parts = [.. masks.SelectMany(SplitMask)
-            .Select(m => m == "*.*" ? ".*" : Regex.Escape(m).Replace(@"\*", ".*").Replace(@"\?", "."))];
-        return parts.Length == 0
-            ? null
-            : new Regex("^(?:" + string.Join('|', parts) + ")$", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
-    }
+    /// <summary>A case-insensitive matcher for wildcard masks (* any run, ? one character); none gives null.</summary>
+    public static Regex? MaskRegex(IEnumerable<string> masks) => WildcardMask.ToRegex(masks);
 
     /// <summary>
     /// The entries of <paramref name="folder"/>: folders always, files when their name matches <paramref name="mask"/>;
