@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 using Zenterel.App.Ui.ViewModels.RenameList;
 
 namespace Zenterel.App.Ui.Views.RenameList;
@@ -9,7 +8,7 @@ namespace Zenterel.App.Ui.Views.RenameList;
 /// Shows status text, progress lines, a progress bar, a detail message,
 /// and a Cancel button (plus an optional "Cancel and keep added" button).
 /// </summary>
-public class RenameListProgressDialog : Window
+public partial class RenameListProgressDialog : Window
 {
     public RenameListProgressDialog()
     {
@@ -35,18 +34,6 @@ public class RenameListProgressDialog : Window
         {
             e.Cancel = true; // Cancel window close
             vm.CancelCommand.Execute(null);
-        }
-    }
-
-    /// <summary>Initializes the component.</summary>
-    /// <param name="loadXaml">Whether the XAML should be loaded.</param>
-    [System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.2.0")]
-    [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
         }
     }
 }
