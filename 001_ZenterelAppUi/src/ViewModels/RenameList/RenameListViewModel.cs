@@ -355,9 +355,12 @@ public sealed partial class RenameListViewModel : ObservableObject
         ApplyChain(_chain);
     }
 
-    /// <summary>Rows for a filter editor's sample: the selected ones, else all.</summary>
-    public IReadOnlyList<RenameItem> GetSampleRenameItems() =>
-        SelectedItems.Count > 0 ? [.. SelectedItems.Select(r => r.RenameItem)] : SelectedItem is { } one ? [one.RenameItem] : List.Items;
+    /// <summary>Items for a filter editor's sample: the selected ones first, then the rest.</summary>
+    public IReadOnlyList<RenameItem> GetSampleRenameItems()
+    {
+        List<RenameItem> selected = SelectedItems.Count > 0 ? [.. SelectedItems.Select(r => r.RenameItem)] : SelectedItem is { } one ? [one.RenameItem] : [];
+        return [.. selected, .. List.Items.Except(selected)];
+    }
 
     /// <summary>The item with this original path (a row dropped on a filter editor), or null.</summary>
     public RenameItem? FindItemByFullPath(string fullPath)
