@@ -209,11 +209,11 @@ namespace Zenterel.Engine.Migration
             LettersCaseMode mode;
             if (style.Equals("ToggleCase", StringComparison.OrdinalIgnoreCase))
             {
-                mode = LettersCaseMode.TOGGLE_CASE;
+                mode = LettersCaseMode.InvertCase;
             }
             else if (!Enum.TryParse(style, true, out mode))
             {
-                mode = LettersCaseMode.CAPITALIZE;
+                mode = LettersCaseMode.Capitalize;
             }
 
             return new LettersCaseFilter(
@@ -301,15 +301,15 @@ namespace Zenterel.Engine.Migration
         {
             if (signed == 0)
             {
-                return new Position(1, Side.LEFT);
+                return new Position(1, Side.Left);
             }
 
             if (signed <= 0)
             {
-                return new Position(Math.Abs(signed), Side.RIGHT);
+                return new Position(Math.Abs(signed), Side.Right);
             }
 
-            return new Position(signed, Side.LEFT);
+            return new Position(signed, Side.Left);
         }
 
         private static BaseFilter? _Cleaner(XElement inner, List<string> warnings)
@@ -429,7 +429,7 @@ namespace Zenterel.Engine.Migration
 
             if (prefix.Length == 0 && suffix.Length == 0)
             {
-                options = _CounterOptions(defaults, start, step, zeros, length, resetPerFolder, CounterPosition.Suffix, "");
+                options = _CounterOptions(defaults, start, step, zeros, length, resetPerFolder, CounterPosition.Replace, "");
                 return true;
             }
 
@@ -442,7 +442,7 @@ namespace Zenterel.Engine.Migration
                     zeros,
                     length,
                     resetPerFolder,
-                    CounterPosition.BeforeFilename,
+                    CounterPosition.Prepend,
                     suffix.Substring(0, suffix.Length - FileNameToken.Length));
                 return true;
             }
@@ -456,7 +456,7 @@ namespace Zenterel.Engine.Migration
                     zeros,
                     length,
                     resetPerFolder,
-                    CounterPosition.AfterFilename,
+                    CounterPosition.Append,
                     prefix.Substring(FileNameToken.Length));
                 return true;
             }
@@ -530,7 +530,7 @@ namespace Zenterel.Engine.Migration
             zeros = zerosIndex switch
             {
                 0 => CounterLeadingZerosMode.None,
-                1 => CounterLeadingZerosMode.Total,
+                1 => CounterLeadingZerosMode.Automatic,
                 _ => CounterLeadingZerosMode.Custom,
             };
             resetPerFolder = folderFlag == 1;
@@ -691,15 +691,15 @@ namespace Zenterel.Engine.Migration
             var v = Zenterel7PresetXml.ReadString(attrs, name, "Ignore");
             if (v.Equals("On", StringComparison.OrdinalIgnoreCase))
             {
-                return AttributeTriState.On;
+                return AttributeTriState.Set;
             }
 
             if (v.Equals("Off", StringComparison.OrdinalIgnoreCase))
             {
-                return AttributeTriState.Off;
+                return AttributeTriState.Clear;
             }
 
-            return AttributeTriState.Ignore;
+            return AttributeTriState.Keep;
         }
 
         private static BaseFilter? _DateSetter(XElement inner)
@@ -709,9 +709,9 @@ namespace Zenterel.Engine.Migration
             return new DateTimeSetterFilter(
                 new DateTimeSetterOptions(
                     field,
-                    IsSetDate: true,
+                    SetDate: true,
                     Date: DateOnly.FromDateTime(date).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
-                    IsSetTime: false,
+                    SetTime: false,
                     Time: TimeOnly.MinValue.ToString("HH':'mm':'ss", CultureInfo.InvariantCulture)));
         }
 
@@ -722,9 +722,9 @@ namespace Zenterel.Engine.Migration
             return new DateTimeSetterFilter(
                 new DateTimeSetterOptions(
                     field,
-                    IsSetDate: false,
+                    SetDate: false,
                     Date: DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
-                    IsSetTime: true,
+                    SetTime: true,
                     Time: TimeOnly.FromDateTime(time).ToString("HH':'mm':'ss", CultureInfo.InvariantCulture)));
         }
 

@@ -18,7 +18,7 @@ namespace Zenterel.Engine.Migration
     /// <summary>Maps a single ZENTEREL 7 <c>&lt;Filter&gt;</c> <c>stateJson</c> body to an ZENTEREL 8 <see cref="BaseFilter"/>.</summary>
     internal static partial class Zenterel7PresetFilterMapper
     {
-        private delegate BaseFilter FilterFactory(
+        private delegate BaseFilter? FilterFactory(
             XElement inner,
             IReadOnlyList<string> listSearchDirectories,
             List<string> warnings);
