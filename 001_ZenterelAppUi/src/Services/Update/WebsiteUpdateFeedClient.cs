@@ -9,14 +9,16 @@ namespace Zenterel.App.Ui.Services.Update;
 /// </summary>
 public sealed class WebsiteUpdateFeedClient
 {
-    private const string _UpdateFeedUrl = "https://www.updates.example/zenterel/update.json";
+    private readonly string _UpdateFeedUrl;
 
     private readonly HttpClient _http;
 
-    public WebsiteUpdateFeedClient(HttpClient http)
+    /// <param name="updateFeedUrl">The feed address (engine config: Update.FeedUrl).</param>
+    public WebsiteUpdateFeedClient(HttpClient http, string updateFeedUrl)
     {
         ArgumentNullException.ThrowIfNull(http);
         _http = http;
+        _UpdateFeedUrl = updateFeedUrl;
     }
 
     /// <returns>Semantic version string, or <c>null</c> on failure or missing property.</returns>

@@ -2,12 +2,7 @@ using Serilog;
 
 using Zenterel.App.Ui.Services.Update;
 using Zenterel.App.Ui.ViewModels.MainWindow;
-using Zenterel.App.Ui.ViewModels.Migration;
-using Zenterel.App.Ui.ViewModels.Update;
-using Zenterel.App.Ui.Views.Migration;
-using Zenterel.App.Ui.Views.Update;
 using Zenterel.Engine.Config;
-using Zenterel.Engine.Migration;
 
 namespace Zenterel.App.Ui.Views.MainWindow;
 
@@ -22,26 +17,12 @@ public partial class MainWindow
       return;
     try
     {
-      if (RunMigrationOfferOnOpened && !SkipMigrationOfferThisLaunch
-          && Zenterel7UserDataProbe.Probe() is { HasPresets: true } probe)
-      {
-        var offer = new ImportZenterel7MigrationDialogViewModel(probe);
-        if (await new ImportZenterel7MigrationDialog(offer).ShowDialog<bool?>(this).ConfigureAwait(true) == true)
-          await new ImportZenterel7ResultDialog(offer.Import(viewModel.PresetManager)).ShowDialog(this).ConfigureAwait(true);
-      }
+      // The previous-version import offer (RunMigrationOfferOnOpened unless SkipMigrationOfferThisLaunch) needs the
+      // engine's Migration, which is not in the build yet: MainWindow.OpenedDialogs.cs (issue 16).
 
-      if (RunStartupUpdateCheckOnOpened && ConfigStore.Options.CheckForUpdatesAutomatically)
-      {
-        switch (await viewModel.UpdateChecker.CheckAsync().ConfigureAwait(true))
-        {
-          case UpdateCheckResult.Available available:
-            await new UpdateAvailableDialog(new UpdateAvailableDialogViewModel(available)).ShowDialog(this).ConfigureAwait(true);
-            break;
-          case UpdateCheckResult.StoreManaged:
-            await new UpdateStoreManagedDialog(new UpdateStoreManagedDialogViewModel()).ShowDialog(this).ConfigureAwait(true);
-            break;
-        }
-      }
+      // Quiet unless a newer version is found; the update dialogs are in MainWindow.OpenedDialogs.cs (issue 16).
+      if (RunStartupUpdateCheckOnOpened && ConfigStore.Update.AutoCheck)
+        viewModel.ShowUpdateCheckResult(await viewModel.UpdateChecker.CheckAsync().ConfigureAwait(true), quiet: true);
     }
     catch (Exception ex)
     {
