@@ -44,7 +44,17 @@ public class App : Application
 
     if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
     {
-      var cliArgs = desktop.Args ?? [];
+      var mainWindow = CreateMainWindow(desktop.Args ?? []);
+      desktop.MainWindow = mainWindow;
+      _ScheduleMainWindowReadyHandler(mainWindow);
+    }
+
+    base.OnFrameworkInitializationCompleted();
+  }
+
+  /// <summary>The start-up chain: the main window with its view model, its saved layout and the command line's requests (posted).</summary>
+  internal static Views.MainWindow.MainWindow CreateMainWindow(string[] cliArgs)
+  {
       var softLevelWarning = UiLogLevelArgs.TakeSoftWarning();
       // A parse failure yields empty arguments plus a message, so startup goes on from the
       // remembered folder instead of the command line.
@@ -73,12 +83,8 @@ public class App : Application
       // Layout is restored before the window becomes the main window and is shown.
       UiSessionPersistence.TryRestore(mainWindow, mainWindow.GetPaneGrids());
 
-      desktop.MainWindow = mainWindow;
       _ScheduleStartupArgsApply(mainWindowViewModel, startupArgs, parseWarning, softLevelWarning);
-      _ScheduleMainWindowReadyHandler(mainWindow);
-    }
-
-    base.OnFrameworkInitializationCompleted();
+      return mainWindow;
   }
 
   private static void _ScheduleMainWindowReadyHandler(Views.MainWindow.MainWindow mainWindow)
