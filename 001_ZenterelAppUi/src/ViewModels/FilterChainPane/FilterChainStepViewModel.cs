@@ -43,6 +43,9 @@ public sealed partial class FilterChainStepViewModel : ObservableObject
     /// <summary>The tree the "apply to" combo shows.</summary>
     public IReadOnlyList<ApplyToTreeNode> ApplyToTree => ApplyToTargets.Tree;
 
+    /// <summary>The "apply to" combo's single item: the whole tree, shown in its drop-down.</summary>
+    public IReadOnlyList<IReadOnlyList<ApplyToTreeNode>> ApplyToDropDown => [ApplyToTree];
+
     /// <summary>Applies the text filter to <paramref name="option"/>'s target.</summary>
     public void SetApplyTo(FilterTargetOption option)
     {

@@ -81,6 +81,9 @@ public sealed partial class FilterChainViewModel : ObservableObject
         SelectedStep = step;
     }
 
+    /// <summary>Appends a new <paramref name="filterClass"/> filter with its saved defaults (a palette entry dropped on the chain).</summary>
+    public void AddStepWithDefaults(Type filterClass) => AddStep(_defaults.CreateDefault(filterClass));
+
     /// <summary>Removes the steps at <paramref name="indices"/> (out-of-range indices are ignored).</summary>
     public void RemoveStepsAtIndices(IReadOnlyList<int>? indices)
     {

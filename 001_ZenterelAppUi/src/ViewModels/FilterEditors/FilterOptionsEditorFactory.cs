@@ -1,27 +1,33 @@
 using System;
 using System.Collections.Generic;
 using Zenterel.App.Ui.ViewModels.FilterChainPane;
+using Zenterel.Filters;
+// The editors of the text filters (issue 13) and of the metadata filters (issue 14): each guard goes when its
+// editors and filters are in the build.
+#if ZENTEREL_TEXT_EDITORS
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Case;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Formatting;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Attributes;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Document;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Misc;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Replace;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Space;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Trimming;
-using Zenterel.Filters;
-using Zenterel.Filters.Groups.Audio;
-using Zenterel.Filters.Groups.Case;
-using Zenterel.Filters.Groups.Formatting;
-using Zenterel.Filters.Groups.ImageTag;
-using Zenterel.Filters.Groups.Misc;
-using Zenterel.Filters.Groups.Replace;
-using Zenterel.Filters.Groups.Space;
-using Zenterel.Filters.Groups.Trimming;
-using Zenterel.Filters.Groups.Attributes;
-using Zenterel.Filters.Groups.Document;
+using Zenterel.Filters.Case;
+using Zenterel.Filters.Formatting;
+using Zenterel.Filters.Misc;
+using Zenterel.Filters.Replace;
+using Zenterel.Filters.Space;
+using Zenterel.Filters.Trimming;
+#endif
+#if ZENTEREL_META_EDITORS
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Attributes;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Document;
+using Zenterel.Filters.Audio;
+using Zenterel.Filters.ImageTag;
+using Zenterel.Filters.Attributes;
+using Zenterel.Filters.Document;
+#endif
 using Zenterel.Models.Filters;
 
 namespace Zenterel.App.Ui.ViewModels.FilterEditors;
@@ -51,6 +57,7 @@ internal static class FilterOptionsEditorFactory
         // trim-between editors always get a null sample source folder path.
         return step.Filter switch
         {
+#if ZENTEREL_TEXT_EDITORS
             SpaceCharacterFilter => new SpaceCharacterFilterEditorViewModel(step),
             SpaceAfterFilter or SpaceAroundFilter => new SpaceTriggerFilterEditorViewModel(step),
             LettersCaseFilter => new LettersCaseFilterEditorViewModel(step),
@@ -64,13 +71,15 @@ internal static class FilterOptionsEditorFactory
             PathMoverFilter => new PathMoverFilterEditorViewModel(step),
             CleanerFilter => new CleanerFilterEditorViewModel(step),
             ReplacerFilter => new ReplacerFilterEditorViewModel(step),
-            Zenterel.Filters.Groups.Replace.ReplaceListFilter => new ReplaceListFilterEditorViewModel(step),
+            Zenterel.Filters.Replace.ReplaceListFilter => new ReplaceListFilterEditorViewModel(step),
             CounterFilter => new CounterFilterEditorViewModel(step),
             InserterFilter => new InserterFilterEditorViewModel(step),
             NameListFilter => new NameListFilterEditorViewModel(step),
             TokenMoverFilter => new TokenMoverFilterEditorViewModel(step),
             FormatterFilter => new FormatterFilterEditorViewModel(step),
             IfElseFilter => new IfElseFilterEditorViewModel(step),
+#endif
+#if ZENTEREL_META_EDITORS
             DateTimeSetterFilter => new DateTimeSetterFilterEditorViewModel(step),
             TimeShifterFilter => new TimeShifterFilterEditorViewModel(step),
             AttributesSetterFilter => new AttributesSetterFilterEditorViewModel(step),
@@ -81,6 +90,7 @@ internal static class FilterOptionsEditorFactory
             ImageTagSetterFilterBase => new ImageTagSetterFilterEditorViewModel(step),
             OfficeDocumentInfoSetterFilter => new OfficeDocumentInfoSetterFilterEditorViewModel(step),
             Id3v2FieldSetterFilter => new Id3v2FieldSetterFilterEditorViewModel(step),
+#endif
             _ => null,
         };
     }
