@@ -78,5 +78,5 @@ public sealed partial class FilterEditorViewModel : ViewModelBase
 
     private IReadOnlyList<RenameItem> _SampleRenameItems() => _samples?.GetSampleRenameItems() ?? [];
 
-    private RenameItem? _RenameItemByFullPath(string fullPath) => _samples?.FindRenameItemByFullPath(fullPath);
+    private RenameItem? _RenameItemByFullPath(string fullPath) => _samples?.FindItemByFullPath(fullPath);
 }

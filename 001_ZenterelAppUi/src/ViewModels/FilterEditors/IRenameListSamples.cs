@@ -13,5 +13,5 @@ public interface IRenameListSamples
     IReadOnlyList<RenameItem> GetSampleRenameItems();
 
     /// <summary>The item whose original full path is <paramref name="fullPath"/>, or null.</summary>
-    RenameItem? FindRenameItemByFullPath(string fullPath);
+    RenameItem? FindItemByFullPath(string fullPath);
 }
