@@ -2,21 +2,21 @@ using System;
 using System.Collections.Generic;
 using Zenterel.App.Ui.ViewModels.FilterChainPane;
 using Zenterel.Filters;
-// The editors of the text filters (issue 13) and of the metadata filters (issue 14): each guard goes when its
+using Zenterel.Filters.Trimming;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Trimming;
+using Zenterel.Filters.Space;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Space;
+using Zenterel.Filters.Case;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Case;
+// The editors of the other text filters (issue 13: Misc, Replace, Formatting) and of the metadata filters (issue 14): each guard goes when its
 // editors and filters are in the build.
 #if ZENTEREL_TEXT_EDITORS
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Case;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Formatting;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Misc;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Replace;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Space;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Trimming;
-using Zenterel.Filters.Case;
 using Zenterel.Filters.Formatting;
 using Zenterel.Filters.Misc;
 using Zenterel.Filters.Replace;
-using Zenterel.Filters.Space;
-using Zenterel.Filters.Trimming;
 #endif
 #if ZENTEREL_META_EDITORS
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Attributes;
@@ -57,7 +57,6 @@ internal static class FilterOptionsEditorFactory
         // trim-between editors always get a null sample source folder path.
         return step.Filter switch
         {
-#if ZENTEREL_TEXT_EDITORS
             SpaceCharacterFilter => new SpaceCharacterFilterEditorViewModel(step),
             SpaceAfterFilter or SpaceAroundFilter => new SpaceTriggerFilterEditorViewModel(step),
             LettersCaseFilter => new LettersCaseFilterEditorViewModel(step),
@@ -66,6 +65,7 @@ internal static class FilterOptionsEditorFactory
             ICountOptionsFilter => new CountFilterEditorViewModel(step, resolveSampleSourceFolderPath: null, resolveRenameItemByFullPath: resolveRenameItemByFullPath, resolveSampleRenameItems: resolveSampleRenameItems),
             ShrinkDuplicateCharactersFilter => new ShrinkDuplicateCharactersFilterEditorViewModel(step),
             TrimBetweenFilter => new TrimBetweenFilterEditorViewModel(step, resolveSampleSourceFolderPath: null, resolveRenameItemByFullPath: resolveRenameItemByFullPath, resolveSampleRenameItems: resolveSampleRenameItems),
+#if ZENTEREL_TEXT_EDITORS
             FixLeadingZerosFilter => new FixLeadingZerosFilterEditorViewModel(step),
             StripParenthesesFilter => new StripParenthesesFilterEditorViewModel(step),
             PathMoverFilter => new PathMoverFilterEditorViewModel(step),
