@@ -9,6 +9,7 @@ using Zenterel.Models.Filters;
 namespace Zenterel.Tests.Engine;
 
 /// <summary>These tests share the static ConfigStore and logger, so they live in one class (run one after another).</summary>
+[Collection(Zenterel.Tests.Ui.EngineStaticState.Name)]
 public class PresetsConfigAndLogTests
 {
     [Fact]

@@ -34,6 +34,7 @@ public sealed partial class MainWindowViewModel
     FilterPaletteViewModel = new FilterPaletteViewModel(defaults);
     FilterChainViewModel = new FilterChainViewModel(presetManager, defaults);
     FilterEditorViewModel = new FilterEditors.FilterEditorViewModel(FilterChainViewModel, RenameListViewModel);
+    _JoinPanes();
 
     OpenFilesCommand = new AsyncRelayCommand(_OpenFilesAsync);
     CheckForUpdatesCommand = new AsyncRelayCommand(_CheckForUpdatesAsync);
@@ -60,6 +61,29 @@ public sealed partial class MainWindowViewModel
   public FileListViewModel FileListViewModel { get; }
 
   public RenameListViewModel RenameListViewModel { get; }
+
+  /// <summary>The panes talk through the main window: File List adds to the Rename List, the palette adds to the chain,
+  /// the chain re-runs the preview, GO checks the licence, and the Rename List's counts fill the status bar.</summary>
+  private void _JoinPanes()
+  {
+    FileListViewModel.AddPathsToRenameList = RenameListViewModel.AddPathsAsync;
+    FilterPaletteViewModel.AddFilterRequested += FilterChainViewModel.AddStep;
+    FilterChainViewModel.ChainChanged += chain =>
+    {
+      FilterCount = chain.Steps.Count;
+      RenameListViewModel.ApplyChain(chain);
+    };
+    RenameListViewModel.EntitlementProvider = () => LicenseService.Entitlement;
+    RenameListViewModel.PropertyChanged += (_, _) =>
+    {
+      ItemCount = RenameListViewModel.ItemCount;
+      ChangeCount = RenameListViewModel.ChangeCount;
+      PreviewErrorCount = RenameListViewModel.PreviewErrorCount;
+      HasPreviewErrors = RenameListViewModel.HasPreviewErrors;
+      if (!string.IsNullOrEmpty(RenameListViewModel.StatusText))
+        StatusText = RenameListViewModel.StatusText;
+    };
+  }
 
   /// <summary>Menu header and status hint follow the entitlement (after start-up and after Unlock/Clear).</summary>
   public void RefreshLicenseState()

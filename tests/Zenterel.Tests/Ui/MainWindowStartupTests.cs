@@ -1,0 +1,103 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+
+using Zenterel.App.Ui;
+using UiApp = Zenterel.App.Ui.App;
+using Zenterel.App.Ui.ViewModels.MainWindow;
+using Zenterel.Engine.Config;
+using Zenterel.Tests.Engine;
+
+using MainWindow = Zenterel.App.Ui.Views.MainWindow.MainWindow;
+
+namespace Zenterel.Tests.Ui;
+
+/// <summary>The start-up chain App runs (UiApp.CreateMainWindow), on the headless platform with its own data folder.</summary>
+[Collection(EngineStaticState.Name)]
+public class MainWindowStartupTests
+{
+    private static readonly string[] s_paneHosts =
+        ["FileListHost", "RenameListHost", "FilterPaletteHost", "FilterChainHost", "FilterEditorHost"];
+
+    [AvaloniaFact]
+    public void StartUpShowsTheWindowWithItsPanesTheFolderAndTheFreeHint()
+    {
+        using var temp = new DataRoot();
+        string folder = Path.GetDirectoryName(temp.File("pics/a.jpg"))!;
+        var window = _Start(temp, [folder]);
+
+        var viewModel = Assert.IsType<MainWindowViewModel>(window.DataContext);
+        Assert.All(s_paneHosts, host => Assert.IsAssignableFrom<Control>(window.FindControl<ContentControl>(host)!.Content));
+        Assert.Equal(folder, viewModel.FileListViewModel.CurrentPath);
+        Assert.Contains("Free", viewModel.StatusHint.ToPlainText());
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public void ABadStartUpArgumentIsAStatusBarWarning()
+    {
+        using var temp = new DataRoot();
+        var window = _Start(temp, ["--no-such-option"]);
+
+        Assert.Contains("--no-such-option", ((MainWindowViewModel)window.DataContext!).StatusHint.ToPlainText());
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public void WindowAndPaneLayoutComeBackOnTheNextStart()
+    {
+        using var temp = new DataRoot();
+        var first = _Start(temp, []);
+        first.Width = 1000;
+        first.GetPaneGrids()[1].ColumnDefinitions[0].Width = new GridLength(3, GridUnitType.Star);
+        first.UpdateLayout();
+        Dispatcher.UIThread.RunJobs();
+        first.Close();
+
+        var second = _Start(temp, []);
+        Assert.Equal(1000, second.Width);
+        Assert.Equal(new GridLength(3, GridUnitType.Star), second.GetPaneGrids()[1].ColumnDefinitions[0].Width);
+        second.Close();
+    }
+
+    [Fact]
+    public void ConfigWithoutAValueIsReportedAndExitsWithOne()
+    {
+        Assert.Equal(1, Program.Run(["--config"]));
+    }
+
+    private static MainWindow _Start(DataRoot temp, string[] args)
+    {
+        ConfigStore.Load(null);
+        Assert.False(ConfigStore.Update.AutoCheck); // no update check (network) in tests
+        var window = UiApp.CreateMainWindow(args);
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+        return window;
+    }
+
+    /// <summary>A temporary engine data folder (config, presets, ui-session.json) for one test.</summary>
+    private sealed class DataRoot : IDisposable
+    {
+        private readonly TempFolder _folder = new();
+
+        public DataRoot() => EngineDataPaths.RootOverride = _folder.Path;
+
+        public string File(string relative) => _folder.File(relative);
+
+        public void Dispose()
+        {
+            EngineDataPaths.RootOverride = null;
+            ConfigStore.Reset();
+            _folder.Dispose();
+        }
+    }
+}
+
+/// <summary>Tests that set the engine's static data root or ConfigStore run one after another.</summary>
+[CollectionDefinition(Name)]
+public sealed class EngineStaticState
+{
+    public const string Name = "Engine static state";
+}
