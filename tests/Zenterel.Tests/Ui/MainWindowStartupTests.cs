@@ -21,7 +21,7 @@ public class MainWindowStartupTests
         ["FileListHost", "RenameListHost", "FilterPaletteHost", "FilterChainHost", "FilterEditorHost"];
 
     [AvaloniaFact]
-    public void StartUpShowsTheWindowWithItsPanesTheFolderAndTheFreeHint()
+    public async Task StartUpShowsTheWindowWithItsPanesTheFolderAndTheFreeHint()
     {
         using var temp = new DataRoot();
         string folder = Path.GetDirectoryName(temp.File("pics/a.jpg"))!;
@@ -31,6 +31,10 @@ public class MainWindowStartupTests
         Assert.All(s_paneHosts, host => Assert.IsAssignableFrom<Control>(window.FindControl<ContentControl>(host)!.Content));
         Assert.Equal(folder, viewModel.FileListViewModel.CurrentPath);
         Assert.Contains("Free", viewModel.StatusHint.ToPlainText());
+
+        // The panes are joined: File List "Add all" fills the Rename List and the status bar count.
+        await viewModel.FileListViewModel.AddAllCommand.ExecuteAsync(null);
+        Assert.Equal(1, viewModel.ItemCount);
         window.Close();
     }
 
