@@ -8,16 +8,14 @@ using Zenterel.Filters.Space;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Space;
 using Zenterel.Filters.Case;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Case;
-// The editors of the other text filters (issue 13: Misc, Replace, Formatting) and of the metadata filters (issue 14): each guard goes when its
-// editors and filters are in the build.
-#if ZENTEREL_TEXT_EDITORS
+// The editors of the metadata filters (issue 14) and those holding a FormatEditor (issue 15): each guard goes when
+// its editors are in the build.
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Formatting;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Misc;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Replace;
 using Zenterel.Filters.Formatting;
 using Zenterel.Filters.Misc;
 using Zenterel.Filters.Replace;
-#endif
 #if ZENTEREL_META_EDITORS
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Attributes;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
@@ -65,17 +63,21 @@ internal static class FilterOptionsEditorFactory
             ICountOptionsFilter => new CountFilterEditorViewModel(step, resolveSampleSourceFolderPath: null, resolveRenameItemByFullPath: resolveRenameItemByFullPath, resolveSampleRenameItems: resolveSampleRenameItems),
             ShrinkDuplicateCharactersFilter => new ShrinkDuplicateCharactersFilterEditorViewModel(step),
             TrimBetweenFilter => new TrimBetweenFilterEditorViewModel(step, resolveSampleSourceFolderPath: null, resolveRenameItemByFullPath: resolveRenameItemByFullPath, resolveSampleRenameItems: resolveSampleRenameItems),
-#if ZENTEREL_TEXT_EDITORS
             FixLeadingZerosFilter => new FixLeadingZerosFilterEditorViewModel(step),
             StripParenthesesFilter => new StripParenthesesFilterEditorViewModel(step),
             PathMoverFilter => new PathMoverFilterEditorViewModel(step),
             CleanerFilter => new CleanerFilterEditorViewModel(step),
+#if ZENTEREL_FORMAT_EDITOR
             ReplacerFilter => new ReplacerFilterEditorViewModel(step),
             Zenterel.Filters.Replace.ReplaceListFilter => new ReplaceListFilterEditorViewModel(step),
+#endif
             CounterFilter => new CounterFilterEditorViewModel(step),
+#if ZENTEREL_FORMAT_EDITOR
             InserterFilter => new InserterFilterEditorViewModel(step),
+#endif
             NameListFilter => new NameListFilterEditorViewModel(step),
             TokenMoverFilter => new TokenMoverFilterEditorViewModel(step),
+#if ZENTEREL_FORMAT_EDITOR
             FormatterFilter => new FormatterFilterEditorViewModel(step),
             IfElseFilter => new IfElseFilterEditorViewModel(step),
 #endif

@@ -21,3 +21,15 @@ public class LabelBesideFieldPanel : DockPanel
         HorizontalSpacing = 6;
     }
 }
+
+/// <summary>A muted, wrapped hint line under an editor's fields.</summary>
+public class FilterEditorHint : TextBlock
+{
+    protected override Type StyleKeyOverride => typeof(TextBlock);
+
+    public FilterEditorHint()
+    {
+        TextWrapping = Avalonia.Media.TextWrapping.Wrap;
+        Opacity = 0.7;
+    }
+}
