@@ -126,6 +126,26 @@ public sealed class FilterPanesTests : IDisposable
         Assert.Equal(3, ((TrimLeftFilter)_chain.Steps[1].Filter).Options.Count);
     }
 
+    [Fact]
+    public void EveryTextFilterEditorLoadsItsFilterUnchangedAndHasAView()
+    {
+        FilterGroup[] textGroups = [FilterGroup.Space, FilterGroup.Case, FilterGroup.Trimming, FilterGroup.Replace, FilterGroup.Formatting, FilterGroup.Misc];
+        int editors = 0;
+        foreach (FilterPaletteEntry entry in _palette.Groups.Where(g => textGroups.Contains(g.Group)).SelectMany(g => g.Filters))
+        {
+            _palette.Add(entry);
+            BaseFilter added = _chain.Steps[^1].Filter;
+            if (_editor.Editor is { } editor)
+            {
+                editors++;
+                Assert.Equal(added, _chain.Steps[^1].Filter);
+                Assert.NotNull(Zenterel.App.Ui.Views.FilterEditors.FilterEditorViewLocator.ViewTypeFor(editor.GetType()));
+            }
+        }
+
+        Assert.True(editors >= 18, $"{editors} editors");
+    }
+
     private void _AddFromPalette(string displayName)
     {
         _palette.SelectedItem = _palette.Groups.SelectMany(g => g.Filters).First(f => f.DisplayName == displayName);
