@@ -14,6 +14,7 @@ using Zenterel.Models.Rename;
 namespace Zenterel.Tests.Ui;
 
 /// <summary>The Filter Palette, Filter Chain and Filter Editor panes, through their view models (no window).</summary>
+[Collection(EngineStaticState.Name)]
 public sealed class FilterPanesTests : IDisposable
 {
     private readonly string _dir = Path.Combine(Path.GetTempPath(), $"zenterel-panes-{Guid.NewGuid():N}");

@@ -100,7 +100,7 @@ public class MainWindowStartupTests
 }
 
 /// <summary>Tests that set the engine's static data root or ConfigStore run one after another.</summary>
-[CollectionDefinition(Name)]
+[CollectionDefinition(Name, DisableParallelization = true)]
 public sealed class EngineStaticState
 {
     public const string Name = "Engine static state";

@@ -14,6 +14,7 @@ using Zenterel.Models.RenameList.Fields.JpegComment;
 namespace Zenterel.Tests.Ui;
 
 /// <summary>The Rename List pane's jobs through its view model, on real files in a temp folder.</summary>
+[Collection(EngineStaticState.Name)]
 public sealed class RenameListViewModelTests : IDisposable
 {
     /// <summary>Sets the file name (without extension) through a function of the old one.</summary>
