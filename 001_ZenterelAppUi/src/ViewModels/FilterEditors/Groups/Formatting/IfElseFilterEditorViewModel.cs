@@ -2,7 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using Zenterel.App.Ui.ViewModels.FilterChainPane;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Conditions;
 using Zenterel.Filters.Conditions;
-using Zenterel.Filters.Groups.Formatting;
+using Zenterel.Filters.Formatting;
 using Zenterel.Models.Filters;
 
 namespace Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Formatting;
