@@ -1,12 +1,16 @@
 using Zenterel.App.Ui.ViewModels.FilterChainPane;
 using Zenterel.App.Ui.ViewModels.FilterEditors;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Case;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Formatting;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Replace;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Trimming;
 using Zenterel.App.Ui.ViewModels.FilterPalette;
 using Zenterel.Engine.Config;
 using Zenterel.Engine.Presets;
 using Zenterel.Filters;
 using Zenterel.Filters.Case;
+using Zenterel.Filters.Formatting;
+using Zenterel.Filters.Replace;
 using Zenterel.Filters.Trimming;
 using Zenterel.Models.Filters;
 using Zenterel.Models.Rename;
@@ -145,6 +149,31 @@ public sealed class FilterPanesTests : IDisposable
         }
 
         Assert.True(editors >= 18, $"{editors} editors");
+    }
+
+    [Fact]
+    public void TheTemplateEditorsWriteTheirOptionsIntoTheStep()
+    {
+        var replacer = new FilterChainStepViewModel(new FilterChainStep(true, new ReplacerFilter()));
+        var replacerEditor = new ReplacerFilterEditorViewModel(replacer);
+        replacerEditor.Find = "a";
+        replacerEditor.Replacement = "b";
+        replacerEditor.Options.Mode = ReplacerMode.Regex;
+        Assert.Equal(new ReplacerOptions("a", "b", replacerEditor.Options.ToOptions()), ((ReplacerFilter)replacer.Filter).Options);
+        Assert.Equal(ReplacerMode.Regex, ((ReplacerFilter)replacer.Filter).Options.Match.Mode);
+
+        var list = new FilterChainStepViewModel(new FilterChainStep(true, new ReplaceListFilter()));
+        new ReplaceListFilterEditorViewModel(list).EntriesText = "Blue Train => Blue_Train\nx";
+        Assert.Equal([new ReplaceListEntry("Blue Train", "Blue_Train"), new ReplaceListEntry("x", "")], ((ReplaceListFilter)list.Filter).Options.Entries);
+        Assert.Equal("Blue Train => Blue_Train" + Environment.NewLine + "x", new ReplaceListFilterEditorViewModel(list).EntriesText);
+
+        var formatter = new FilterChainStepViewModel(new FilterChainStep(true, new FormatterFilter()));
+        new FormatterFilterEditorViewModel(formatter).Template = "<name>_x";
+        Assert.Equal("<name>_x", ((FormatterFilter)formatter.Filter).Options.Template);
+
+        var inserter = new FilterChainStepViewModel(new FilterChainStep(true, new InserterFilter()));
+        var inserterEditor = new InserterFilterEditorViewModel(inserter) { InsertText = "-", Position = 2, Origin = InserterOrigin.End };
+        Assert.Equal(new InserterOptions("-", 2, InserterOrigin.End, inserterEditor.Overwrite), ((InserterFilter)inserter.Filter).Options);
     }
 
     private void _AddFromPalette(string displayName)
