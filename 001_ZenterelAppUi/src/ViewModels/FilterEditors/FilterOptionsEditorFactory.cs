@@ -1,27 +1,31 @@
 using System;
 using System.Collections.Generic;
 using Zenterel.App.Ui.ViewModels.FilterChainPane;
+using Zenterel.Filters;
+using Zenterel.Filters.Trimming;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Trimming;
+using Zenterel.Filters.Space;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Space;
+using Zenterel.Filters.Case;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Case;
+// The editors of the metadata filters (issue 14) and those holding a FormatEditor (issue 15): each guard goes when
+// its editors are in the build.
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Formatting;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Misc;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Replace;
+using Zenterel.Filters.Formatting;
+using Zenterel.Filters.Misc;
+using Zenterel.Filters.Replace;
+#if ZENTEREL_META_EDITORS
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Attributes;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Document;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Misc;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Replace;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Space;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Trimming;
-using Zenterel.Filters;
-using Zenterel.Filters.Groups.Audio;
-using Zenterel.Filters.Groups.Case;
-using Zenterel.Filters.Groups.Formatting;
-using Zenterel.Filters.Groups.ImageTag;
-using Zenterel.Filters.Groups.Misc;
-using Zenterel.Filters.Groups.Replace;
-using Zenterel.Filters.Groups.Space;
-using Zenterel.Filters.Groups.Trimming;
-using Zenterel.Filters.Groups.Attributes;
-using Zenterel.Filters.Groups.Document;
+using Zenterel.Filters.Audio;
+using Zenterel.Filters.ImageTag;
+using Zenterel.Filters.Attributes;
+using Zenterel.Filters.Document;
+#endif
 using Zenterel.Models.Filters;
 
 namespace Zenterel.App.Ui.ViewModels.FilterEditors;
@@ -63,14 +67,21 @@ internal static class FilterOptionsEditorFactory
             StripParenthesesFilter => new StripParenthesesFilterEditorViewModel(step),
             PathMoverFilter => new PathMoverFilterEditorViewModel(step),
             CleanerFilter => new CleanerFilterEditorViewModel(step),
+#if ZENTEREL_FORMAT_EDITOR
             ReplacerFilter => new ReplacerFilterEditorViewModel(step),
-            Zenterel.Filters.Groups.Replace.ReplaceListFilter => new ReplaceListFilterEditorViewModel(step),
+            Zenterel.Filters.Replace.ReplaceListFilter => new ReplaceListFilterEditorViewModel(step),
+#endif
             CounterFilter => new CounterFilterEditorViewModel(step),
+#if ZENTEREL_FORMAT_EDITOR
             InserterFilter => new InserterFilterEditorViewModel(step),
+#endif
             NameListFilter => new NameListFilterEditorViewModel(step),
             TokenMoverFilter => new TokenMoverFilterEditorViewModel(step),
+#if ZENTEREL_FORMAT_EDITOR
             FormatterFilter => new FormatterFilterEditorViewModel(step),
             IfElseFilter => new IfElseFilterEditorViewModel(step),
+#endif
+#if ZENTEREL_META_EDITORS
             DateTimeSetterFilter => new DateTimeSetterFilterEditorViewModel(step),
             TimeShifterFilter => new TimeShifterFilterEditorViewModel(step),
             AttributesSetterFilter => new AttributesSetterFilterEditorViewModel(step),
@@ -81,6 +92,7 @@ internal static class FilterOptionsEditorFactory
             ImageTagSetterFilterBase => new ImageTagSetterFilterEditorViewModel(step),
             OfficeDocumentInfoSetterFilter => new OfficeDocumentInfoSetterFilterEditorViewModel(step),
             Id3v2FieldSetterFilter => new Id3v2FieldSetterFilterEditorViewModel(step),
+#endif
             _ => null,
         };
     }
