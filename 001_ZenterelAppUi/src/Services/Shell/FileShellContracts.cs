@@ -31,3 +31,13 @@ public sealed record FileShellOperationResult(bool Success, bool Cancelled = fal
 
     public static FileShellOperationResult Failed(string message) => new(false, ErrorMessage: message);
 }
+
+/// <summary>The Explorer "Rename with ZENTEREL 8" verb in the registry (Windows); off Windows the null one stands in.</summary>
+public interface IExplorerContextMenuRegistration
+{
+    bool IsRegistered(string exePath);
+
+    void Register(string exePath);
+
+    void Unregister();
+}
