@@ -56,6 +56,7 @@ public class FormatEditorTests
     [InlineData("x<exif-date:yyyy>y", "x<exif-date:yyyyMMdd>y")]
     [InlineData("x<file-size:unit=kb,decimals=0>y", "x<file-size:unit=kb,decimals=2>y")]
     [InlineData("x<checksum>y", "x<checksum:sha1>y")]
+    [InlineData("x<if:cond=<file-name>,then=a,else=b>y", "x<if:cond=<file-name>,then=c,else=b>y")]
     [InlineData("x<equals:a=<file-extension>,b=jpg>y", "x<equals:a=<file-extension>,b=\"png, gif\">y")]
     public async Task ATokenEditorsResultReplacesTheTokenUnderTheCaret(string before, string after)
     {
@@ -75,6 +76,7 @@ public class FormatEditorTests
                 case DateFormatTokenEditorViewModel date: date.Format = "yyyyMMdd"; break;
                 case FileSizeFormatTokenEditorViewModel size: size.Decimals = 2; break;
                 case FileHashFormatTokenEditorViewModel hash: hash.Algorithm = FileHashFormatTokenEditorViewModel.AlgorithmChoices[1]; break;
+                case IfFormatTokenEditorViewModel ifEditor: ifEditor.Then = "c"; break;
                 case EqualsFormatTokenEditorViewModel equals: equals.Right = "png, gif"; break;
             }
 

@@ -71,6 +71,7 @@ internal static class FormatTokenEditorDialog
         FileHashFormatTokenEditorViewModel => new FileHashFormatTokenEditorView(),
         DateFormatTokenEditorViewModel => new DateFormatTokenEditorView(),
         TrackPadFormatTokenEditorViewModel => new TrackPadFormatTokenEditorView(),
+        IfFormatTokenEditorViewModel => new IfFormatTokenEditorView(),
         DefaultFormatTokenEditorViewModel => new DefaultFormatTokenEditorView(),
         IsEmptyFormatTokenEditorViewModel => new IsEmptyFormatTokenEditorView(),
         LogicCompareFormatTokenEditorViewModelBase => new LogicCompareFormatTokenEditorView(),

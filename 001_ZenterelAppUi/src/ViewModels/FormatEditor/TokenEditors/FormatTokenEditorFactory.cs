@@ -21,6 +21,7 @@ internal static class FormatTokenEditorFactory
             "exif-datetime" => new DateFormatTokenEditorViewModel("Date/Time", token.CanonicalName, args ?? string.Empty),
             "exif-datetime-digitized" => new DateFormatTokenEditorViewModel("Date/Time Digitized", token.CanonicalName, args ?? string.Empty),
             "xiph-track-number" => new TrackPadFormatTokenEditorViewModel(token.CanonicalName, args),
+            "if" => IfFormatTokenEditorViewModel.TryCreate(args, out var ifEditor) ? ifEditor : null,
             "default" => new DefaultFormatTokenEditorViewModel(args ?? string.Empty),
             "isempty" => new IsEmptyFormatTokenEditorViewModel(args ?? string.Empty),
             "equals" => new EqualsFormatTokenEditorViewModel(args ?? string.Empty),

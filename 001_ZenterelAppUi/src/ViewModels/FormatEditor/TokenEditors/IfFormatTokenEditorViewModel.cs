@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Conditions;
 using Zenterel.Filters.Conditions;
-using Zenterel.Filters.Groups.Formatting.FormatString;
+using Zenterel.Filters.Formatting.FormatString;
 
 namespace Zenterel.App.Ui.ViewModels.FormatEditor.TokenEditors;
 
