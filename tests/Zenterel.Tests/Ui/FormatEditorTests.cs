@@ -2,10 +2,16 @@ using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
 
+using Zenterel.App.Ui.ViewModels.FilterChainPane;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Formatting;
 using Zenterel.App.Ui.ViewModels.FormatEditor;
 using Zenterel.App.Ui.ViewModels.FormatEditor.TokenEditors;
 using Zenterel.App.Ui.Views.FormatEditor;
+using Zenterel.App.Ui.Views.FilterEditors;
+using Zenterel.Filters.Formatting;
 using Zenterel.Filters.Formatting.FormatString;
+using Zenterel.Models.Filters;
+using Zenterel.Models.Rename;
 
 namespace Zenterel.Tests.Ui;
 
@@ -29,6 +35,26 @@ public class FormatEditorTests
 
         Assert.Equal(flagged, editor.ValidationMessage is not null);
         Assert.Equal(flagged, DataValidationErrors.GetHasErrors(editor));
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public void TypingAFormatStringInTheFormatterEditorChangesThePreview()
+    {
+        var step = new FilterChainStepViewModel(new FilterChainStep(true, new FormatterFilter()));
+        var view = (Control)new FilterEditorViewLocator().Build(new FormatterFilterEditorViewModel(step))!;
+        view.DataContext = new FormatterFilterEditorViewModel(step);
+        var window = new Window { Content = view };
+        window.Show();
+        var editor = view.FindControl<FormatEditor>("TemplateEditor")!;
+
+        editor.Text = "<file-name>_<counter:initial=7>";
+        var item = new RenameItem(new FileMeta(Path.Combine(Path.GetTempPath(), "holiday.jpg")));
+        new FilterChain([new FilterChainStep(true, step.Filter)]).ApplyTo([item]);
+        Assert.Equal("holiday_7.jpg", item.Preview.Name);
+
+        editor.Text = "<file-name";
+        Assert.NotNull(editor.ValidationMessage);
         window.Close();
     }
 

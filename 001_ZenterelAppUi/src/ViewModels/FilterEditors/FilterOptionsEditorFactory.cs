@@ -72,15 +72,11 @@ internal static class FilterOptionsEditorFactory
             Zenterel.Filters.Replace.ReplaceListFilter => new ReplaceListFilterEditorViewModel(step),
 #endif
             CounterFilter => new CounterFilterEditorViewModel(step),
-#if ZENTEREL_FORMAT_EDITOR
             InserterFilter => new InserterFilterEditorViewModel(step),
-#endif
             NameListFilter => new NameListFilterEditorViewModel(step),
             TokenMoverFilter => new TokenMoverFilterEditorViewModel(step),
-#if ZENTEREL_FORMAT_EDITOR
             FormatterFilter => new FormatterFilterEditorViewModel(step),
             IfElseFilter => new IfElseFilterEditorViewModel(step),
-#endif
 #if ZENTEREL_META_EDITORS
             DateTimeSetterFilter => new DateTimeSetterFilterEditorViewModel(step),
             TimeShifterFilter => new TimeShifterFilterEditorViewModel(step),

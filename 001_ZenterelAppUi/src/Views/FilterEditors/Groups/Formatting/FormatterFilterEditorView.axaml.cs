@@ -5,24 +5,11 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace Zenterel.App.Ui.Views.FilterEditors.Groups.Formatting;
 
-public class FormatterFilterEditorView : UserControl
+// The name generator writes TemplateEditor and InitializeComponent (a pasted copy of its output stood here).
+public partial class FormatterFilterEditorView : UserControl
 {
-	[GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.2.0")]
-	internal global::Zenterel.App.Ui.Views.FormatEditor.FormatEditor TemplateEditor;
-
 	public FormatterFilterEditorView()
 	{
 		InitializeComponent();
-	}
-
-	[GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.2.0")]
-	[ExcludeFromCodeCoverage]
-	public void InitializeComponent(bool loadXaml = true)
-	{
-		if (loadXaml)
-		{
-			AvaloniaXamlLoader.Load(this);
-		}
-		TemplateEditor = this.FindNameScope()?.Find<global::Zenterel.App.Ui.Views.FormatEditor.FormatEditor>("TemplateEditor");
 	}
 }
