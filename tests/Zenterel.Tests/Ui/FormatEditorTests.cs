@@ -82,6 +82,8 @@ public class FormatEditorTests
     [InlineData("x<exif-date:yyyy>y", "x<exif-date:yyyyMMdd>y")]
     [InlineData("x<file-size:unit=kb,decimals=0>y", "x<file-size:unit=kb,decimals=2>y")]
     [InlineData("x<checksum>y", "x<checksum:sha1>y")]
+    [InlineData("x<random-char:low=0,high=9>y", "x<random-char:low=A,high=Z>y")]
+    [InlineData("x<id3v2:frame=TIT2>y", "x<id3v2:frame=TXXX,description=\"a,b\">y")]
     [InlineData("x<if:cond=<file-name>,then=a,else=b>y", "x<if:cond=<file-name>,then=c,else=b>y")]
     [InlineData("x<equals:a=<file-extension>,b=jpg>y", "x<equals:a=<file-extension>,b=\"png, gif\">y")]
     public async Task ATokenEditorsResultReplacesTheTokenUnderTheCaret(string before, string after)
@@ -102,6 +104,8 @@ public class FormatEditorTests
                 case DateFormatTokenEditorViewModel date: date.Format = "yyyyMMdd"; break;
                 case FileSizeFormatTokenEditorViewModel size: size.Decimals = 2; break;
                 case FileHashFormatTokenEditorViewModel hash: hash.Algorithm = FileHashFormatTokenEditorViewModel.AlgorithmChoices[1]; break;
+                case RandomCharFormatTokenEditorViewModel random: random.SetUpperLettersCommand.Execute(null); break;
+                case Id3v2FormatTokenEditorViewModel id3: id3.SelectedFrame = "TXXX"; id3.Description = "a,b"; break;
                 case IfFormatTokenEditorViewModel ifEditor: ifEditor.Then = "c"; break;
                 case EqualsFormatTokenEditorViewModel equals: equals.Right = "png, gif"; break;
             }
