@@ -67,10 +67,8 @@ internal static class FilterOptionsEditorFactory
             StripParenthesesFilter => new StripParenthesesFilterEditorViewModel(step),
             PathMoverFilter => new PathMoverFilterEditorViewModel(step),
             CleanerFilter => new CleanerFilterEditorViewModel(step),
-#if ZENTEREL_FORMAT_EDITOR
             ReplacerFilter => new ReplacerFilterEditorViewModel(step),
             Zenterel.Filters.Replace.ReplaceListFilter => new ReplaceListFilterEditorViewModel(step),
-#endif
             CounterFilter => new CounterFilterEditorViewModel(step),
             InserterFilter => new InserterFilterEditorViewModel(step),
             NameListFilter => new NameListFilterEditorViewModel(step),
