@@ -127,6 +127,32 @@ public class FormatEditorTests
         window.Close();
     }
 
+    [Fact]
+    public void HelpFromThePickerOpensTheTokensPageOrItsGroupsPage()
+    {
+        string dir = Directory.CreateTempSubdirectory("zenterel-help-").FullName;
+        var opened = new List<string>();
+        var host = FormatTokenHelp.HelpHost;
+        FormatTokenHelp.HelpHost = new Zenterel.App.Ui.Services.Help.HelpHost(dir, opened.Add);
+        try
+        {
+            foreach (string page in FormatTokenHelp.AllHelpFileNames)
+                File.WriteAllText(Path.Combine(dir, page), "");
+            var fileProperties = FormatTokenPickerNode.BuildCatalogTree().Single(node => node.Label == "File Properties");
+
+            FormatTokenHelp.Open(fileProperties);
+            FormatTokenHelp.Open("counter");
+
+            Assert.Equal([Path.Combine(dir, "formatting-tokens-file-properties.html"), Path.Combine(dir, "formatting-token-counter.html")], opened);
+            Assert.Equal("formatting-tokens-file-properties.html#file-name", FormatTokenHelp.ResolveHelpFileName("file-name"));
+        }
+        finally
+        {
+            FormatTokenHelp.HelpHost = host;
+            Directory.Delete(dir, recursive: true);
+        }
+    }
+
     private static IEnumerable<FormatTokenPickerNode> _Leaves(FormatTokenPickerNode node) =>
         node.Entry is not null ? [node] : node.Children.SelectMany(_Leaves);
 }

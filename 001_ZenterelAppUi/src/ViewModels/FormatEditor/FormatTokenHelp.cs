@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using Zenterel.Filters.Groups.Formatting.FormatString;
+using Zenterel.Filters.Formatting.FormatString;
 using Zenterel.App.Ui.Services.Help;
 
 namespace Zenterel.App.Ui.ViewModels.FormatEditor;
