@@ -1,6 +1,13 @@
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Controls;
 using Avalonia.Platform.Storage;
+
+using Zenterel.App.Ui.Services.FileList;
+using Zenterel.App.Ui.Services.Shell;
+using Zenterel.App.Ui.ViewModels.About;
+using Zenterel.App.Ui.Views;
+using Zenterel.App.Ui.Views.About;
 
 using Zenterel.App.Ui.Services.Update;
 
@@ -46,15 +53,59 @@ public sealed partial class MainWindowViewModel
 
   private void _ShowPresets() => _NotInThisBuild("The Presets dialog");
 
-  private void _OpenFilterWiki() => _NotInThisBuild("The filter wiki");
+  private void _OpenFilterWiki() => _OpenUrl(ProductUrls.FilterWiki);
 
   private void _ShowTips() => _NotInThisBuild("Tips");
 
-  private void _ShowAbout() => _NotInThisBuild("The About dialog");
+  /// <summary>The main window, owner of the dialogs (none without a desktop lifetime).</summary>
+  internal Func<Window?> DialogOwner { get; set; } =
+    () => (Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow;
 
-  private void _ShowUnlockPro() => _NotInThisBuild("The licence dialog");
+  private Window? _Owner() => DialogOwner();
 
-  private void _OpenWebSite() => _NotInThisBuild("Opening the web site");
+  private async Task _ShowAboutAsync()
+  {
+    if (_Owner() is not { } owner)
+      return;
+    var about = new AboutDialog(new AboutDialogViewModel(LicenseService.Entitlement, () => _ = ShowUnlockProAsync()));
+    await about.ShowDialog(owner).ConfigureAwait(true);
+  }
+
+  /// <summary>Unlock Pro / License Information (also the Rename List's "Unlock Pro" after the Free GO cap).</summary>
+  public async Task ShowUnlockProAsync()
+  {
+    if (_Owner() is not { } owner)
+      return;
+    var viewModel = new UnlockProDialogViewModel(LicenseService, FileShellOpener.CreateDefault(), new DesktopTextClipboard(),
+      confirmClearAsync: (title, message) => new ConfirmDialog(title, message, "Clear").ShowDialog<bool>(owner),
+      pickLicenseFileAsync: () => _PickLicenseFileAsync(owner));
+    await new UnlockProDialog(viewModel).ShowDialog(owner).ConfigureAwait(true);
+    RefreshLicenseState();
+  }
+
+  private static async Task<string?> _PickLicenseFileAsync(Window owner)
+  {
+    var files = await owner.StorageProvider.OpenFilePickerAsync(new FilePickerOpenOptions
+    {
+      Title = "Open License File",
+      FileTypeFilter = [new FilePickerFileType("License files") { Patterns = ["*.txt", "*.license"] }, FilePickerFileTypes.All],
+    }).ConfigureAwait(true);
+    return files.Count > 0 ? files[0].TryGetLocalPath() : null;
+  }
+
+  private void _OpenUrl(string url)
+  {
+    try
+    {
+      FileShellOpener.CreateDefault().OpenWithDefaultApp(url);
+    }
+    catch (Exception ex)
+    {
+      StatusHint = StatusBarText.Warning(ex.Message);
+    }
+  }
+
+  private void _OpenWebSite() => _OpenUrl(ProductUrls.WebSite);
 
   private Task _GenerateRenameScriptAsync()
   {

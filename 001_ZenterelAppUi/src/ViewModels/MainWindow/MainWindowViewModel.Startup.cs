@@ -42,8 +42,8 @@ public sealed partial class MainWindowViewModel
     ShowPresetsCommand = new RelayCommand(_ShowPresets);
     OpenFilterWikiCommand = new RelayCommand(_OpenFilterWiki);
     ShowTipsCommand = new RelayCommand(_ShowTips);
-    ShowAboutCommand = new RelayCommand(_ShowAbout);
-    ShowUnlockProCommand = new RelayCommand(_ShowUnlockPro);
+    ShowAboutCommand = new AsyncRelayCommand(_ShowAboutAsync);
+    ShowUnlockProCommand = new AsyncRelayCommand(ShowUnlockProAsync);
     OpenWebSiteCommand = new RelayCommand(_OpenWebSite);
     GenerateRenameScriptCommand = new AsyncRelayCommand(_GenerateRenameScriptAsync);
     ShowConsoleCommandCommand = new RelayCommand(_ShowConsoleCommand);
@@ -74,6 +74,7 @@ public sealed partial class MainWindowViewModel
       RenameListViewModel.ApplyChain(chain);
     };
     RenameListViewModel.EntitlementProvider = () => LicenseService.Entitlement;
+    RenameListViewModel.ShowUnlockProAsync = ShowUnlockProAsync;
     RenameListViewModel.PropertyChanged += (_, _) =>
     {
       ItemCount = RenameListViewModel.ItemCount;

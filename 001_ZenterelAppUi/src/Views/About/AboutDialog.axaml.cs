@@ -2,7 +2,6 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml.MarkupExtensions;
-using Zenterel.App.Ui.Infrastructure.Input;
 using Zenterel.App.Ui.ViewModels.About;
 
 namespace Zenterel.App.Ui.Views.About;

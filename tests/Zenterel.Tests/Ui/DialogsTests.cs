@@ -1,0 +1,91 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+
+using Zenterel.App.Ui.Services.FileList;
+using Zenterel.App.Ui.Services.Shell;
+using Zenterel.App.Ui.ViewModels.About;
+using Zenterel.App.Ui.ViewModels.MainWindow;
+using Zenterel.App.Ui.Views.About;
+using Zenterel.Engine.Config;
+using Zenterel.Engine.License;
+using Zenterel.Tests.Engine;
+
+using UiApp = Zenterel.App.Ui.App;
+
+namespace Zenterel.Tests.Ui;
+
+/// <summary>The dialogs of issue 16: each opens from the main window's command and does what its view promises.</summary>
+[Collection(EngineStaticState.Name)]
+public class DialogsTests
+{
+    [AvaloniaFact]
+    public void AboutOpensFromHelpAboutWithVersionLicenceStateAndItsLicenceLink()
+    {
+        using var temp = new TempFolder();
+        EngineDataPaths.RootOverride = temp.Path;
+        try
+        {
+            ConfigStore.Load(null);
+            var window = UiApp.CreateMainWindow([]);
+            window.Show();
+            var viewModel = (MainWindowViewModel)window.DataContext!;
+            viewModel.DialogOwner = () => window;
+
+            viewModel.ShowAboutCommand.Execute(null);
+            Dispatcher.UIThread.RunJobs();
+
+            var about = Assert.IsType<AboutDialog>(Assert.Single(window.OwnedWindows));
+            var aboutModel = Assert.IsType<AboutDialogViewModel>(about.DataContext);
+            Assert.Matches(@"^\d+\.\d+", aboutModel.Version);
+            Assert.Equal(LicenseTierText.GetLicenseStatusNotice(viewModel.LicenseService.Entitlement), aboutModel.LicenseStatusText);
+            Assert.Equal("Unlock Pro…", aboutModel.LicenseActionText);
+
+            aboutModel.LicenseActionCommand.Execute(null); // opens Unlock Pro on top
+            Dispatcher.UIThread.RunJobs();
+            Assert.Contains(window.OwnedWindows, w => w is UnlockProDialog);
+            window.Close();
+        }
+        finally
+        {
+            EngineDataPaths.RootOverride = null;
+            ConfigStore.Reset();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task UnlockProRefusesALicenceFileWithABrokenSealAndCopiesTheMachineCode()
+    {
+        using var temp = new TempFolder();
+        using var service = new LicenseService(temp.Path, MachineCodeProvider.FromHardwareId("test-machine"), LicensePublicKey.CreateVerifier());
+        service.RefreshEntitlement();
+        string file = temp.File("zenterel8.license.txt.in");
+        File.WriteAllText(file, "Name: Test User\nSeats: 1\nExpires: never\nLicense Code: AQIDBAUGBwgJCgsMDQ4PEBESExQVFhcYGRobHB0eHw==\n---\n");
+        var clipboard = new FakeClipboard();
+        var viewModel = new UnlockProDialogViewModel(service, new LinuxFileShellOpener(), clipboard, pickLicenseFileAsync: () => Task.FromResult<string?>(file));
+        var dialog = new UnlockProDialog(viewModel);
+        dialog.Show();
+
+        await viewModel.OpenLicenseFileCommand.ExecuteAsync(null);
+        Assert.Equal(UnlockProDialogViewModel.NotAcceptedMessage, viewModel.ErrorMessage);
+        Assert.False(service.Entitlement.IsPro);
+        Assert.False(File.Exists(service.LicenseFilePath));
+        Assert.False(dialog.LicenseWasAccepted);
+
+        await viewModel.CopyMachineCodeCommand.ExecuteAsync(null);
+        Assert.Equal(service.MachineCode, clipboard.Text);
+        Assert.True(viewModel.MachineCodeCopied);
+        dialog.Close();
+    }
+
+    private sealed class FakeClipboard : ITextClipboard
+    {
+        public string? Text { get; private set; }
+
+        public Task SetTextAsync(string text)
+        {
+            Text = text;
+            return Task.CompletedTask;
+        }
+    }
+}
