@@ -6,12 +6,17 @@ using Zenterel.App.Ui.Services.FileList;
 using Zenterel.App.Ui.Services.Shell;
 using Zenterel.App.Ui.ViewModels.About;
 using Zenterel.App.Ui.ViewModels.MainWindow;
+using Zenterel.App.Ui.ViewModels.Options;
 using Zenterel.App.Ui.Views.About;
+using Zenterel.App.Ui.Views.Controls;
+using Zenterel.App.Ui.Views.Options;
+using Zenterel.Models.Config;
 using Zenterel.Engine.Config;
 using Zenterel.Engine.License;
 using Zenterel.Tests.Engine;
 
 using UiApp = Zenterel.App.Ui.App;
+using MainWindow = Zenterel.App.Ui.Views.MainWindow.MainWindow;
 
 namespace Zenterel.Tests.Ui;
 
@@ -76,6 +81,61 @@ public class DialogsTests
         Assert.Equal(service.MachineCode, clipboard.Text);
         Assert.True(viewModel.MachineCodeCopied);
         dialog.Close();
+    }
+
+    [AvaloniaFact]
+    public void OptionsOkSavesEveryChangedOptionAndTheyAreReadBackAfterARestart()
+    {
+        using var temp = new TempFolder();
+        EngineDataPaths.RootOverride = temp.Path;
+        try
+        {
+            ConfigStore.Load(null);
+            ConfigStore.Options.SuppressedConfirmations.Add(ConfirmationKind.DeletePreset);
+            var (window, viewModel) = _StartMainWindow();
+
+            viewModel.ShowOptionsCommand.Execute(null);
+            Dispatcher.UIThread.RunJobs();
+            var dialog = Assert.IsType<OptionsDialog>(Assert.Single(window.OwnedWindows));
+            var options = Assert.IsType<OptionsDialogViewModel>(dialog.DataContext);
+            Assert.False(Avalonia.LogicalTree.LogicalExtensions.GetLogicalAncestors(dialog.FindControl<TextBlock>("ExplorerContextMenuStatusText")!).OfType<FieldsetGroup>().First().IsVisible); // hidden off Windows
+            options.UiScalePercent = 125;
+            Assert.True(options.ShowUiScaleRestartNote);
+            options.GeoNamesUsername = " someone ";
+            options.GeoNamesLanguage = "de";
+            options.RenameLogRetentionMode = RenameLogRetentionMode.Limited;
+            options.RenameLogLimitedCount = 5;
+            options.AddFolderItself = true;
+            options.AddFilesInside = false;
+            Assert.False(options.CanChangeAddFolderItself); // one of the two stays ticked
+            options.ResetConfirmationsCommand.Execute(null);
+            dialog.FindControl<ModalOkCancelFooter>("Footer")!.AcceptButton.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            window.Close();
+
+            ConfigStore.Load(null); // what the next start reads
+            Assert.Equal(125, ConfigStore.Options.UiScalePercent);
+            Assert.Equal("someone", ConfigStore.Options.GeoNamesUsername);
+            Assert.Equal("de", ConfigStore.Options.GeoNamesLanguage);
+            Assert.Equal(RenameLogRetention.Limited, ConfigStore.Options.RenameLogRetention);
+            Assert.Equal(5, ConfigStore.Options.RenameLogLimitedCount);
+            Assert.Equal(RenameListAddMode.FilesOnly, ConfigStore.Options.AddMode);
+            Assert.Empty(ConfigStore.Options.SuppressedConfirmations);
+        }
+        finally
+        {
+            EngineDataPaths.RootOverride = null;
+            ConfigStore.Reset();
+        }
+    }
+
+    private static (MainWindow Window, MainWindowViewModel ViewModel) _StartMainWindow()
+    {
+        var window = UiApp.CreateMainWindow([]);
+        window.Show();
+        var viewModel = (MainWindowViewModel)window.DataContext!;
+        viewModel.DialogOwner = () => window;
+        return (window, viewModel);
     }
 
     private sealed class FakeClipboard : ITextClipboard

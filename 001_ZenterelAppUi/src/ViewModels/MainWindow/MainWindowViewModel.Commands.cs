@@ -1,13 +1,16 @@
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Controls;
+using CommunityToolkit.Mvvm.Input;
 using Avalonia.Platform.Storage;
 
 using Zenterel.App.Ui.Services.FileList;
 using Zenterel.App.Ui.Services.Shell;
 using Zenterel.App.Ui.ViewModels.About;
+using Zenterel.App.Ui.ViewModels.Options;
 using Zenterel.App.Ui.Views;
 using Zenterel.App.Ui.Views.About;
+using Zenterel.App.Ui.Views.Options;
 
 using Zenterel.App.Ui.Services.Update;
 
@@ -81,6 +84,29 @@ public sealed partial class MainWindowViewModel
       pickLicenseFileAsync: () => _PickLicenseFileAsync(owner));
     await new UnlockProDialog(viewModel).ShowDialog(owner).ConfigureAwait(true);
     RefreshLicenseState();
+  }
+
+  /// <summary>Settings ▸ Options: OK saves every option to the settings file.</summary>
+  public IAsyncRelayCommand ShowOptionsCommand => _showOptionsCommand ??= new AsyncRelayCommand(_ShowOptionsAsync);
+
+  private IAsyncRelayCommand? _showOptionsCommand;
+
+  private async Task _ShowOptionsAsync()
+  {
+    if (_Owner() is not { } owner)
+      return;
+    var viewModel = new OptionsDialogViewModel();
+    if (await new OptionsDialog(viewModel).ShowDialog<bool?>(owner).ConfigureAwait(true) != true)
+      return;
+    try
+    {
+      viewModel.Apply();
+      StatusHint = StyledTextDisplay.FromRuns(new StyledTextRun("Options saved."));
+    }
+    catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+    {
+      StatusHint = StatusBarText.Warning("The options could not be saved: " + ex.Message);
+    }
   }
 
   private static async Task<string?> _PickLicenseFileAsync(Window owner)
