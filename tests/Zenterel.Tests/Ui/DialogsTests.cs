@@ -5,14 +5,17 @@ using Avalonia.Threading;
 using Zenterel.App.Ui.Services.FileList;
 using Zenterel.App.Ui.Services.Shell;
 using Zenterel.App.Ui.ViewModels.About;
+using Zenterel.App.Ui.ViewModels.LogDialog;
 using Zenterel.App.Ui.ViewModels.MainWindow;
 using Zenterel.App.Ui.ViewModels.Options;
 using Zenterel.App.Ui.Views.About;
 using Zenterel.App.Ui.Views.Controls;
+using Zenterel.App.Ui.Views.LogDialog;
 using Zenterel.App.Ui.Views.Options;
 using Zenterel.Models.Config;
 using Zenterel.Engine.Config;
 using Zenterel.Engine.License;
+using Zenterel.Engine.RenameList;
 using Zenterel.Tests.Engine;
 
 using UiApp = Zenterel.App.Ui.App;
@@ -127,6 +130,35 @@ public class DialogsTests
             EngineDataPaths.RootOverride = null;
             ConfigStore.Reset();
         }
+    }
+
+    [AvaloniaFact]
+    public async Task RenameLogListsARunShowsItsDetailsUndoesItAndErasesIt()
+    {
+        using var temp = new TempFolder();
+        string renamed = temp.File("files/new.txt");
+        string original = Path.Combine(Path.GetDirectoryName(renamed)!, "old.txt");
+        var log = new RenameLog(Path.Combine(temp.Path, "log"), () => (RenameLogRetention.Unlimited, 10));
+        log.Write(new RenameRun(DateTime.Now, "My preset", [new RenameRunEntry(original, renamed, false, [])]));
+        var viewModel = new RenameLogDialogViewModel(log, (_, _) => Task.FromResult(true));
+        var dialog = new RenameLogDialog(viewModel);
+        dialog.Show();
+
+        var item = Assert.Single(viewModel.Logs);
+        Assert.Equal("1 item(s) · My preset", item.Summary);
+        Assert.Contains("new.txt", viewModel.DetailsText);
+
+        await viewModel.PrepareUndoCommand.ExecuteAsync(null);
+        Assert.True(File.Exists(original));
+        Assert.False(File.Exists(renamed));
+        Assert.Equal(2, viewModel.Logs.Count); // the undo is logged too
+        Assert.StartsWith("Undo: 1 put back, 0 error(s).", viewModel.DetailsText);
+
+        await viewModel.EraseCommand.ExecuteAsync(null);
+        await viewModel.EraseCommand.ExecuteAsync(null);
+        Assert.Empty(viewModel.Logs);
+        Assert.Empty(log.List());
+        dialog.Close();
     }
 
     private static (MainWindow Window, MainWindowViewModel ViewModel) _StartMainWindow()

@@ -7,9 +7,11 @@ using Avalonia.Platform.Storage;
 using Zenterel.App.Ui.Services.FileList;
 using Zenterel.App.Ui.Services.Shell;
 using Zenterel.App.Ui.ViewModels.About;
+using Zenterel.App.Ui.ViewModels.LogDialog;
 using Zenterel.App.Ui.ViewModels.Options;
 using Zenterel.App.Ui.Views;
 using Zenterel.App.Ui.Views.About;
+using Zenterel.App.Ui.Views.LogDialog;
 using Zenterel.App.Ui.Views.Options;
 
 using Zenterel.App.Ui.Services.Update;
@@ -107,6 +109,22 @@ public sealed partial class MainWindowViewModel
     {
       StatusHint = StatusBarText.Warning("The options could not be saved: " + ex.Message);
     }
+  }
+
+  /// <summary>File ▸ Rename Log: the logged runs, their details, undo and erase.</summary>
+  public IAsyncRelayCommand ShowRenameLogCommand => _showRenameLogCommand ??= new AsyncRelayCommand(_ShowRenameLogAsync);
+
+  private IAsyncRelayCommand? _showRenameLogCommand;
+
+  private async Task _ShowRenameLogAsync()
+  {
+    if (_Owner() is not { } owner)
+      return;
+    var viewModel = new RenameLogDialogViewModel(RenameListViewModel.Log,
+      (title, message) => new ConfirmDialog(title, message, "Undo").ShowDialog<bool>(owner));
+    await new RenameLogDialog(viewModel).ShowDialog(owner).ConfigureAwait(true);
+    if (viewModel.UndoWasRun)
+      RenameListViewModel.RefreshOriginals();
   }
 
   private static async Task<string?> _PickLicenseFileAsync(Window owner)
