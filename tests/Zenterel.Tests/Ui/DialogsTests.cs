@@ -5,14 +5,17 @@ using Avalonia.Threading;
 using Zenterel.App.Ui.Services.FileList;
 using Zenterel.App.Ui.Services.Shell;
 using Zenterel.App.Ui.ViewModels.About;
+using Zenterel.App.Ui.ViewModels.ConsoleCommand;
 using Zenterel.App.Ui.ViewModels.LogDialog;
 using Zenterel.App.Ui.ViewModels.MainWindow;
 using Zenterel.App.Ui.ViewModels.Options;
 using Zenterel.App.Ui.Views.About;
+using Zenterel.App.Ui.Views.ConsoleCommand;
 using Zenterel.App.Ui.Views.Controls;
 using Zenterel.App.Ui.Views.LogDialog;
 using Zenterel.App.Ui.Views.Options;
 using Zenterel.Models.Config;
+using Zenterel.Models.Filters;
 using Zenterel.Engine.Config;
 using Zenterel.Engine.License;
 using Zenterel.Engine.RenameList;
@@ -159,6 +162,45 @@ public class DialogsTests
         Assert.Empty(viewModel.Logs);
         Assert.Empty(log.List());
         dialog.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task CommandLineOpensFromFileMenuAndCopiesTheMfrcCommandForAPresetAndAFolder()
+    {
+        using var temp = new TempFolder();
+        EngineDataPaths.RootOverride = temp.Path;
+        try
+        {
+            ConfigStore.Load(null);
+            var (window, main) = _StartMainWindow();
+            main.PresetManager.Upsert(new FilterPreset("Tidy", new FilterChain([])));
+            main.ShowConsoleCommandCommand.Execute(null);
+            Dispatcher.UIThread.RunJobs();
+            Assert.IsType<ConsoleCommandDialog>(Assert.Single(window.OwnedWindows));
+
+            var clipboard = new FakeClipboard();
+            var viewModel = new ConsoleCommandDialogViewModel(ConsoleCommandDialogViewModel.Capture(main.FilterChainViewModel, main.FileListViewModel), clipboard)
+            {
+                PickFolderAsync = () => Task.FromResult<string?>(temp.Path),
+            };
+            viewModel.Sources.Clear();
+            await viewModel.AddFolderCommand.ExecuteAsync(null);
+            Assert.False(viewModel.CanCopy); // no preset chosen yet
+            viewModel.SelectedPresetName = "Tidy";
+            Assert.True(viewModel.CanCopy);
+            await viewModel.CopyCommand.ExecuteAsync(null);
+
+            Assert.Equal(viewModel.CommandText, clipboard.Text);
+            Assert.Contains("mfrc", clipboard.Text);
+            Assert.Contains("Tidy", clipboard.Text);
+            Assert.Contains(temp.Path, clipboard.Text);
+            window.Close();
+        }
+        finally
+        {
+            EngineDataPaths.RootOverride = null;
+            ConfigStore.Reset();
+        }
     }
 
     private static (MainWindow Window, MainWindowViewModel ViewModel) _StartMainWindow()

@@ -7,10 +7,12 @@ using Avalonia.Platform.Storage;
 using Zenterel.App.Ui.Services.FileList;
 using Zenterel.App.Ui.Services.Shell;
 using Zenterel.App.Ui.ViewModels.About;
+using Zenterel.App.Ui.ViewModels.ConsoleCommand;
 using Zenterel.App.Ui.ViewModels.LogDialog;
 using Zenterel.App.Ui.ViewModels.Options;
 using Zenterel.App.Ui.Views;
 using Zenterel.App.Ui.Views.About;
+using Zenterel.App.Ui.Views.ConsoleCommand;
 using Zenterel.App.Ui.Views.LogDialog;
 using Zenterel.App.Ui.Views.Options;
 
@@ -157,7 +159,40 @@ public sealed partial class MainWindowViewModel
     return Task.CompletedTask;
   }
 
-  private void _ShowConsoleCommand() => _NotInThisBuild("The Command Line dialog");
+  /// <summary>File ▸ Command Line: the mfrc command for a preset and the picked sources, copied to the clipboard.</summary>
+  private void _ShowConsoleCommand() => _ = ShowConsoleCommandAsync();
+
+  internal async Task ShowConsoleCommandAsync()
+  {
+    if (_Owner() is not { } owner)
+      return;
+    var viewModel = new ConsoleCommandDialogViewModel(ConsoleCommandDialogViewModel.Capture(FilterChainViewModel, FileListViewModel))
+    {
+      PickFolderAsync = async () =>
+      {
+        var folders = await owner.StorageProvider.OpenFolderPickerAsync(new FolderPickerOpenOptions { Title = "Add Folder" }).ConfigureAwait(true);
+        return folders.Count > 0 ? folders[0].TryGetLocalPath() : null;
+      },
+      PickFilesAsync = async () =>
+      {
+        var files = await owner.StorageProvider.OpenFilePickerAsync(
+          new FilePickerOpenOptions { Title = "Add Files", AllowMultiple = true }).ConfigureAwait(true);
+        return files.Select(file => file.TryGetLocalPath()).OfType<string>().ToList();
+      },
+    };
+    viewModel.SaveCurrentChainAsync = async () =>
+    {
+      var name = await new TextInputDialog("Save Preset", "Save the current Filter Chain as the preset named:", FilterChainViewModel.LastLoaded?.Name ?? "")
+        .ShowDialog<string?>(owner).ConfigureAwait(true);
+      if (name is null)
+        return null;
+      var chain = FilterChainViewModel.ToChain();
+      PresetManager.Upsert(new Zenterel.Models.Filters.FilterPreset(name, chain));
+      PresetManager.SavePresets();
+      return new ConsoleCommandSaveResult(name, [.. PresetManager.Presets.Select(preset => preset.Name)], chain);
+    };
+    await new ConsoleCommandDialog(viewModel).ShowDialog(owner).ConfigureAwait(true);
+  }
 
   private void _ResetConfiguration() => _NotInThisBuild("Reset Configuration");
 }
