@@ -14,6 +14,7 @@ using Zenterel.App.Ui.Views.ConsoleCommand;
 using Zenterel.App.Ui.Views.Controls;
 using Zenterel.App.Ui.Views.LogDialog;
 using Zenterel.App.Ui.Views.Options;
+using Zenterel.App.Ui.Views.Update;
 using Zenterel.Models.Config;
 using Zenterel.Models.Filters;
 using Zenterel.Engine.Config;
@@ -200,6 +201,72 @@ public class DialogsTests
         {
             EngineDataPaths.RootOverride = null;
             ConfigStore.Reset();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task CheckForUpdatesAgainstTheStandInFeedSaysAvailableUpToDateOrFailed()
+    {
+        using var temp = new TempFolder();
+        EngineDataPaths.RootOverride = temp.Path;
+        int port = _FreePort();
+        using var feed = new System.Net.HttpListener { Prefixes = { $"http://127.0.0.1:{port}/" } };
+        feed.Start();
+        string version = "99.0.0";
+        _ = Task.Run(async () =>
+        {
+            while (feed.IsListening)
+            {
+                var context = await feed.GetContextAsync();
+                byte[] body = System.Text.Encoding.UTF8.GetBytes($"{{\"latest\": \"{version}\", \"latestStable\": \"{version}\"}}");
+                await context.Response.OutputStream.WriteAsync(body);
+                context.Response.Close();
+            }
+        });
+        try
+        {
+            ConfigStore.Load(null);
+            ConfigStore.Update.FeedUrl = $"http://127.0.0.1:{port}/update.json";
+            var (window, main) = _StartMainWindow();
+
+            await _RunUntilDoneAsync(main.CheckForUpdatesCommand.ExecuteAsync(null), () => window.OwnedWindows.Count > 0);
+            Assert.Contains("99.0.0 is available", main.StatusHint.ToPlainText());
+            Assert.IsType<UpdateAvailableDialog>(Assert.Single(window.OwnedWindows)).Close(UpdateAvailableDialogResult.Skip);
+            Dispatcher.UIThread.RunJobs();
+            Assert.Equal("99.0.0", ConfigStore.Update.SkippedVersion);
+
+            version = AboutDialogViewModel.CurrentVersion;
+            await _RunUntilDoneAsync(main.CheckForUpdatesCommand.ExecuteAsync(null), () => false);
+            Assert.Contains("up to date", main.StatusHint.ToPlainText());
+
+            feed.Stop();
+            await _RunUntilDoneAsync(main.CheckForUpdatesCommand.ExecuteAsync(null), () => false);
+            Assert.Contains("failed", main.StatusHint.ToPlainText());
+            window.Close();
+        }
+        finally
+        {
+            EngineDataPaths.RootOverride = null;
+            ConfigStore.Reset();
+        }
+    }
+
+    private static int _FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    /// <summary>Pumps the UI thread until the task ends or <paramref name="stop"/> says a dialog is up.</summary>
+    private static async Task _RunUntilDoneAsync(Task task, Func<bool> stop)
+    {
+        for (int i = 0; i < 500 && !task.IsCompleted && !stop(); i++)
+        {
+            Dispatcher.UIThread.RunJobs();
+            await Task.Delay(10);
         }
     }
 

@@ -16,8 +16,6 @@ public sealed class AboutDialogViewModel : ViewModelBase
     {
         ArgumentNullException.ThrowIfNull(entitlement);
         _shellOpener = shellOpener ?? FileShellOpener.CreateDefault();
-        Version = (typeof(AboutDialogViewModel).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion
-                   ?? typeof(AboutDialogViewModel).Assembly.GetName().Version?.ToString() ?? "").Split('+')[0];
         LicenseStatusText = LicenseTierText.GetLicenseStatusNotice(entitlement);
         LicenseActionText = LicenseTierText.FormatLicenseDialogTitle(entitlement.IsPro) + "…";
         LicenseActionCommand = new RelayCommand(showLicenseDialog);
@@ -28,7 +26,12 @@ public sealed class AboutDialogViewModel : ViewModelBase
 
     public string ProductName => "ZENTEREL 8";
 
-    public string Version { get; }
+    public string Version => CurrentVersion;
+
+    /// <summary>This build's version (informational version without the source hash).</summary>
+    public static string CurrentVersion { get; } =
+        (typeof(AboutDialogViewModel).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion
+         ?? typeof(AboutDialogViewModel).Assembly.GetName().Version?.ToString() ?? "").Split('+')[0];
 
     public string Description => "Renames many files at once with a chain of filters, previewed before anything changes.";
 

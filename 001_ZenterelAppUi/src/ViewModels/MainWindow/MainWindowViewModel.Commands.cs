@@ -10,11 +10,14 @@ using Zenterel.App.Ui.ViewModels.About;
 using Zenterel.App.Ui.ViewModels.ConsoleCommand;
 using Zenterel.App.Ui.ViewModels.LogDialog;
 using Zenterel.App.Ui.ViewModels.Options;
+using Zenterel.App.Ui.ViewModels.Update;
 using Zenterel.App.Ui.Views;
 using Zenterel.App.Ui.Views.About;
 using Zenterel.App.Ui.Views.ConsoleCommand;
 using Zenterel.App.Ui.Views.LogDialog;
 using Zenterel.App.Ui.Views.Options;
+using Zenterel.App.Ui.Views.Update;
+using Zenterel.Engine.Config;
 
 using Zenterel.App.Ui.Services.Update;
 
@@ -29,6 +32,8 @@ public sealed partial class MainWindowViewModel
   /// <summary>Shows an update check's outcome in the status bar; <paramref name="quiet"/> shows only a newer version.</summary>
   internal void ShowUpdateCheckResult(UpdateCheckResult result, bool quiet)
   {
+    if (result is UpdateCheckResult.Available skipped && quiet && skipped.RemoteVersion == ConfigStore.Update.SkippedVersion)
+      return;
     if (result is UpdateCheckResult.Available available)
       StatusHint = StyledTextDisplay.FromRuns(new StyledTextRun($"Zenterel {available.RemoteVersion} is available."));
     else if (!quiet)
@@ -51,8 +56,40 @@ public sealed partial class MainWindowViewModel
       await RenameListViewModel.AddPathsAsync(paths).ConfigureAwait(true);
   }
 
-  private async Task _CheckForUpdatesAsync() =>
-    ShowUpdateCheckResult(await UpdateChecker.CheckAsync().ConfigureAwait(true), quiet: false);
+  /// <summary>Help ▸ Check for Updates: the status bar says the outcome; a newer version opens the update dialog
+  /// (Skip remembers that version), a Store install the Store dialog.</summary>
+  private async Task _CheckForUpdatesAsync()
+  {
+    var result = await UpdateChecker.CheckAsync().ConfigureAwait(true);
+    ShowUpdateCheckResult(result, quiet: false);
+    if (_Owner() is not { } owner)
+      return;
+    if (result is UpdateCheckResult.Available available)
+    {
+      var dialog = new UpdateAvailableDialog(new UpdateAvailableDialogViewModel(available.Bucket, AboutDialogViewModel.CurrentVersion, available.RemoteVersion));
+      if (await dialog.ShowDialog<UpdateAvailableDialogResult?>(owner).ConfigureAwait(true) == UpdateAvailableDialogResult.Skip)
+      {
+        ConfigStore.Update.SkippedVersion = available.RemoteVersion;
+        _SaveConfig();
+      }
+    }
+    else if (result is UpdateCheckResult.StoreManaged)
+    {
+      await new UpdateStoreManagedDialog(new UpdateStoreManagedDialogViewModel()).ShowDialog(owner).ConfigureAwait(true);
+    }
+  }
+
+  private void _SaveConfig()
+  {
+    try
+    {
+      ConfigStore.Save();
+    }
+    catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+    {
+      StatusHint = StatusBarText.Warning("The settings could not be saved: " + ex.Message);
+    }
+  }
 
   private void _NotInThisBuild(string what) => StatusHint = StatusBarText.Warning(what + " is not in this build yet.");
 
