@@ -8,17 +8,21 @@ using Zenterel.App.Ui.ViewModels.About;
 using Zenterel.App.Ui.ViewModels.ConsoleCommand;
 using Zenterel.App.Ui.ViewModels.LogDialog;
 using Zenterel.App.Ui.ViewModels.MainWindow;
+using Zenterel.App.Ui.ViewModels.Migration;
 using Zenterel.App.Ui.ViewModels.Options;
 using Zenterel.App.Ui.Views.About;
 using Zenterel.App.Ui.Views.ConsoleCommand;
 using Zenterel.App.Ui.Views.Controls;
 using Zenterel.App.Ui.Views.LogDialog;
+using Zenterel.App.Ui.Views.Migration;
 using Zenterel.App.Ui.Views.Options;
 using Zenterel.App.Ui.Views.Update;
 using Zenterel.Models.Config;
 using Zenterel.Models.Filters;
 using Zenterel.Engine.Config;
 using Zenterel.Engine.License;
+using Zenterel.Engine.Migration;
+using Zenterel.Engine.Presets;
 using Zenterel.Engine.RenameList;
 using Zenterel.Tests.Engine;
 
@@ -268,6 +272,34 @@ public class DialogsTests
             Dispatcher.UIThread.RunJobs();
             await Task.Delay(10);
         }
+    }
+
+    [AvaloniaFact]
+    public void PreviousVersionImportOfferImportsThePresetsAndTheResultDialogShowsTheSummaryAndNotes()
+    {
+        using var temp = new TempFolder();
+        temp.File("Zenterel 7/Tidy.mps", """
+            <Preset>
+              <Filter Type="ReplacerFilter"><State><SearchString>--</SearchString><ReplaceString> </ReplaceString></State></Filter>
+              <Filter Type="FreeDbFilter"><State /></Filter>
+            </Preset>
+            """);
+        var presets = new PresetManager(Path.Combine(temp.Path, "presets"));
+        var offer = new ImportZenterel7MigrationDialogViewModel(Zenterel7UserDataProbe.Probe(Path.Combine(temp.Path, "Zenterel 7")));
+        var offerDialog = new ImportZenterel7MigrationDialog(offer);
+        offerDialog.Show();
+        offerDialog.Close();
+
+        Zenterel7MigrationResult result = offer.Import(presets);
+        var display = ImportZenterel7ResultDisplay.From(result);
+        var resultDialog = new ImportZenterel7ResultDialog(display);
+        resultDialog.Show();
+
+        Assert.True(presets.NameToPreset.ContainsKey("Tidy"));
+        Assert.NotEmpty(display.SummaryLines);
+        Assert.True(display.HasNotes);
+        Assert.Equal("Tidy", Assert.Single(display.NoteGroups).PresetName);
+        resultDialog.Close();
     }
 
     private static (MainWindow Window, MainWindowViewModel ViewModel) _StartMainWindow()

@@ -17,8 +17,7 @@ public partial class MainWindow
       return;
     try
     {
-      // The previous-version import offer (RunMigrationOfferOnOpened unless SkipMigrationOfferThisLaunch) needs the
-      // engine's Migration, which is not in the build yet: MainWindow.OpenedDialogs.cs (issue 16).
+      await _OfferPreviousVersionImportAsync(viewModel).ConfigureAwait(true);
 
       // Quiet unless a newer version is found; the update dialogs are in MainWindow.OpenedDialogs.cs (issue 16).
       if (RunStartupUpdateCheckOnOpened && ConfigStore.Update.AutoCheck)

@@ -1,5 +1,4 @@
-// Not in the build yet (issue 16): the previous-version import offer needs the engine's Migration (out of the
-// build), and the update dialogs are issue 16's. MainWindow.Opened.cs calls these once they compile.
+// The previous-version import offer on Opened (MainWindow.Opened.cs calls it) and the update dialogs (issue 16).
 using Zenterel.App.Ui.Services.Update;
 using Zenterel.App.Ui.ViewModels.MainWindow;
 using Zenterel.App.Ui.ViewModels.Migration;
@@ -28,7 +27,7 @@ public partial class MainWindow
     switch (result)
     {
       case UpdateCheckResult.Available available:
-        await new UpdateAvailableDialog(new UpdateAvailableDialogViewModel(available)).ShowDialog(this).ConfigureAwait(true);
+        await new UpdateAvailableDialog(new UpdateAvailableDialogViewModel(available.Bucket, ViewModels.About.AboutDialogViewModel.CurrentVersion, available.RemoteVersion)).ShowDialog(this).ConfigureAwait(true);
         break;
       case UpdateCheckResult.StoreManaged:
         await new UpdateStoreManagedDialog(new UpdateStoreManagedDialogViewModel()).ShowDialog(this).ConfigureAwait(true);
