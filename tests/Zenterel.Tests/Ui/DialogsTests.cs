@@ -302,6 +302,36 @@ public class DialogsTests
         resultDialog.Close();
     }
 
+    [AvaloniaFact]
+    public void PresetsOpensFromTheFiltersMenuAndLoadsTheSelectedPresetIntoTheChain()
+    {
+        using var temp = new TempFolder();
+        EngineDataPaths.RootOverride = temp.Path;
+        try
+        {
+            ConfigStore.Load(null);
+            var (window, main) = _StartMainWindow();
+            var preset = new FilterPreset("Tidy", TempFolder.Chain(new UpperNameTestFilter()));
+            main.PresetManager.Upsert(preset);
+
+            main.ShowPresetsCommand.Execute(null);
+            Dispatcher.UIThread.RunJobs();
+            var dialog = Assert.IsType<Zenterel.App.Ui.Views.Presets.PresetsDialog>(Assert.Single(window.OwnedWindows));
+            dialog.LoadSelected();
+            Dispatcher.UIThread.RunJobs();
+
+            Assert.Same(preset, main.FilterChainViewModel.LastLoaded);
+            Assert.Single(main.FilterChainViewModel.Steps);
+            Assert.Empty(window.OwnedWindows);
+            window.Close();
+        }
+        finally
+        {
+            EngineDataPaths.RootOverride = null;
+            ConfigStore.Reset();
+        }
+    }
+
     private static (MainWindow Window, MainWindowViewModel ViewModel) _StartMainWindow()
     {
         var window = UiApp.CreateMainWindow([]);

@@ -95,7 +95,11 @@ public sealed partial class MainWindowViewModel
 
   private void _CopyPortableSettings() => _NotInThisBuild("Copy Portable Settings");
 
-  private void _ShowPresets() => _NotInThisBuild("The Presets dialog");
+  private void _ShowPresets()
+  {
+    if (_Owner() is { } owner)
+      _ = new Views.Presets.PresetsDialog(FilterChainViewModel).ShowDialog(owner);
+  }
 
   private void _OpenFilterWiki() => _OpenUrl(ProductUrls.FilterWiki);
 
