@@ -332,6 +332,35 @@ public class DialogsTests
         }
     }
 
+    [AvaloniaFact]
+    public void ResetConfigurationAsksFirstThenSavesTheDefaults()
+    {
+        using var temp = new TempFolder();
+        EngineDataPaths.RootOverride = temp.Path;
+        try
+        {
+            ConfigStore.Load(null);
+            ConfigStore.Options.GeoNamesUsername = "someone";
+            var (window, main) = _StartMainWindow();
+
+            main.ResetConfigurationCommand.Execute(null);
+            Dispatcher.UIThread.RunJobs();
+            var confirm = Assert.IsType<Zenterel.App.Ui.Views.ConfirmDialog>(Assert.Single(window.OwnedWindows));
+            Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants(confirm).OfType<Button>().First(b => b.Name == "AcceptButton")
+                .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+
+            ConfigStore.Load(null);
+            Assert.Equal("", ConfigStore.Options.GeoNamesUsername);
+            window.Close();
+        }
+        finally
+        {
+            EngineDataPaths.RootOverride = null;
+            ConfigStore.Reset();
+        }
+    }
+
     private static (MainWindow Window, MainWindowViewModel ViewModel) _StartMainWindow()
     {
         var window = UiApp.CreateMainWindow([]);

@@ -93,7 +93,34 @@ public sealed partial class MainWindowViewModel
 
   private void _NotInThisBuild(string what) => StatusHint = StatusBarText.Warning(what + " is not in this build yet.");
 
-  private void _CopyPortableSettings() => _NotInThisBuild("Copy Portable Settings");
+  /// <summary>Settings ▸ Copy Portable Settings: the settings folder (config, presets, rename log) copied into the
+  /// "portable" folder beside the program, which the next start then uses.</summary>
+  private void _CopyPortableSettings()
+  {
+    if (EngineDataPaths.IsPortable)
+    {
+      StatusHint = StatusBarText.Warning("The settings are already portable (" + EngineDataPaths.PortableRoot + ").");
+      return;
+    }
+
+    try
+    {
+      ConfigStore.Save();
+      string source = EngineDataPaths.Root();
+      foreach (string file in Directory.EnumerateFiles(source, "*", SearchOption.AllDirectories))
+      {
+        string target = Path.Combine(EngineDataPaths.PortableRoot, Path.GetRelativePath(source, file));
+        Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+        File.Copy(file, target, overwrite: true);
+      }
+
+      StatusHint = StyledTextDisplay.FromRuns(new StyledTextRun("Settings copied to " + EngineDataPaths.PortableRoot + "; the next start uses them."));
+    }
+    catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+    {
+      StatusHint = StatusBarText.Warning("The settings could not be copied: " + ex.Message);
+    }
+  }
 
   private void _ShowPresets()
   {
@@ -235,5 +262,17 @@ public sealed partial class MainWindowViewModel
     await new ConsoleCommandDialog(viewModel).ShowDialog(owner).ConfigureAwait(true);
   }
 
-  private void _ResetConfiguration() => _NotInThisBuild("Reset Configuration");
+  /// <summary>Settings ▸ Reset Configuration: after a confirmation every setting goes back to its default and is saved.</summary>
+  private void _ResetConfiguration() => _ = ResetConfigurationAsync();
+
+  internal async Task ResetConfigurationAsync()
+  {
+    if (_Owner() is not { } owner
+        || !await new ConfirmDialog("Reset Configuration", "Put every setting back to its default? Presets and rename logs are kept.", "Reset")
+          .ShowDialog<bool>(owner).ConfigureAwait(true))
+      return;
+    ConfigStore.Reset();
+    _SaveConfig();
+    StatusHint = StyledTextDisplay.FromRuns(new StyledTextRun("The settings are back to their defaults."));
+  }
 }
