@@ -361,6 +361,22 @@ public class DialogsTests
         }
     }
 
+    [Fact]
+    public void GeneratedRenameScriptRenamesWhenRunByTheShell()
+    {
+        using var temp = new TempFolder();
+        string from = temp.File("it's a.txt");
+        string to = Path.Combine(temp.Path, "b $x.txt");
+        string script = Path.Combine(temp.Path, "rename.sh");
+        File.WriteAllLines(script, MainWindowViewModel.BuildRenameScript([(from, to)], windows: false));
+
+        using var shell = System.Diagnostics.Process.Start("/bin/sh", [script])!;
+        shell.WaitForExit();
+
+        Assert.True(File.Exists(to));
+        Assert.False(File.Exists(from));
+    }
+
     private static (MainWindow Window, MainWindowViewModel ViewModel) _StartMainWindow()
     {
         var window = UiApp.CreateMainWindow([]);

@@ -221,10 +221,40 @@ public sealed partial class MainWindowViewModel
 
   private void _OpenWebSite() => _OpenUrl(ProductUrls.WebSite);
 
-  private Task _GenerateRenameScriptAsync()
+  /// <summary>File ▸ Generate Rename Script: the Rename List's previewed renames as a script (a POSIX shell script
+  /// with mv lines; a .cmd with move lines on Windows) saved where the user picks; nothing is renamed.</summary>
+  private async Task _GenerateRenameScriptAsync()
   {
-    _NotInThisBuild("Generate Rename Script");
-    return Task.CompletedTask;
+    var renames = RenameListViewModel.List.Items
+      .Where(item => item.Status != Zenterel.Models.Rename.RenameStatus.PreviewError && item.Original.FullPath != item.Preview.FullPath)
+      .Select(item => (From: item.Original.FullPath, To: item.Preview.FullPath)).ToList();
+    if (renames.Count == 0)
+    {
+      StatusHint = StatusBarText.Warning("The Rename List has no previewed renames.");
+      return;
+    }
+
+    if (_Owner() is not { } owner)
+      return;
+    bool windows = OperatingSystem.IsWindows();
+    var file = await owner.StorageProvider.SaveFilePickerAsync(new FilePickerSaveOptions
+    {
+      Title = "Generate Rename Script",
+      SuggestedFileName = windows ? "rename.cmd" : "rename.sh",
+    }).ConfigureAwait(true);
+    if (file?.TryGetLocalPath() is not { } path)
+      return;
+    File.WriteAllLines(path, BuildRenameScript(renames, windows));
+    StatusHint = StyledTextDisplay.FromRuns(new StyledTextRun($"Rename script with {renames.Count} rename(s) saved to {path}."));
+  }
+
+  internal static IEnumerable<string> BuildRenameScript(IReadOnlyList<(string From, string To)> renames, bool windows)
+  {
+    static string Sh(string path) => "'" + path.Replace("'", "'\\''", StringComparison.Ordinal) + "'";
+    static string Cmd(string path) => "\"" + path.Replace("%", "%%", StringComparison.Ordinal) + "\"";
+    yield return windows ? "@echo off" : "#!/bin/sh";
+    foreach (var (from, to) in renames)
+      yield return windows ? $"move /-Y {Cmd(from)} {Cmd(to)}" : $"mv -n -- {Sh(from)} {Sh(to)}";
   }
 
   /// <summary>File ▸ Command Line: the mfrc command for a preset and the picked sources, copied to the clipboard.</summary>
