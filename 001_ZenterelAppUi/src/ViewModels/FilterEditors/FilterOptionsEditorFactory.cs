@@ -16,14 +16,14 @@ using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Replace;
 using Zenterel.Filters.Formatting;
 using Zenterel.Filters.Misc;
 using Zenterel.Filters.Replace;
-#if ZENTEREL_META_EDITORS
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Attributes;
+using Zenterel.Filters.Attributes;
+#if ZENTEREL_META_EDITORS
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Document;
 using Zenterel.Filters.Audio;
 using Zenterel.Filters.ImageTag;
-using Zenterel.Filters.Attributes;
 using Zenterel.Filters.Document;
 #endif
 using Zenterel.Models.Filters;
@@ -81,10 +81,10 @@ internal static class FilterOptionsEditorFactory
             FormatterFilter => new FormatterFilterEditorViewModel(step),
             IfElseFilter => new IfElseFilterEditorViewModel(step),
 #endif
-#if ZENTEREL_META_EDITORS
             DateTimeSetterFilter => new DateTimeSetterFilterEditorViewModel(step),
             TimeShifterFilter => new TimeShifterFilterEditorViewModel(step),
             AttributesSetterFilter => new AttributesSetterFilterEditorViewModel(step),
+#if ZENTEREL_META_EDITORS
             TagRemoverFilter => new TagRemoverFilterEditorViewModel(step),
             ImageTagRemoverFilter => new ImageTagRemoverFilterEditorViewModel(step),
             DateTakenShifterFilter => new DateTakenShifterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),

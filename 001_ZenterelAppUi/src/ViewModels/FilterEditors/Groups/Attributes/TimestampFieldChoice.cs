@@ -20,9 +20,9 @@ internal sealed record TimestampFieldChoice(
     /// </summary>
     public static IReadOnlyList<TimestampFieldChoice> All { get; } =
     [
-        new(TimestampField.CreationTime, "Creation"),
-        new(TimestampField.LastWriteTime, "Last Write"),
-        new(TimestampField.LastAccessTime, "Last Access"),
+        new(TimestampField.Creation, "Creation"),
+        new(TimestampField.Modified, "Last Write"),
+        new(TimestampField.Access, "Last Access"),
     ];
 
     /// <summary>
@@ -43,7 +43,7 @@ internal sealed record TimestampFieldChoice(
 
         // Fallback for any enum value with no entry in All, such as an out-of-range cast. First
         // throws if the Last Write entry is ever removed from All.
-        return All.First(c => c.Field == TimestampField.LastWriteTime);
+        return All.First(c => c.Field == TimestampField.Modified);
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ public partial class AttributesSetterFilterEditorView : UserControl
 {
     public AttributesSetterFilterEditorView()
     {
-        // Loads the four rows, whose compiled bindings expect an AttributesSetterFilter
+        // Loads the four rows, whose compiled bindings expect an AttributesSetterFilterEditorViewModel
         // DataContext.
         this.InitializeComponent();
     }

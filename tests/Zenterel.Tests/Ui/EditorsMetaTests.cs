@@ -1,0 +1,72 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Zenterel.App.Ui.ViewModels.FilterChainPane;
+using Zenterel.App.Ui.ViewModels.FilterEditors;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Attributes;
+using Zenterel.App.Ui.Views.FilterEditors;
+using Zenterel.Filters.Attributes;
+using Zenterel.Models.Filters;
+using Zenterel.Models.Media;
+
+namespace Zenterel.Tests.Ui;
+
+/// <summary>The metadata filters' editors (Attributes, Audio, ImageTag, Document): each edits its step's filter.</summary>
+public sealed class EditorsMetaTests
+{
+    /// <summary>A step holding <paramref name="filter"/> and the editor the factory opens for it (its view is built when it has one).</summary>
+    internal static (FilterChainStepViewModel Step, TEditor Editor) Open<TEditor>(BaseFilter filter, bool hasView = true)
+        where TEditor : FilterOptionsEditorViewModel
+    {
+        var step = new FilterChainStepViewModel(new FilterChainStep(true, filter));
+        TEditor editor = Assert.IsType<TEditor>(FilterOptionsEditorFactory.Create(step));
+        Assert.Equal(filter, step.Filter);
+        if (hasView)
+        {
+            Control view = new FilterEditorViewLocator().Build(editor)!;
+            Assert.IsNotType<TextBlock>(view);
+            view.DataContext = editor;
+            new Window { Content = view }.Show();
+        }
+
+        return (step, editor);
+    }
+
+    [AvaloniaFact]
+    public void DateTimeSetterEditorWritesTheTimestampAndTheCommittedDate()
+    {
+        var (step, editor) = Open<DateTimeSetterFilterEditorViewModel>(new DateTimeSetterFilter(), hasView: false);
+
+        editor.SelectedTimestampField = TimestampFieldChoice.For(TimestampField.Creation);
+        editor.SetDate = true;
+        editor.DateText = "2024-05-06";
+        editor.CommitDateText();
+
+        DateTimeSetterOptions o = ((DateTimeSetterFilter)step.Filter).Options;
+        Assert.Equal((TimestampField.Creation, true, "2024-05-06"), (o.TimestampField, o.SetDate, o.Date));
+    }
+
+    [AvaloniaFact]
+    public void TimeShifterEditorWritesFieldAmountAndUnit()
+    {
+        var (step, editor) = Open<TimeShifterFilterEditorViewModel>(new TimeShifterFilter());
+
+        editor.SelectedTimestampField = TimestampFieldChoice.For(TimestampField.Access);
+        editor.Amount = -3;
+        editor.SelectedUnit = TimeShiftUnit.Day;
+
+        Assert.Equal(new TimeShifterOptions(TimestampField.Access, -3, TimeShiftUnit.Day), ((TimeShifterFilter)step.Filter).Options);
+    }
+
+    [AvaloniaFact]
+    public void AttributesSetterEditorWritesEachAttribute()
+    {
+        var (step, editor) = Open<AttributesSetterFilterEditorViewModel>(new AttributesSetterFilter());
+
+        editor.ReadOnly = AttributeTriState.Set;
+        editor.Hidden = AttributeTriState.Clear;
+
+        Assert.Equal(
+            new AttributesSetterOptions(AttributeTriState.Set, AttributeTriState.Clear, AttributeTriState.Keep, AttributeTriState.Keep),
+            ((AttributesSetterFilter)step.Filter).Options);
+    }
+}
