@@ -3,10 +3,16 @@ using Avalonia.Headless.XUnit;
 using Zenterel.App.Ui.ViewModels.FilterChainPane;
 using Zenterel.App.Ui.ViewModels.FilterEditors;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Attributes;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
 using Zenterel.App.Ui.Views.FilterEditors;
 using Zenterel.Filters.Attributes;
+using Zenterel.Filters.Audio;
+using Zenterel.Filters.ImageTag;
 using Zenterel.Models.Filters;
 using Zenterel.Models.Media;
+using Zenterel.Models.Tags.Audio;
+using Zenterel.Models.Tags.Image;
 
 namespace Zenterel.Tests.Ui;
 
@@ -68,5 +74,31 @@ public sealed class EditorsMetaTests
         Assert.Equal(
             new AttributesSetterOptions(AttributeTriState.Set, AttributeTriState.Clear, AttributeTriState.Keep, AttributeTriState.Keep),
             ((AttributesSetterFilter)step.Filter).Options);
+    }
+
+    [AvaloniaFact]
+    public void ImageTagRemoverEditorWritesTheTickedBlocks()
+    {
+        var (step, editor) = Open<ImageTagRemoverFilterEditorViewModel>(new ImageTagRemoverFilter(new ImageTagRemoverOptions(true, null)));
+
+        editor.RemoveAll = false;
+        editor.BlockRows.Single(r => r.Kind == ImageTagBlockKind.PngText).IsSelected = true;
+
+        ImageTagRemoverOptions o = ((ImageTagRemoverFilter)step.Filter).Options;
+        Assert.False(o.All);
+        Assert.Equal([ImageTagBlockKind.PngText], o.Blocks!);
+    }
+
+    [AvaloniaFact]
+    public void AudioTagRemoverEditorWritesTheTickedBlocks()
+    {
+        var (step, editor) = Open<TagRemoverFilterEditorViewModel>(new TagRemoverFilter());
+
+        editor.RemoveAll = false;
+        editor.BlockKinds.Single(r => r.Kind == AudioTagBlockKind.Id3v1).IsSelected = true;
+
+        TagRemoverOptions o = ((TagRemoverFilter)step.Filter).Options;
+        Assert.False(o.RemoveAllTags);
+        Assert.Equal([AudioTagBlockKind.Id3v1], o.Blocks!);
     }
 }

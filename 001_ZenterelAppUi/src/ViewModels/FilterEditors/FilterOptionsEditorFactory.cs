@@ -18,12 +18,12 @@ using Zenterel.Filters.Misc;
 using Zenterel.Filters.Replace;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Attributes;
 using Zenterel.Filters.Attributes;
-#if ZENTEREL_META_EDITORS
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Document;
-using Zenterel.Filters.Audio;
 using Zenterel.Filters.ImageTag;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
+using Zenterel.Filters.Audio;
+#if ZENTEREL_META_EDITORS
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Document;
 using Zenterel.Filters.Document;
 #endif
 using Zenterel.Models.Filters;
@@ -84,9 +84,9 @@ internal static class FilterOptionsEditorFactory
             DateTimeSetterFilter => new DateTimeSetterFilterEditorViewModel(step),
             TimeShifterFilter => new TimeShifterFilterEditorViewModel(step),
             AttributesSetterFilter => new AttributesSetterFilterEditorViewModel(step),
-#if ZENTEREL_META_EDITORS
-            TagRemoverFilter => new TagRemoverFilterEditorViewModel(step),
             ImageTagRemoverFilter => new ImageTagRemoverFilterEditorViewModel(step),
+            TagRemoverFilter => new TagRemoverFilterEditorViewModel(step),
+#if ZENTEREL_META_EDITORS
             DateTakenShifterFilter => new DateTakenShifterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
             AudioTagSetterFilter => new AudioTagSetterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
             ImageTagSetterFilterBase => new ImageTagSetterFilterEditorViewModel(step),

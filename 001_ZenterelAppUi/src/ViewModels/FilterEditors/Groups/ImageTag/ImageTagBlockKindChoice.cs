@@ -27,7 +27,7 @@ internal sealed record ImageTagBlockKindChoice(ImageTagBlockKind Kind, string Di
 			"XMP (JPEG, PNG)",
 			"JPEG and PNG. Removes the XMP packet."),
 		new(
-			ImageTagBlockKind.PngTextChunk,
+			ImageTagBlockKind.PngText,
 			"PNG text",
 			"PNG only. Removes tEXt / iTXt keywords (Title, Author, …)."),
 		new(

@@ -1,10 +1,9 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 
 using Zenterel.App.Ui.ViewModels.FilterChainPane;
-using Zenterel.Filters.Groups.ImageTag;
+using Zenterel.Filters.ImageTag;
 using Zenterel.Models.Filters;
 using Zenterel.Models.Tags.Image;
-using Zenterel.Utils.List;
 
 namespace Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
 
