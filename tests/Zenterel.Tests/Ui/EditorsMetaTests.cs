@@ -40,7 +40,7 @@ public sealed class EditorsMetaTests
     [AvaloniaFact]
     public void DateTimeSetterEditorWritesTheTimestampAndTheCommittedDate()
     {
-        var (step, editor) = Open<DateTimeSetterFilterEditorViewModel>(new DateTimeSetterFilter(), hasView: false);
+        var (step, editor) = Open<DateTimeSetterFilterEditorViewModel>(new DateTimeSetterFilter());
 
         editor.SelectedTimestampField = TimestampFieldChoice.For(TimestampField.Creation);
         editor.SetDate = true;
