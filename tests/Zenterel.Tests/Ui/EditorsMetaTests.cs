@@ -101,4 +101,28 @@ public sealed class EditorsMetaTests
         Assert.False(o.RemoveAllTags);
         Assert.Equal([AudioTagBlockKind.Id3v1], o.Blocks!);
     }
+
+    public static TheoryData<string> ImageTagSetters => ["ImageTag", "Exif", "Xmp", "Png", "ImageComment"];
+
+    [AvaloniaTheory]
+    [MemberData(nameof(ImageTagSetters))]
+    public void ImageTagSetterEditorsWriteAFieldOnlyIfEmpty(string kind)
+    {
+        BaseFilter filter = kind switch
+        {
+            "ImageTag" => new ImageTagSetterFilter(),
+            "Exif" => new ExifTagSetterFilter(),
+            "Xmp" => new XmpTagSetterFilter(),
+            "Png" => new PngTagSetterFilter(),
+            _ => new ImageCommentSetterFilter(),
+        };
+        var (step, editor) = Open<ImageTagSetterFilterEditorViewModel>(filter);
+        var row = editor.FieldRows[^1];
+
+        row.Text = "x";
+        row.IsActive = null;
+
+        var written = ((ImageTagSetterFilterBase)step.Filter).ReadPacketOptions();
+        Assert.Equal(new ImageTagStringFieldOptions("x", OnlyIfEmpty: true), written[row.FieldKey]);
+    }
 }

@@ -86,10 +86,10 @@ internal static class FilterOptionsEditorFactory
             AttributesSetterFilter => new AttributesSetterFilterEditorViewModel(step),
             ImageTagRemoverFilter => new ImageTagRemoverFilterEditorViewModel(step),
             TagRemoverFilter => new TagRemoverFilterEditorViewModel(step),
+            ImageTagSetterFilterBase => new ImageTagSetterFilterEditorViewModel(step),
 #if ZENTEREL_META_EDITORS
             DateTakenShifterFilter => new DateTakenShifterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
             AudioTagSetterFilter => new AudioTagSetterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
-            ImageTagSetterFilterBase => new ImageTagSetterFilterEditorViewModel(step),
             OfficeDocumentInfoSetterFilter => new OfficeDocumentInfoSetterFilterEditorViewModel(step),
             Id3v2FieldSetterFilter => new Id3v2FieldSetterFilterEditorViewModel(step),
 #endif

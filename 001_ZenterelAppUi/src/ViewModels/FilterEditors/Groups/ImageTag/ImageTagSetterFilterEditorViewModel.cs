@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using Zenterel.App.Ui.ViewModels.FilterChainPane;
-using Zenterel.Filters.Groups.ImageTag;
+using Zenterel.Filters.ImageTag;
 using Zenterel.Models.Filters;
 
 namespace Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;

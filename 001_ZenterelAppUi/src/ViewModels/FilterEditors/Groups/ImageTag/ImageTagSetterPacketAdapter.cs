@@ -1,4 +1,4 @@
-using Zenterel.Filters.Groups.ImageTag;
+using Zenterel.Filters.ImageTag;
 using Zenterel.Models.Tags.Image;
 
 namespace Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
@@ -48,6 +48,11 @@ internal sealed class ImageTagSetterPacketAdapter
       .Select(_PngEditorField)
       .ToArray());
 
+  // Image Comment Setter writes one Comment value to the JPEG comment, the GIF comment and the PNG Comment text.
+  private static readonly ImageTagSetterPacketAdapter _Comment = new(
+    "Read and write on JPEG, GIF, and PNG.",
+    [new ImageTagSetterEditorField(ImageCommentSetterFilter.CommentFieldKey, "Comment", string.Empty, "Tagged via ZENTEREL", Multiline: true)]);
+
   private ImageTagSetterPacketAdapter(
     string fileTypeHint,
     IReadOnlyList<ImageTagSetterEditorField> fields,
@@ -72,6 +77,7 @@ internal sealed class ImageTagSetterPacketAdapter
       XmpTagSetterFilter => _Xmp,
       ExifTagSetterFilter => _Exif,
       PngTagSetterFilter => _Png,
+      ImageCommentSetterFilter => _Comment,
       _ => throw new ArgumentException($"Unsupported image-tag setter '{filter.GetType().Name}'.", nameof(filter)),
     };
   }
@@ -119,9 +125,9 @@ internal sealed class ImageTagSetterPacketAdapter
       field.Label,
       tip,
       _ImageTagWatermark(field.Field),
-      field.Field is ImageTagField.AltTextAccessibility or ImageTagField.Comment,
-      field.Kind == ImageTagFieldKind.MultiValue,
-      field.Kind == ImageTagFieldKind.Date);
+      field.Field is ImageTagField.Caption or ImageTagField.Comment,
+      field.Kind == ImageTagFieldKind.Rating,
+      field.Kind == ImageTagFieldKind.DateTaken);
   }
 
   private static ImageTagSetterEditorField _XmpEditorField(string fieldKey)
@@ -148,8 +154,8 @@ internal sealed class ImageTagSetterPacketAdapter
       tip,
       _XmpWatermark(xmp.Key),
       xmp.Key == "Comment",
-      xmp.Kind == XmpTagFieldKind.MultiValue,
-      xmp.Kind == XmpTagFieldKind.Date);
+      xmp.Kind == XmpTagFieldKind.Rating,
+      xmp.Kind == XmpTagFieldKind.DateTaken);
   }
 
   private static ImageTagSetterEditorField _ExifEditorField(string fieldKey)
@@ -168,7 +174,7 @@ internal sealed class ImageTagSetterPacketAdapter
       _ExifWatermark(exif.Key),
       exif.Key is "Comment" or "WindowsComments",
       false,
-      exif.Kind == ExifTagFieldKind.DateTaken);
+      exif.Kind == ExifTagFieldKind.DateTime);
   }
 
   private static ImageTagSetterEditorField _PngEditorField(string fieldKey)
@@ -196,10 +202,10 @@ internal sealed class ImageTagSetterPacketAdapter
         "Read and write on JPEG, GIF, and PNG."),
       ImageTagField.DateTaken => field.Tip,
       ImageTagField.Title
-        or ImageTagField.AltTextAccessibility
-        or ImageTagField.ExifUserComment
+        or ImageTagField.Caption
+        or ImageTagField.Author
         or ImageTagField.Keywords
-        or ImageTagField.Priority
+        or ImageTagField.Copyright
         or ImageTagField.Rating => _EditorTip(field.Tip, "Read and write on JPEG and PNG."),
       _ => throw new ArgumentOutOfRangeException(nameof(field), field.Field, null),
     };
@@ -263,13 +269,13 @@ internal sealed class ImageTagSetterPacketAdapter
   {
     return field switch {
       ImageTagField.Title => "<file-name>",
-      ImageTagField.AltTextAccessibility => "Tagged via ZENTEREL",
+      ImageTagField.Caption => "Tagged via ZENTEREL",
       ImageTagField.Comment => "Tagged via ZENTEREL",
       ImageTagField.Keywords => "Holiday; keyword",
       ImageTagField.DateTaken => "yyyy-MM-dd HH:mm:ss",
       ImageTagField.Rating => "0-5",
-      ImageTagField.ExifUserComment => string.Empty,
-      ImageTagField.Priority => string.Empty,
+      ImageTagField.Author => string.Empty,
+      ImageTagField.Copyright => string.Empty,
       _ => throw new ArgumentOutOfRangeException(nameof(field), field, null),
     };
   }
@@ -293,14 +299,14 @@ internal sealed class ImageTagSetterPacketAdapter
     if (ExifTagFields.TryGet(fieldKey, out var exif) && exif.Kind != ExifTagFieldKind.Text)
     {
       return exif.Kind switch {
-        ExifTagFieldKind.DateTaken => "yyyy-MM-dd HH:mm:ss",
-        ExifTagFieldKind.Numeric => exif.CameraNumberStyle == ExifCameraNumberStyle.Focal50mm
+        ExifTagFieldKind.DateTime => "yyyy-MM-dd HH:mm:ss",
+        ExifTagFieldKind.Integer => exif.CameraNumberStyle == ExifCameraNumberStyle.Millimetres
           ? "50 mm"
           : $"{exif.IntegerMin}-{exif.IntegerMax}",
-        ExifTagFieldKind.CameraNumber => exif.CameraNumberStyle switch {
+        ExifTagFieldKind.Rational => exif.CameraNumberStyle switch {
           ExifCameraNumberStyle.Exposure => "1/60",
-          ExifCameraNumberStyle.Aperture => "f/8",
-          ExifCameraNumberStyle.Focal50mm => "50 mm",
+          ExifCameraNumberStyle.FNumber => "f/8",
+          ExifCameraNumberStyle.Millimetres => "50 mm",
           ExifCameraNumberStyle.None => throw new ArgumentOutOfRangeException(
             "spec",
             exif.CameraNumberStyle,
