@@ -4,10 +4,12 @@ using Zenterel.App.Ui.ViewModels.FilterChainPane;
 using Zenterel.App.Ui.ViewModels.FilterEditors;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Attributes;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Document;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
 using Zenterel.App.Ui.Views.FilterEditors;
 using Zenterel.Filters.Attributes;
 using Zenterel.Filters.Audio;
+using Zenterel.Filters.Document;
 using Zenterel.Filters.ImageTag;
 using Zenterel.Models.Filters;
 using Zenterel.Models.Media;
@@ -46,9 +48,13 @@ public sealed class EditorsMetaTests
         editor.SetDate = true;
         editor.DateText = "2024-05-06";
         editor.CommitDateText();
+        editor.SetTime = true;
+        editor.SetNowCommand.Execute(null);
 
         DateTimeSetterOptions o = ((DateTimeSetterFilter)step.Filter).Options;
-        Assert.Equal((TimestampField.Creation, true, "2024-05-06"), (o.TimestampField, o.SetDate, o.Date));
+        Assert.Equal((TimestampField.Creation, true, DateTime.Now.ToString("yyyy-MM-dd")), (o.TimestampField, o.SetDate, o.Date));
+        Assert.True(o.SetTime);
+        Assert.Matches(@"^\d\d:\d\d:\d\d$", o.Time);
     }
 
     [AvaloniaFact]
@@ -124,5 +130,18 @@ public sealed class EditorsMetaTests
 
         var written = ((ImageTagSetterFilterBase)step.Filter).ReadPacketOptions();
         Assert.Equal(new ImageTagStringFieldOptions("x", OnlyIfEmpty: true), written[row.FieldKey]);
+    }
+
+    [AvaloniaFact]
+    public void OfficeDocumentInfoSetterEditorWritesAFieldAndNowFillsADate()
+    {
+        var (step, editor) = Open<OfficeDocumentInfoSetterFilterEditorViewModel>(new OfficeDocumentInfoSetterFilter());
+
+        editor.FieldRows[0].Text = "Report";
+        editor.FieldRows.First(r => r.UsesDateNowButton).SetNowCommand.Execute(null);
+
+        OfficeDocumentInfoSetterOptions o = ((OfficeDocumentInfoSetterFilter)step.Filter).Options;
+        Assert.Equal(new OfficeDocumentInfoStringFieldOptions("Report", false), o.Title);
+        Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), o.Created!.Text);
     }
 }

@@ -22,10 +22,8 @@ using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
 using Zenterel.Filters.ImageTag;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
 using Zenterel.Filters.Audio;
-#if ZENTEREL_META_EDITORS
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Document;
 using Zenterel.Filters.Document;
-#endif
 using Zenterel.Models.Filters;
 
 namespace Zenterel.App.Ui.ViewModels.FilterEditors;
@@ -87,10 +85,10 @@ internal static class FilterOptionsEditorFactory
             ImageTagRemoverFilter => new ImageTagRemoverFilterEditorViewModel(step),
             TagRemoverFilter => new TagRemoverFilterEditorViewModel(step),
             ImageTagSetterFilterBase => new ImageTagSetterFilterEditorViewModel(step),
+            OfficeDocumentInfoSetterFilter => new OfficeDocumentInfoSetterFilterEditorViewModel(step),
 #if ZENTEREL_META_EDITORS
             DateTakenShifterFilter => new DateTakenShifterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
             AudioTagSetterFilter => new AudioTagSetterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
-            OfficeDocumentInfoSetterFilter => new OfficeDocumentInfoSetterFilterEditorViewModel(step),
             Id3v2FieldSetterFilter => new Id3v2FieldSetterFilterEditorViewModel(step),
 #endif
             _ => null,

@@ -1,6 +1,6 @@
 using Avalonia.Collections;
 using Zenterel.App.Ui.ViewModels.FilterChainPane;
-using Zenterel.Filters.Groups.Document;
+using Zenterel.Filters.Document;
 using Zenterel.Models.RenameList.Fields.Office;
 
 namespace Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Document;
