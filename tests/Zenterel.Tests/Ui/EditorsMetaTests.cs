@@ -144,4 +144,18 @@ public sealed class EditorsMetaTests
         Assert.Equal(new OfficeDocumentInfoStringFieldOptions("Report", false), o.Title);
         Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), o.Created!.Text);
     }
+
+    [AvaloniaFact]
+    public void Id3v2FieldSetterEditorWritesFrameTextAndCommentLanguage()
+    {
+        var (step, editor) = Open<Id3v2FieldSetterFilterEditorViewModel>(new Id3v2FieldSetterFilter());
+
+        editor.SelectedFrame = editor.FrameChoices.Single(f => f.FrameId == "COMM");
+        editor.Value = "<file-name>";
+        editor.Language = "eng";
+        editor.OnlyIfEmpty = true;
+
+        Assert.True(editor.IsLanguageVisible);
+        Assert.Equal(new Id3v2FieldSetterOptions("COMM", "<file-name>", true, "eng", null), ((Id3v2FieldSetterFilter)step.Filter).Options);
+    }
 }

@@ -86,10 +86,10 @@ internal static class FilterOptionsEditorFactory
             TagRemoverFilter => new TagRemoverFilterEditorViewModel(step),
             ImageTagSetterFilterBase => new ImageTagSetterFilterEditorViewModel(step),
             OfficeDocumentInfoSetterFilter => new OfficeDocumentInfoSetterFilterEditorViewModel(step),
+            Id3v2FieldSetterFilter => new Id3v2FieldSetterFilterEditorViewModel(step),
 #if ZENTEREL_META_EDITORS
             DateTakenShifterFilter => new DateTakenShifterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
             AudioTagSetterFilter => new AudioTagSetterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
-            Id3v2FieldSetterFilter => new Id3v2FieldSetterFilterEditorViewModel(step),
 #endif
             _ => null,
         };
