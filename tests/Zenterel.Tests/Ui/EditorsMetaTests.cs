@@ -13,6 +13,7 @@ using Zenterel.Filters.Document;
 using Zenterel.Filters.ImageTag;
 using Zenterel.Models.Filters;
 using Zenterel.Models.Media;
+using Zenterel.Models.Rename;
 using Zenterel.Models.Tags.Audio;
 using Zenterel.Models.Tags.Image;
 
@@ -22,11 +23,12 @@ namespace Zenterel.Tests.Ui;
 public sealed class EditorsMetaTests
 {
     /// <summary>A step holding <paramref name="filter"/> and the editor the factory opens for it (its view is built when it has one).</summary>
-    internal static (FilterChainStepViewModel Step, TEditor Editor) Open<TEditor>(BaseFilter filter, bool hasView = true)
+    internal static (FilterChainStepViewModel Step, TEditor Editor) Open<TEditor>(
+        BaseFilter filter, bool hasView = true, Func<IReadOnlyList<RenameItem>>? samples = null)
         where TEditor : FilterOptionsEditorViewModel
     {
         var step = new FilterChainStepViewModel(new FilterChainStep(true, filter));
-        TEditor editor = Assert.IsType<TEditor>(FilterOptionsEditorFactory.Create(step));
+        TEditor editor = Assert.IsType<TEditor>(FilterOptionsEditorFactory.Create(step, samples));
         Assert.Equal(filter, step.Filter);
         if (hasView)
         {
@@ -157,5 +159,31 @@ public sealed class EditorsMetaTests
 
         Assert.True(editor.IsLanguageVisible);
         Assert.Equal(new Id3v2FieldSetterOptions("COMM", "<file-name>", true, "eng", null), ((Id3v2FieldSetterFilter)step.Filter).Options);
+    }
+
+    [AvaloniaFact]
+    public void AudioTagSetterEditorWritesAFieldAndPushReportsAnEmptyRenameList()
+    {
+        var (step, editor) = Open<AudioTagSetterFilterEditorViewModel>(new AudioTagSetterFilter(), samples: () => []);
+        AudioTagSetterFieldRowViewModel track = editor.Sections.SelectMany(s => s.AllRows).Single(r => r.Key == "TrackNumber");
+
+        editor.Sections[0].LeadingRows[0].Value = "<file-name>";
+        track.AutoIncrement = true;
+
+        AudioTagSetterOptions o = ((AudioTagSetterFilter)step.Filter).Options;
+        Assert.Equal(new AudioTagStringFieldOptions("<file-name>"), o.Title);
+        Assert.True(o.AutoIncrementTrackNumber);
+        Assert.Equal(AudioTagSetterFillFromResult.EmptyRenameList, editor.PushFromRenameList());
+
+        string text = Path.Combine(Path.GetTempPath(), $"zenterel-not-audio-{Guid.NewGuid():N}.txt");
+        File.WriteAllText(text, "not audio");
+        try
+        {
+            Assert.Equal(AudioTagSetterFillFromResult.NotAudio, editor.SeedFromPath(text));
+        }
+        finally
+        {
+            File.Delete(text);
+        }
     }
 }
