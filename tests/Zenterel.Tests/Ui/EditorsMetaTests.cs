@@ -186,4 +186,21 @@ public sealed class EditorsMetaTests
             File.Delete(text);
         }
     }
+
+    [AvaloniaFact]
+    public void AudioTagSetterPushFillsTheFieldsFromTheFirstRenameListFile()
+    {
+        using var files = new Zenterel.Tests.Metadata.SampleFiles();
+        string path = files.Write("take.wav", Zenterel.Tests.Metadata.SampleFiles.Wav());
+        var tagged = new Zenterel.Models.Tags.Audio.AudioTagOverlay();
+        tagged.SetField(AudioTagBlockKind.RiffInfo, "INAM", "Morning Take");
+        tagged.SetField(AudioTagBlockKind.RiffInfo, "IART", "Ann Example");
+        global::Zenterel.Metadata.Audio.Tags.AudioTagPersistence.Apply(path, global::Zenterel.Metadata.Audio.TagLibFileAccess.Read(path).Overlay, tagged);
+        var (step, editor) = Open<AudioTagSetterFilterEditorViewModel>(new AudioTagSetterFilter(), samples: () => [new RenameItem(new FileMeta(path))]);
+
+        Assert.Equal(AudioTagSetterFillFromResult.Filled, editor.PushFromRenameList());
+
+        AudioTagSetterOptions o = ((AudioTagSetterFilter)step.Filter).Options;
+        Assert.Equal(("Morning Take", "Ann Example"), (o.Title?.Text, o.Artist?.Text));
+    }
 }

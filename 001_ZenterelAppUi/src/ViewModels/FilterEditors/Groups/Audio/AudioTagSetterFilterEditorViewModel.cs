@@ -185,7 +185,7 @@ internal sealed class AudioTagSetterFilterEditorViewModel : FilterOptionsEditorV
                          ("TrackNumber", values.Track), ("Year", values.Year), ("Genre", values.Genre),
                      })
             {
-                if (!string.IsNullOrEmpty(value))
+                if (!string.IsNullOrEmpty(value) && value != "0")
                 {
                     _rows[key].Value = value;
                 }
