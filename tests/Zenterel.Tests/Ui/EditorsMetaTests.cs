@@ -203,4 +203,35 @@ public sealed class EditorsMetaTests
         AudioTagSetterOptions o = ((AudioTagSetterFilter)step.Filter).Options;
         Assert.Equal(("Morning Take", "Ann Example"), (o.Title?.Text, o.Artist?.Text));
     }
+
+    [AvaloniaFact]
+    public void DateTakenShifterMatchClocksSteppingThroughTheRenameListSetsTheShift()
+    {
+        using var files = new Zenterel.Tests.Metadata.SampleFiles();
+        RenameItem Photo(string name, DateTime taken)
+        {
+            var item = new RenameItem(new FileMeta(files.Write(name, Zenterel.Tests.Metadata.SampleFiles.Jpeg())));
+            ImageTagOverlay overlay = item.Preview.ImageTagOverlay;
+            overlay.FileKind = ImageTagFileKind.Jpeg;
+            ImageTagFieldSlotIo.Write(overlay, ImageTagFields.For(ImageTagField.DateTaken).Slots[0], ImageTagFieldKind.DateTaken,
+                null, taken, null, createIfMissing: true);
+            return item;
+        }
+
+        RenameItem[] items = [Photo("right.jpg", new DateTime(2024, 5, 6, 12, 0, 0)), Photo("wrong.jpg", new DateTime(2024, 5, 6, 9, 0, 0))];
+        var (step, editor) = Open<DateTakenShifterFilterEditorViewModel>(new DateTakenShifterFilter(), samples: () => items);
+
+        editor.Amount = 5;
+        Assert.Equal(5, ((DateTakenShifterFilter)step.Filter).Options.Amount);
+
+        editor.RightCard.NextItemCommand.Execute(null);
+        editor.WrongCard.NextItemCommand.Execute(null);
+        editor.WrongCard.NextItemCommand.Execute(null);
+        Assert.Equal(("right.jpg", "wrong.jpg"), (editor.RightCard.FileName, editor.WrongCard.FileName));
+        Assert.NotEqual(editor.RightCard.DateText, editor.WrongCard.DateText);
+
+        editor.UseThisShiftCommand.Execute(null);
+
+        Assert.Equal(new DateTakenShifterOptions(3, TimeShiftUnit.Hour), ((DateTakenShifterFilter)step.Filter).Options);
+    }
 }

@@ -88,9 +88,7 @@ internal static class FilterOptionsEditorFactory
             OfficeDocumentInfoSetterFilter => new OfficeDocumentInfoSetterFilterEditorViewModel(step),
             Id3v2FieldSetterFilter => new Id3v2FieldSetterFilterEditorViewModel(step),
             AudioTagSetterFilter => new AudioTagSetterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
-#if ZENTEREL_META_EDITORS
             DateTakenShifterFilter => new DateTakenShifterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
-#endif
             _ => null,
         };
     }

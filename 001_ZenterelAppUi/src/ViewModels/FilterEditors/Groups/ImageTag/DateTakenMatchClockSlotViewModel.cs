@@ -4,7 +4,6 @@ using System.IO;
 using Avalonia.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Zenterel.App.Ui.Services.FileList;
-using Zenterel.App.Ui.Utilities;
 using Zenterel.App.Ui.ViewModels.RenameList;
 using Zenterel.Metadata.Image;
 using Zenterel.Models.Rename;
@@ -173,7 +172,7 @@ internal sealed partial class DateTakenMatchClockSlotViewModel : RenameListItemN
 	}
 
 	private static bool _UsesLoadedOverlay(RenameItem item) =>
-		item.Preview.ImageTagOverlay.FileKind != ImageFileKind.Unsupported;
+		item.Preview.ImageTagOverlay.FileKind != ImageTagFileKind.Unknown;
 
 	private static IImage? _TryLoadThumbnail(string path)
 	{

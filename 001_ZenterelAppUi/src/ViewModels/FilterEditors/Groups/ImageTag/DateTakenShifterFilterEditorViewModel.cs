@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Zenterel.App.Ui.ViewModels.FilterChainPane;
-using Zenterel.Filters.Groups.ImageTag;
+using Zenterel.Filters.ImageTag;
 using Zenterel.Models.Filters;
 using Zenterel.Models.Media;
 using Zenterel.Models.Rename;
@@ -23,10 +23,12 @@ internal sealed partial class DateTakenShifterFilterEditorViewModel : FilterOpti
 
 	private static readonly IReadOnlyList<TimeShiftUnit> s_Units =
 	[
-		TimeShiftUnit.Seconds,
-		TimeShiftUnit.Minutes,
-		TimeShiftUnit.Hours,
-		TimeShiftUnit.Days,
+		TimeShiftUnit.Second,
+		TimeShiftUnit.Minute,
+		TimeShiftUnit.Hour,
+		TimeShiftUnit.Day,
+		TimeShiftUnit.Month,
+		TimeShiftUnit.Year,
 	];
 
 	private TimeShiftDelta? _pendingDelta;
@@ -35,7 +37,7 @@ internal sealed partial class DateTakenShifterFilterEditorViewModel : FilterOpti
 	private decimal _amount = 1;
 
 	[ObservableProperty]
-	private TimeShiftUnit _selectedUnit = TimeShiftUnit.Days;
+	private TimeShiftUnit _selectedUnit = TimeShiftUnit.Day;
 
 	[ObservableProperty]
 	private string _statusText = string.Empty;
@@ -53,7 +55,7 @@ internal sealed partial class DateTakenShifterFilterEditorViewModel : FilterOpti
 		Func<string, RenameItem?>? resolveRenameItemByFullPath = null)
 		: base(step)
 	{
-		_selectedUnit = TimeShiftUnit.Days;
+		_selectedUnit = TimeShiftUnit.Day;
 		RightCard = new DateTakenMatchClockSlotViewModel("Correct date");
 		WrongCard = new DateTakenMatchClockSlotViewModel("Wrong date");
 		RightCard.Configure(resolveSampleRenameItems, resolveRenameItemByFullPath);
