@@ -7,6 +7,7 @@ using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Document;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
 using Zenterel.App.Ui.Views.FilterEditors;
+using Zenterel.Filters;
 using Zenterel.Filters.Attributes;
 using Zenterel.Filters.Audio;
 using Zenterel.Filters.Document;
@@ -28,7 +29,7 @@ public sealed class EditorsMetaTests
         where TEditor : FilterOptionsEditorViewModel
     {
         var step = new FilterChainStepViewModel(new FilterChainStep(true, filter));
-        TEditor editor = Assert.IsType<TEditor>(FilterOptionsEditorFactory.Create(step, samples));
+        TEditor editor = Assert.IsAssignableFrom<TEditor>(FilterOptionsEditorFactory.Create(step, samples));
         Assert.Equal(filter, step.Filter);
         if (hasView)
         {
@@ -233,5 +234,20 @@ public sealed class EditorsMetaTests
         editor.UseThisShiftCommand.Execute(null);
 
         Assert.Equal(new DateTakenShifterOptions(3, TimeShiftUnit.Hour), ((DateTakenShifterFilter)step.Filter).Options);
+    }
+
+    [AvaloniaFact]
+    public void EveryMetadataFilterOfThePaletteOpensAnEditorWithAView()
+    {
+        FilterGroup[] groups = [FilterGroup.Attributes, FilterGroup.Audio, FilterGroup.ImageTag, FilterGroup.Document];
+        Type[] filters = [.. typeof(FilterPaletteAttribute).Assembly.GetTypes().Where(t =>
+            t.GetCustomAttributes(typeof(FilterPaletteAttribute), false) is [FilterPaletteAttribute a] && groups.Contains(a.Group))];
+
+        foreach (Type type in filters)
+        {
+            Open<FilterOptionsEditorViewModel>((BaseFilter)Activator.CreateInstance(type)!);
+        }
+
+        Assert.True(filters.Length >= 14, $"{filters.Length} filters");
     }
 }
