@@ -16,16 +16,14 @@ using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Replace;
 using Zenterel.Filters.Formatting;
 using Zenterel.Filters.Misc;
 using Zenterel.Filters.Replace;
-#if ZENTEREL_META_EDITORS
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Attributes;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
-using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Document;
-using Zenterel.Filters.Audio;
-using Zenterel.Filters.ImageTag;
 using Zenterel.Filters.Attributes;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.ImageTag;
+using Zenterel.Filters.ImageTag;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Audio;
+using Zenterel.Filters.Audio;
+using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Document;
 using Zenterel.Filters.Document;
-#endif
 using Zenterel.Models.Filters;
 
 namespace Zenterel.App.Ui.ViewModels.FilterEditors;
@@ -75,18 +73,16 @@ internal static class FilterOptionsEditorFactory
             TokenMoverFilter => new TokenMoverFilterEditorViewModel(step),
             FormatterFilter => new FormatterFilterEditorViewModel(step),
             IfElseFilter => new IfElseFilterEditorViewModel(step),
-#if ZENTEREL_META_EDITORS
             DateTimeSetterFilter => new DateTimeSetterFilterEditorViewModel(step),
             TimeShifterFilter => new TimeShifterFilterEditorViewModel(step),
             AttributesSetterFilter => new AttributesSetterFilterEditorViewModel(step),
-            TagRemoverFilter => new TagRemoverFilterEditorViewModel(step),
             ImageTagRemoverFilter => new ImageTagRemoverFilterEditorViewModel(step),
-            DateTakenShifterFilter => new DateTakenShifterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
-            AudioTagSetterFilter => new AudioTagSetterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
+            TagRemoverFilter => new TagRemoverFilterEditorViewModel(step),
             ImageTagSetterFilterBase => new ImageTagSetterFilterEditorViewModel(step),
             OfficeDocumentInfoSetterFilter => new OfficeDocumentInfoSetterFilterEditorViewModel(step),
             Id3v2FieldSetterFilter => new Id3v2FieldSetterFilterEditorViewModel(step),
-#endif
+            AudioTagSetterFilter => new AudioTagSetterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
+            DateTakenShifterFilter => new DateTakenShifterFilterEditorViewModel(step, resolveSampleRenameItems, resolveRenameItemByFullPath),
             _ => null,
         };
     }
