@@ -377,6 +377,45 @@ public class DialogsTests
         Assert.False(File.Exists(from));
     }
 
+    [AvaloniaFact]
+    public void ImportSamplesFromThePresetsDialogAddsTheChosenSampleAndKeepsAnExistingName()
+    {
+        using var temp = new TempFolder();
+        EngineDataPaths.RootOverride = temp.Path;
+        try
+        {
+            ConfigStore.Load(null);
+            var (window, main) = _StartMainWindow();
+            var existing = new FilterPreset("Sample - Capitalize words", TempFolder.Chain(new UpperNameTestFilter()));
+            main.PresetManager.Upsert(existing);
+            main.ShowPresetsCommand.Execute(null);
+            Dispatcher.UIThread.RunJobs();
+            var presets = Assert.IsType<Zenterel.App.Ui.Views.Presets.PresetsDialog>(Assert.Single(window.OwnedWindows));
+
+            Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants(presets).OfType<Button>().Single(b => b.Name == "ImportSamplesButton").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            var dialog = Assert.IsType<Zenterel.App.Ui.Views.Presets.ImportSamplePresetsDialog>(Assert.Single(presets.OwnedWindows));
+            var samples = Assert.IsType<Zenterel.App.Ui.ViewModels.Presets.ImportSamplePresetsDialogViewModel>(dialog.DataContext);
+            samples.Samples.Single(s => s.Name == "Sample - Capitalize words").IsSelected = true;
+            samples.Samples.Single(s => s.Name == "Sample - Lower-case names").IsSelected = true;
+            dialog.FindControl<ModalOkCancelFooter>("Footer")!.AcceptButton.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+
+            Assert.Same(existing, main.PresetManager.NameToPreset["Sample - Capitalize words"]);
+            var imported = main.PresetManager.NameToPreset["Sample - Lower-case names"];
+            Assert.Equal("LettersCase", Assert.Single(imported.Chain.Steps).Filter.Type);
+            Assert.True(File.Exists(main.PresetManager.FilePathFor(imported.Name)));
+            Assert.False(main.PresetManager.NameToPreset.ContainsKey("Sample - Tidy names"));
+            presets.Close();
+            window.Close();
+        }
+        finally
+        {
+            EngineDataPaths.RootOverride = null;
+            ConfigStore.Reset();
+        }
+    }
+
     private static (MainWindow Window, MainWindowViewModel ViewModel) _StartMainWindow()
     {
         var window = UiApp.CreateMainWindow([]);

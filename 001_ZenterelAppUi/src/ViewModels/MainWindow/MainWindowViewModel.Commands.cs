@@ -91,8 +91,6 @@ public sealed partial class MainWindowViewModel
     }
   }
 
-  private void _NotInThisBuild(string what) => StatusHint = StatusBarText.Warning(what + " is not in this build yet.");
-
   /// <summary>Settings ▸ Copy Portable Settings: the settings folder (config, presets, rename log) copied into the
   /// "portable" folder beside the program, which the next start then uses.</summary>
   private void _CopyPortableSettings()
@@ -130,7 +128,19 @@ public sealed partial class MainWindowViewModel
 
   private void _OpenFilterWiki() => _OpenUrl(ProductUrls.FilterWiki);
 
-  private void _ShowTips() => _NotInThisBuild("Tips");
+  /// <summary>Help ▸ Tips: a few short tips about the program's features.</summary>
+  private void _ShowTips()
+  {
+    if (_Owner() is { } owner)
+      _ = new OkMessageDialog("Tips", TipsText).ShowDialog(owner);
+  }
+
+  internal const string TipsText =
+    "• Add files with File ▸ Add Files…, or pick them in the File List and use Add selected / Add all.\n"
+    + "• Drag a filter from the Filter Palette into the Filter Chain (or Filters ▸ Add Selected Filter); drag steps to reorder them.\n"
+    + "• The New Name column previews every change before anything is renamed.\n"
+    + "• GO renames the files as previewed; Rename Log can undo a rename later.\n"
+    + "• Filters ▸ Presets… saves a Filter Chain under a name and loads it again; Import Samples adds ready-made ones.";
 
   /// <summary>The main window, owner of the dialogs (none without a desktop lifetime).</summary>
   internal Func<Window?> DialogOwner { get; set; } =

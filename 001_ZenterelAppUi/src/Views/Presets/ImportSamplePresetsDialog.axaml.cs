@@ -1,6 +1,5 @@
 using Avalonia.Automation;
 using Avalonia.Controls;
-using Zenterel.App.Ui.Infrastructure;
 using Zenterel.App.Ui.Services.Session;
 using Zenterel.App.Ui.ViewModels.Presets;
 

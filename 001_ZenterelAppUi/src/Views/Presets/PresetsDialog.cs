@@ -2,12 +2,13 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Layout;
 using Zenterel.App.Ui.ViewModels.FilterChainPane;
+using Zenterel.App.Ui.ViewModels.Presets;
 using Zenterel.Models.Filters;
 
 namespace Zenterel.App.Ui.Views.Presets;
 
 /// <summary>Filters ▸ Presets: the saved filter chains; Load puts one in the Filter Chain, Save stores the chain under a
-/// name, Delete removes a preset (after a confirmation).</summary>
+/// name, Delete removes a preset (after a confirmation), Import Samples adds chosen sample presets.</summary>
 public class PresetsDialog : Window
 {
   private readonly FilterChainViewModel _chain;
@@ -24,7 +25,15 @@ public class PresetsDialog : Window
     var load = new Button { Name = "LoadButton", Content = "Load", IsDefault = true };
     var save = new Button { Name = "SaveButton", Content = "Save Current Chain…" };
     var delete = new Button { Name = "DeleteButton", Content = "Delete…" };
+    var samples = new Button { Name = "ImportSamplesButton", Content = "Import Samples…" };
     var close = new Button { Content = "Close", IsCancel = true };
+    samples.Click += async (_, _) =>
+    {
+      var viewModel = new ImportSamplePresetsDialogViewModel(_chain.PresetManager);
+      if (await new ImportSamplePresetsDialog(viewModel).ShowDialog<bool>(this).ConfigureAwait(true))
+        viewModel.Import();
+      _Refresh();
+    };
     load.Click += (_, _) => LoadSelected();
     save.Click += async (_, _) =>
     {
@@ -56,7 +65,7 @@ public class PresetsDialog : Window
         {
           [DockPanel.DockProperty] = Dock.Bottom, Orientation = Orientation.Horizontal, Spacing = 8,
           HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(0, 12, 0, 0),
-          Children = { load, save, delete, close },
+          Children = { load, save, delete, samples, close },
         },
         _list,
       },
