@@ -24,8 +24,7 @@ using Zenterel.App.Ui.Services.Update;
 namespace Zenterel.App.Ui.ViewModels.MainWindow;
 
 /// <summary>
-/// Command bodies. Add Files and Check for Updates work here; the dialogs and actions of the others are
-/// issue 16's (notes/dialogs.md), and until they land the command says so in the status bar.
+/// Command bodies of the main window's menus; the dialogs are issue 16's (notes/dialogs.md).
 /// </summary>
 public sealed partial class MainWindowViewModel
 {
