@@ -86,6 +86,7 @@ public class FormatEditorTests
     [InlineData("x<id3v2:frame=TIT2>y", "x<id3v2:frame=TXXX,description=\"a,b\">y")]
     [InlineData("x<if:cond=<file-name>,then=a,else=b>y", "x<if:cond=<file-name>,then=c,else=b>y")]
     [InlineData("x<equals:a=<file-extension>,b=jpg>y", "x<equals:a=<file-extension>,b=\"png, gif\">y")]
+    [InlineData("x<geo-nearby>y", "x<geo-nearby:de>y")]
     public async Task ATokenEditorsResultReplacesTheTokenUnderTheCaret(string before, string after)
     {
         var editor = new FormatEditor { Text = before };
@@ -108,6 +109,7 @@ public class FormatEditorTests
                 case Id3v2FormatTokenEditorViewModel id3: id3.SelectedFrame = "TXXX"; id3.Description = "a,b"; break;
                 case IfFormatTokenEditorViewModel ifEditor: ifEditor.Then = "c"; break;
                 case EqualsFormatTokenEditorViewModel equals: equals.Right = "png, gif"; break;
+                case GeoNearbyFormatTokenEditorViewModel geo: geo.Language = "de"; break;
             }
 
             return Task.FromResult(true);

@@ -68,6 +68,7 @@ internal static class FormatTokenEditorDialog
         FileSizeFormatTokenEditorViewModel => new FileSizeFormatTokenEditorView(),
         FileDateFormatTokenEditorViewModel => new FileDateFormatTokenEditorView(),
         ParentFolderFormatTokenEditorViewModel => new ParentFolderFormatTokenEditorView(),
+        GeoNearbyFormatTokenEditorViewModel => new GeoNearbyFormatTokenEditorView(),
         FileHashFormatTokenEditorViewModel => new FileHashFormatTokenEditorView(),
         DateFormatTokenEditorViewModel => new DateFormatTokenEditorView(),
         TrackPadFormatTokenEditorViewModel => new TrackPadFormatTokenEditorView(),

@@ -25,6 +25,7 @@ internal static class FormatTokenEditorFactory
             "substr" => new SubstrFormatTokenEditorViewModel(args),
             "token" => new TokenFormatTokenEditorViewModel(args),
             "random-char" => new RandomCharFormatTokenEditorViewModel(args),
+            "geo-nearby" => new GeoNearbyFormatTokenEditorViewModel(args),
             "id3v2" => new Id3v2FormatTokenEditorViewModel(args),
             "default" => new DefaultFormatTokenEditorViewModel(args ?? string.Empty),
             "isempty" => new IsEmptyFormatTokenEditorViewModel(args ?? string.Empty),
