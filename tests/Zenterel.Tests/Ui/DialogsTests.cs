@@ -141,7 +141,7 @@ public class DialogsTests
     }
 
     [AvaloniaFact]
-    public async Task RenameLogListsARunShowsItsDetailsUndoesItAndErasesIt()
+    public async Task RenameLogListsARunShowsItsDetailsAndErasesIt()
     {
         using var temp = new TempFolder();
         string renamed = temp.File("files/new.txt");
@@ -156,17 +156,50 @@ public class DialogsTests
         Assert.Equal("1 item(s) · My preset", item.Summary);
         Assert.Contains("new.txt", viewModel.DetailsText);
 
-        await viewModel.PrepareUndoCommand.ExecuteAsync(null);
-        Assert.True(File.Exists(original));
-        Assert.False(File.Exists(renamed));
-        Assert.Equal(2, viewModel.Logs.Count); // the undo is logged too
-        Assert.StartsWith("Undo: 1 put back, 0 error(s).", viewModel.DetailsText);
-
-        await viewModel.EraseCommand.ExecuteAsync(null);
         await viewModel.EraseCommand.ExecuteAsync(null);
         Assert.Empty(viewModel.Logs);
         Assert.Empty(log.List());
         dialog.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task PrepareUndoFromTheFileMenuReplacesTheRenameListClearsTheChainAndGoPutsTheNameBack()
+    {
+        using var temp = new TempFolder();
+        EngineDataPaths.RootOverride = temp.Path;
+        try
+        {
+            ConfigStore.Load(null);
+            string renamed = temp.File("files/new.txt");
+            string original = Path.Combine(Path.GetDirectoryName(renamed)!, "old.txt");
+            var (window, main) = _StartMainWindow();
+            main.RenameListViewModel.Log.Write(new RenameRun(DateTime.Now, null, [new RenameRunEntry(original, renamed, false, [])]));
+            main.FilterChainViewModel.AddStep(new UpperNameTestFilter());
+            await main.RenameListViewModel.AddPathsAsync([temp.File("files/other.txt")]);
+
+            main.ShowRenameLogCommand.Execute(null);
+            Dispatcher.UIThread.RunJobs();
+            var dialog = Assert.IsType<RenameLogDialog>(Assert.Single(window.OwnedWindows));
+            ((RenameLogDialogViewModel)dialog.DataContext!).PrepareUndoCommand.Execute(null);
+            Dispatcher.UIThread.RunJobs();
+            var confirm = Assert.IsType<Zenterel.App.Ui.Views.ConfirmDialog>(Assert.Single(window.OwnedWindows, w => w is Zenterel.App.Ui.Views.ConfirmDialog));
+            Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants(confirm).OfType<Button>().First(b => b.Name == "AcceptButton")
+                .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+
+            Assert.Empty(main.FilterChainViewModel.Steps);
+            var row = Assert.Single(main.RenameListViewModel.Items);
+            Assert.Equal(("new.txt", "old.txt"), (row.OriginalName, row.NewName));
+            Assert.True(File.Exists(renamed)); // nothing is renamed before GO
+            await main.RenameListViewModel.GoAsync();
+            Assert.True(File.Exists(original));
+            window.Close();
+        }
+        finally
+        {
+            EngineDataPaths.RootOverride = null;
+            ConfigStore.Reset();
+        }
     }
 
     [AvaloniaFact]

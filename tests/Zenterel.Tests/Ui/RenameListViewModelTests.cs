@@ -203,4 +203,25 @@ public sealed class RenameListViewModelTests : IDisposable
         Assert.Equal("a.txt", _viewModel.Items[0].OriginalName);
         Assert.Equal("renamed.txt", _viewModel.Items[0].NewName);
     }
+
+    [Fact]
+    public async Task An_undo_session_from_the_log_previews_the_old_names_and_GO_puts_a_folder_and_its_file_back()
+    {
+        string file = _File(Path.Combine("dir", "a.txt"));
+        _viewModel.AddOptionsProvider = () => new RenameListAddOptions(RenameListAddMode.FilesAndFolders);
+        await _viewModel.AddPathsAsync([Path.GetDirectoryName(file)!]);
+        _viewModel.ApplyChain(_Chain(name => name + "2"));
+        await _viewModel.GoAsync();
+        Assert.True(File.Exists(Path.Combine(_folder, "data", "dir2", "a2.txt")));
+
+        _viewModel.ApplyChain(FilterChain.Empty);
+        _viewModel.LoadUndoSession(_viewModel.Log.PrepareUndo(_viewModel.LastCommitResult!.LogId!));
+        Assert.Equal(["dir2", "a2.txt"], _viewModel.Items.Select(r => r.OriginalName));
+        Assert.Equal(["dir", "a.txt"], _viewModel.Items.Select(r => r.NewName));
+        Assert.Equal(2, _viewModel.ChangeCount);
+
+        await _viewModel.GoAsync();
+        Assert.True(File.Exists(file));
+        Assert.Equal(2, _viewModel.Log.List().Count);
+    }
 }

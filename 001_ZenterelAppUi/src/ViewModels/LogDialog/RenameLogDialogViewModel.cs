@@ -20,7 +20,8 @@ public sealed class RenameLogListItem(RenameLogRunInfo info)
 
 /// <summary>
 /// The Rename Log dialog over the engine's <see cref="RenameLog"/>: the runs newest first, the selected run's entries,
-/// Prepare Undo (after the injected confirmation the run's inverse is carried out and logged) and Erase.
+/// Prepare Undo (after the injected confirmation the dialog closes with the run's inverse, which the main window loads
+/// into the Rename List for GO) and Erase.
 /// </summary>
 public sealed partial class RenameLogDialogViewModel : ViewModelBase
 {
@@ -32,7 +33,7 @@ public sealed partial class RenameLogDialogViewModel : ViewModelBase
     {
         _log = log;
         _confirmAsync = confirmAsync ?? ((_, _) => Task.FromResult(false));
-        CloseCommand = new RelayCommand(() => CloseRequested?.Invoke(UndoWasRun));
+        CloseCommand = new RelayCommand(() => CloseRequested?.Invoke(false));
         PrepareUndoCommand = new AsyncRelayCommand(_PrepareUndoAsync, () => SelectedLog is not null);
         EraseCommand = new AsyncRelayCommand(_EraseAsync, () => SelectedLog is not null);
         _Reload(null);
@@ -47,8 +48,8 @@ public sealed partial class RenameLogDialogViewModel : ViewModelBase
     [ObservableProperty]
     private string _detailsText = string.Empty;
 
-    /// <summary>True once an undo was carried out (the Rename List should re-read its originals).</summary>
-    public bool UndoWasRun { get; private set; }
+    /// <summary>The undo session Prepare Undo made (the selected run inverted), for the main window to load; else null.</summary>
+    public RenameRun? PreparedUndo { get; private set; }
 
     public IRelayCommand CloseCommand { get; }
 
@@ -99,22 +100,16 @@ public sealed partial class RenameLogDialogViewModel : ViewModelBase
     {
         if (SelectedLog is not { } selected)
             return;
-        if (!await _confirmAsync("Undo Rename", $"Put back the {selected.Info.Count} item(s) renamed on {selected.Title}?").ConfigureAwait(true))
+        if (!await _confirmAsync("Prepare Undo", $"Replace the Rename List with the {selected.Info.Count} item(s) renamed on {selected.Title} and clear the Filter Chain? GO then puts them back.").ConfigureAwait(true))
             return;
         try
         {
-            RenameRun undo = _log.PrepareUndo(selected.Info.Id);
-            IReadOnlyList<RenameResultItem> results = undo.Execute();
-            UndoWasRun = true;
-            string? undoId = _log.Write(undo);
-            int errors = results.Count(r => r.Status != RenameStatus.Success);
-            _Reload(undoId);
-            DetailsText = $"Undo: {results.Count - errors} put back, {errors} error(s)." + Environment.NewLine +
-                string.Join(Environment.NewLine, results.Where(r => r.Status != RenameStatus.Success).Select(r => $"{r.OriginalPath}: {r.Message}"));
+            PreparedUndo = _log.PrepareUndo(selected.Info.Id);
+            CloseRequested?.Invoke(true);
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or System.Text.Json.JsonException)
         {
-            await _ShowErrorAsync("Undo Rename", ex.Message).ConfigureAwait(true);
+            await _ShowErrorAsync("Prepare Undo", ex.Message).ConfigureAwait(true);
         }
     }
 

@@ -190,7 +190,7 @@ public sealed partial class MainWindowViewModel
     }
   }
 
-  /// <summary>File ▸ Rename Log: the logged runs, their details, undo and erase.</summary>
+  /// <summary>File ▸ Rename Log: the logged runs, their details, erase, and Prepare Undo (the run's undo into the Rename List, the chain cleared).</summary>
   public IAsyncRelayCommand ShowRenameLogCommand => _showRenameLogCommand ??= new AsyncRelayCommand(_ShowRenameLogAsync);
 
   private IAsyncRelayCommand? _showRenameLogCommand;
@@ -200,10 +200,13 @@ public sealed partial class MainWindowViewModel
     if (_Owner() is not { } owner)
       return;
     var viewModel = new RenameLogDialogViewModel(RenameListViewModel.Log,
-      (title, message) => new ConfirmDialog(title, message, "Undo").ShowDialog<bool>(owner));
+      (title, message) => new ConfirmDialog(title, message, "Prepare Undo").ShowDialog<bool>(owner));
     await new RenameLogDialog(viewModel).ShowDialog(owner).ConfigureAwait(true);
-    if (viewModel.UndoWasRun)
-      RenameListViewModel.RefreshOriginals();
+    if (viewModel.PreparedUndo is not { } undo)
+      return;
+    FilterChainViewModel.RemoveStepsAtIndices([.. Enumerable.Range(0, FilterChainViewModel.Steps.Count)]);
+    FilterChainViewModel.LastLoaded = null;
+    RenameListViewModel.LoadUndoSession(undo);
   }
 
   private static async Task<string?> _PickLicenseFileAsync(Window owner)

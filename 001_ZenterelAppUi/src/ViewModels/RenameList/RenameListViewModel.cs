@@ -14,9 +14,11 @@ using Zenterel.Engine.License;
 using Zenterel.Engine.RenameList;
 using Zenterel.Filters;
 using Zenterel.Metadata.GeoNames;
+using Zenterel.Models.Config;
 using Zenterel.Models.Filters;
 using Zenterel.Models.Rename;
 using Zenterel.Models.RenameList;
+using Zenterel.Utils;
 using EngineRenameList = Zenterel.Engine.RenameList.RenameList;
 
 namespace Zenterel.App.Ui.ViewModels.RenameList;
@@ -40,6 +42,7 @@ public sealed partial class RenameListViewModel : ObservableObject
     private readonly GeoNamesClient _geoNames;
     private readonly List<RenameListSortKey> _sortKeys = [];
     private readonly Dictionary<RenameItem, Dictionary<RenameListFieldKey, string>> _overrides = [];
+    private readonly Dictionary<RenameItem, RenameRunEntry> _undoTargets = [];
     private FilterChain _chain = FilterChain.Empty;
     private RenameLog? _log;
 
@@ -182,9 +185,10 @@ public sealed partial class RenameListViewModel : ObservableObject
             item.AttachedGeoNamesLookup = _geoNames;
         }
 
-        FilterChain withOverrides = _overrides.Count == 0
+        FilterChain withOverrides = _overrides.Count == 0 && _undoTargets.Count == 0
             ? chain
-            : new FilterChain([.. chain.Steps, new FilterChainStep(true, new RenameListOverridesFilter(_overrides))]);
+            : new FilterChain([new FilterChainStep(true, new RenameListUndoFilter(_undoTargets)), .. chain.Steps,
+                new FilterChainStep(true, new RenameListOverridesFilter(_overrides))]);
         List.Preview(withOverrides);
         _SyncRows();
     }
@@ -312,6 +316,7 @@ public sealed partial class RenameListViewModel : ObservableObject
         foreach (RenameItem item in List.Items.Where(i => i.Status == RenameStatus.Success))
         {
             _overrides.Remove(item);
+            _undoTargets.Remove(item);
             item.ClearAllOverrides();
         }
 
@@ -334,6 +339,7 @@ public sealed partial class RenameListViewModel : ObservableObject
         foreach (RenameListRowViewModel row in rows)
         {
             _overrides.Remove(row.RenameItem);
+            _undoTargets.Remove(row.RenameItem);
         }
 
         List.Remove(rows.Select(r => r.RenameItem));
@@ -344,8 +350,55 @@ public sealed partial class RenameListViewModel : ObservableObject
     public void Clear()
     {
         _overrides.Clear();
+        _undoTargets.Clear();
         List.Clear();
         ApplyChain(_chain);
+    }
+
+    /// <summary>
+    /// An undo session from the rename log: the list holds <paramref name="undo"/>'s items where they are now, each
+    /// previewing the path and times it had before the logged run (the filter chain's steps run after that); GO puts them
+    /// back.
+    /// </summary>
+    public void LoadUndoSession(RenameRun undo)
+    {
+        ArgumentNullException.ThrowIfNull(undo);
+        Clear();
+
+        // The undo moves folders before their contents, so its paths stand as they are once the earlier folder moves are
+        // done; taking those moves back gives where each item is now and where it goes while its folder keeps its name.
+        var entries = new List<RenameRunEntry>();
+        for (int at = 0; at < undo.Entries.Count; at++)
+        {
+            string Now(string path)
+            {
+                for (int earlier = at - 1; earlier >= 0; earlier--)
+                {
+                    RenameRunEntry move = undo.Entries[earlier];
+                    if (move.IsDirectory && (PathRelations.IsSamePath(path, move.NewPath) || PathRelations.IsDescendantOf(path, move.NewPath)))
+                    {
+                        path = Path.Combine(move.OldPath, Path.GetRelativePath(move.NewPath, path));
+                    }
+                }
+
+                return Path.GetFullPath(path);
+            }
+
+            entries.Add(undo.Entries[at] with { OldPath = Now(undo.Entries[at].OldPath), NewPath = Now(undo.Entries[at].NewPath) });
+        }
+
+        RenameListAddResult result = List.Add([.. entries.Select(e => e.OldPath)], new RenameListAddOptions(RenameListAddMode.FilesOnly, IncludeHidden: true));
+        foreach (RenameRunEntry entry in entries)
+        {
+            if (FindItemByFullPath(entry.OldPath) is { } item)
+            {
+                _undoTargets[item] = entry;
+            }
+        }
+
+        ApplyChain(_chain);
+        StatusText = $"Undo session: {_undoTargets.Count} item(s), press GO to put them back"
+            + (result.Missing.Count > 0 ? $"; {result.Missing.Count} not found." : ".");
     }
 
     /// <summary>Reads every original again from disk (items gone from disk are flagged) and previews again.</summary>
@@ -426,6 +479,39 @@ public sealed partial class RenameListViewModel : ObservableObject
         }
 
         return 0;
+    }
+
+    /// <summary>The first step of an undo session's preview: the path and times each item had before the logged run.</summary>
+    private sealed record RenameListUndoFilter(IReadOnlyDictionary<RenameItem, RenameRunEntry> Targets) : BaseFilter
+    {
+        public override string Type => "RenameListUndo";
+
+        protected override void ApplyCore(RenameItem item)
+        {
+            if (!Targets.TryGetValue(item, out RenameRunEntry? entry))
+            {
+                return;
+            }
+
+            item.Preview.FullPath = entry.NewPath;
+            foreach (RenamePropertyChange change in entry.Changes.Where(c => c.NewValue is not null))
+            {
+                if (change.PropertyName == nameof(FileMeta.Attributes))
+                {
+                    item.Preview.Attributes = Enum.Parse<FileAttributes>(change.NewValue!);
+                }
+                else if (RenamePropertyNames.ParseLoggedOptionalDate(change.NewValue!) is { } date)
+                {
+                    _ = change.PropertyName switch
+                    {
+                        nameof(FileMeta.CreationTime) => item.Preview.CreationTime = date,
+                        nameof(FileMeta.LastWriteTime) => item.Preview.LastWriteTime = date,
+                        nameof(FileMeta.LastAccessTime) => item.Preview.LastAccessTime = date,
+                        _ => date,
+                    };
+                }
+            }
+        }
     }
 
     /// <summary>The last step of every preview: writes the edited metadata cells into the items' previews.</summary>
