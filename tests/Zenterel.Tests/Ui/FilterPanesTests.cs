@@ -60,6 +60,21 @@ public sealed class FilterPanesTests : IDisposable
     }
 
     [Fact]
+    public void FilterHelpOpensTheSelectedFiltersShippedPageAndEveryPaletteFilterHasOne()
+    {
+        var opened = new List<string>();
+        _chain.HelpHost = new Zenterel.App.Ui.Services.Help.HelpHost(null, opened.Add);
+        _AddFromPalette("Letters Case");
+
+        _chain.OpenSelectedFilterHelpCommand.Execute(null);
+
+        string dir = _chain.HelpHost.HelpDirectory;
+        Assert.Equal([Path.Combine(dir, "filters", "LettersCase.html")], opened);
+        Assert.All(_palette.Groups.SelectMany(g => g.Filters), entry =>
+            Assert.True(File.Exists(Path.Combine(dir, FilterChainViewModel.HelpFileName(_defaults.CreateDefault(entry.FilterClass)))), entry.DisplayName));
+    }
+
+    [Fact]
     public void EditingAnOptionReplacesTheStepsFilterAndRaisesTheChainChange()
     {
         _AddFromPalette("Letters Case");

@@ -130,28 +130,28 @@ public class FormatEditorTests
     }
 
     [Fact]
-    public void HelpFromThePickerOpensTheTokensPageOrItsGroupsPage()
+    public void HelpFromThePickerOpensTheShippedTokensPageItsGroupsPageOrItsAnchor()
     {
-        string dir = Directory.CreateTempSubdirectory("zenterel-help-").FullName;
         var opened = new List<string>();
         var host = FormatTokenHelp.HelpHost;
-        FormatTokenHelp.HelpHost = new Zenterel.App.Ui.Services.Help.HelpHost(dir, opened.Add);
+        FormatTokenHelp.HelpHost = new Zenterel.App.Ui.Services.Help.HelpHost(null, opened.Add);
         try
         {
-            foreach (string page in FormatTokenHelp.AllHelpFileNames)
-                File.WriteAllText(Path.Combine(dir, page), "");
+            string dir = FormatTokenHelp.HelpHost.HelpDirectory;
+            Assert.All(FormatTokenHelp.AllHelpFileNames, page => Assert.True(File.Exists(Path.Combine(dir, page)), page));
             var fileProperties = FormatTokenPickerNode.BuildCatalogTree().Single(node => node.Label == "File Properties");
 
             FormatTokenHelp.Open(fileProperties);
             FormatTokenHelp.Open("counter");
+            FormatTokenHelp.Open("file-name");
 
-            Assert.Equal([Path.Combine(dir, "formatting-tokens-file-properties.html"), Path.Combine(dir, "formatting-token-counter.html")], opened);
-            Assert.Equal("formatting-tokens-file-properties.html#file-name", FormatTokenHelp.ResolveHelpFileName("file-name"));
+            string groupPage = Path.Combine(dir, "formatting-tokens-file-properties.html");
+            Assert.Equal([groupPage, Path.Combine(dir, "formatting-token-counter.html"), new Uri(groupPage).AbsoluteUri + "#file-name"], opened);
+            Assert.Contains("id=\"file-name\"", File.ReadAllText(groupPage));
         }
         finally
         {
             FormatTokenHelp.HelpHost = host;
-            Directory.Delete(dir, recursive: true);
         }
     }
 

@@ -1,27 +1,36 @@
-using System.Diagnostics;
+using Zenterel.App.Ui.Services.Shell;
 
 namespace Zenterel.App.Ui.Services.Help;
 
 /// <summary>
 /// Opens a page of the local help (the <c>Help</c> folder next to the program, or <paramref name="helpDirectory"/>)
-/// with the system's default viewer, or with <paramref name="open"/> when given.
+/// through the shell opener, or with <paramref name="open"/> when given. A page name may end in <c>#anchor</c>.
 /// </summary>
 internal sealed class HelpHost(string? helpDirectory = null, Action<string>? open = null)
 {
     public string HelpDirectory { get; } = helpDirectory ?? Path.Combine(AppContext.BaseDirectory, "Help");
 
-    /// <summary>False (nothing opened) when the page does not exist; <paramref name="path"/> is where it was looked for.</summary>
+    /// <summary>
+    /// False (nothing opened) when the page does not exist or cannot be opened; <paramref name="path"/> is where it was
+    /// looked for.
+    /// </summary>
     public bool TryOpen(string helpFileName, out string path)
     {
-        path = Path.Combine(HelpDirectory, helpFileName);
+        int hash = helpFileName.IndexOf('#', StringComparison.Ordinal);
+        path = Path.Combine(HelpDirectory, hash < 0 ? helpFileName : helpFileName[..hash]);
         if (!File.Exists(path))
         {
             return false;
         }
 
-        (open ?? _OpenWithShell)(path);
-        return true;
+        try
+        {
+            (open ?? FileShellOpener.CreateDefault().OpenWithDefaultApp)(hash < 0 ? path : new Uri(path).AbsoluteUri + helpFileName[hash..]);
+            return true;
+        }
+        catch (InvalidOperationException)
+        {
+            return false;
+        }
     }
-
-    private static void _OpenWithShell(string path) => Process.Start(new ProcessStartInfo(path) { UseShellExecute = true })?.Dispose();
 }

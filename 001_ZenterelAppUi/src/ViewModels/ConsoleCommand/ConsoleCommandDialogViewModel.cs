@@ -206,7 +206,7 @@ public sealed partial class ConsoleCommandDialogViewModel : ViewModelBase
     string? dir = Path.GetDirectoryName(Environment.ProcessPath);
     if (dir.IsBlank())
       dir = AppContext.BaseDirectory;
-    return Path.Combine(dir, "mfrc.exe");
+    return Path.Combine(dir, OperatingSystem.IsWindows() ? "mfrc.exe" : "mfrc");
   }
 
   /// <summary>Projection of the AddMode files flag; setting it updates AddMode only when the resulting combination is valid.</summary>
