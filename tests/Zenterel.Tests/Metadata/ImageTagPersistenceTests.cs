@@ -82,6 +82,46 @@ public class ImageTagPersistenceTests
         Assert.Equal("hello gif", ImageTagPersistence.Read(path).GifComment?.Comment);
     }
 
+    [Fact]
+    public void CameraFolderAndFileNumbersComeFromCanonAndNikonMakerNotes()
+    {
+        using var files = new SampleFiles();
+        // Canon EOS 20D FileInfo: words 1 and 2 pack folder 123, file 4567.
+        string canon = files.Write("canon.jpg", _JpegWithMakerNote("Canon", "Canon EOS 20D", at =>
+            [.. _Ifd(0x0093, 3, 3, BitConverter.GetBytes(at + 18)), 0, 0, .. BitConverter.GetBytes((ushort)7889), .. BitConverter.GetBytes((ushort)215)]));
+        // Nikon type 2: its own TIFF header; FileInfo bytes 6-7 folder 100, bytes 8-9 file 1234.
+        string nikon = files.Write("nikon.jpg", _JpegWithMakerNote("NIKON CORPORATION", "NIKON D750", _ =>
+            [.. "Nikon\0"u8, 2, 0x10, 0, 0, .. "II*\0"u8, 8, 0, 0, 0, .. _Ifd(0x00B8, 7, 10, BitConverter.GetBytes(26)),
+             .. "0100"u8, 0, 0, 100, 0, 0xD2, 0x04]));
+
+        Assert.Equal(("123", "4567"), (ImageFileReader.Read(canon).Exif?.CameraFolderNumber, ImageFileReader.Read(canon).Exif?.CameraFileNumber));
+        Assert.Equal(("100", "1234"), (ImageFileReader.Read(nikon).Exif?.CameraFolderNumber, ImageFileReader.Read(nikon).Exif?.CameraFileNumber));
+    }
+
+    // One little-endian IFD entry (tag, type, count, value or offset) with its count word and a zero next-IFD link.
+    private static byte[] _Ifd(ushort tag, ushort type, int count, byte[] value) =>
+        [1, 0, .. BitConverter.GetBytes(tag), .. BitConverter.GetBytes(type), .. BitConverter.GetBytes(count), .. value, 0, 0, 0, 0];
+
+    // A JPEG whose EXIF has Make, Model and a maker note built for its offset from the TIFF header.
+    private static byte[] _JpegWithMakerNote(string make, string model, Func<int, byte[]> makerNoteAt)
+    {
+        byte[] makeBytes = Encoding.ASCII.GetBytes(make + "\0"), modelBytes = Encoding.ASCII.GetBytes(model + "\0");
+        int makeAt = 68, modelAt = makeAt + makeBytes.Length, noteAt = modelAt + modelBytes.Length;
+        byte[] note = makerNoteAt(noteAt);
+        byte[] tiff =
+        [
+            .. "II*\0"u8, 8, 0, 0, 0, 3, 0,
+            .. _Entry(0x010F, 2, makeBytes.Length, makeAt), .. _Entry(0x0110, 2, modelBytes.Length, modelAt), .. _Entry(0x8769, 4, 1, 50), 0, 0, 0, 0,
+            .. _Ifd(0x927C, 7, note.Length, BitConverter.GetBytes(noteAt)), .. makeBytes, .. modelBytes, .. note,
+        ];
+        byte[] app1 = [0xFF, 0xE1, .. BitConverter.GetBytes(BinaryPrimitives.ReverseEndianness((ushort)(tiff.Length + 8))), .. "Exif\0\0"u8, .. tiff];
+        byte[] jpeg = SampleFiles.Jpeg();
+        return [.. jpeg[..2], .. app1, .. jpeg[2..]];
+
+        static byte[] _Entry(ushort tag, ushort type, int count, int value) =>
+            [.. BitConverter.GetBytes(tag), .. BitConverter.GetBytes(type), .. BitConverter.GetBytes(count), .. BitConverter.GetBytes(value)];
+    }
+
     // Inserts a tEXt chunk right after IHDR (signature 8 bytes + IHDR chunk 25 bytes).
     private static byte[] _WithTextChunk(byte[] png, string keyword, string text)
     {

@@ -3,13 +3,15 @@ using System.Reflection;
 
 using Serilog;
 
+using Zenterel.App.Ui.Services.Shell;
 using Zenterel.Engine.Config;
 
 namespace Zenterel.App.Ui.Services.Update;
 
 /// <summary>
 /// Compares this build's version with the feed's (address from the engine config's Update.FeedUrl).
-/// A blank address, an unreachable feed or an unreadable answer give <see cref="UpdateCheckResult.Failed"/>.
+/// A blank address, an unreachable feed or an unreadable answer give <see cref="UpdateCheckResult.Failed"/>; a copy
+/// installed from the Microsoft Store (it runs with a package identity) gets <see cref="UpdateCheckResult.StoreManaged"/>.
 /// </summary>
 public sealed class UpdateChecker : IUpdateChecker
 {
@@ -17,6 +19,9 @@ public sealed class UpdateChecker : IUpdateChecker
 
     public async Task<UpdateCheckResult> CheckAsync(CancellationToken cancellationToken = default)
     {
+        if (WindowsAppPackage.IsRunningWithIdentity())
+            return new UpdateCheckResult.StoreManaged();
+
         var feedUrl = ConfigStore.Update.FeedUrl?.Trim();
         if (string.IsNullOrEmpty(feedUrl))
             return new UpdateCheckResult.Failed();
@@ -38,8 +43,12 @@ public sealed class UpdateChecker : IUpdateChecker
         ConfigStore.Update.LastCheckUtc = DateTime.UtcNow;
         if (remoteVersion is null || _Parse(remoteVersion) is not { } remote || _Parse(localVersion) is not { } local)
             return new UpdateCheckResult.Failed();
-        return remote > local ? new UpdateCheckResult.Available(InstallBucket.Other, remoteVersion) : new UpdateCheckResult.UpToDate();
+        return remote > local ? new UpdateCheckResult.Available(_Bucket(), remoteVersion) : new UpdateCheckResult.UpToDate();
     }
+
+    /// <summary>A copy that runs from Chocolatey's package folder (<c>…\chocolatey\lib\…</c>) was installed by Chocolatey.</summary>
+    private static InstallBucket _Bucket() =>
+        (Environment.ProcessPath ?? "").Contains(@"\chocolatey\lib\", StringComparison.OrdinalIgnoreCase) ? InstallBucket.Chocolatey : InstallBucket.Other;
 
     private static string _LocalVersion()
     {
