@@ -73,6 +73,9 @@ public sealed partial class MainWindowViewModel
       FilterCount = chain.Steps.Count;
       RenameListViewModel.ApplyChain(chain);
     };
+    FilterChainViewModel.HelpMissing += _ShowHelpMissing;
+    FormatEditor.FormatTokenHelp.HelpMissing += (_, page) => _ShowHelpMissing(page);
+    FilterEditors.Groups.Replace.RegexHelp.HelpMissing += (_, page) => _ShowHelpMissing(page);
     RenameListViewModel.EntitlementProvider = () => LicenseService.Entitlement;
     RenameListViewModel.ShowUnlockProAsync = ShowUnlockProAsync;
     RenameListViewModel.PropertyChanged += (_, _) =>
@@ -85,6 +88,8 @@ public sealed partial class MainWindowViewModel
         StatusText = RenameListViewModel.StatusText;
     };
   }
+
+  private void _ShowHelpMissing(string page) => StatusHint = StatusBarText.Warning("The help page could not be opened: " + page);
 
   /// <summary>Menu header and status hint follow the entitlement (after start-up and after Unlock/Clear).</summary>
   public void RefreshLicenseState()
