@@ -3,8 +3,6 @@ namespace Zenterel.Models.Config;
 /// <summary>The confirmations a "Don't ask again" box can suppress (stored by name in the config file).</summary>
 public enum ConfirmationKind
 {
-    ClearRenameList,
     UndoRename,
-    OverwritePreset,
     DeletePreset,
 }

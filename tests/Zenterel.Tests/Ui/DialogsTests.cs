@@ -183,10 +183,13 @@ public class DialogsTests
             ((RenameLogDialogViewModel)dialog.DataContext!).PrepareUndoCommand.Execute(null);
             Dispatcher.UIThread.RunJobs();
             var confirm = Assert.IsType<Zenterel.App.Ui.Views.ConfirmDialog>(Assert.Single(window.OwnedWindows, w => w is Zenterel.App.Ui.Views.ConfirmDialog));
-            Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants(confirm).OfType<Button>().First(b => b.Name == "AcceptButton")
-                .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            var controls = Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants(confirm).ToList();
+            controls.OfType<CheckBox>().Single(c => c.Name == "KeepShowingCheckBox").IsChecked = false;
+            controls.OfType<Button>().First(b => b.Name == "AcceptButton").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
             Dispatcher.UIThread.RunJobs();
 
+            ConfigStore.Load(null); // "Keep showing" cleared: saved, and not asked again
+            Assert.False(ConfirmationPolicy.ShouldConfirm(ConfirmationKind.UndoRename));
             Assert.Empty(main.FilterChainViewModel.Steps);
             var row = Assert.Single(main.RenameListViewModel.Items);
             Assert.Equal(("new.txt", "old.txt"), (row.OriginalName, row.NewName));

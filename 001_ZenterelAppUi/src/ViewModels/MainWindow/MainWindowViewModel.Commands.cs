@@ -18,6 +18,7 @@ using Zenterel.App.Ui.Views.LogDialog;
 using Zenterel.App.Ui.Views.Options;
 using Zenterel.App.Ui.Views.Update;
 using Zenterel.Engine.Config;
+using Zenterel.Models.Config;
 
 using Zenterel.App.Ui.Services.Update;
 
@@ -200,7 +201,7 @@ public sealed partial class MainWindowViewModel
     if (_Owner() is not { } owner)
       return;
     var viewModel = new RenameLogDialogViewModel(RenameListViewModel.Log,
-      (title, message) => new ConfirmDialog(title, message, "Prepare Undo").ShowDialog<bool>(owner));
+      (title, message) => ConfirmDialog.AskAsync(owner, ConfirmationKind.UndoRename, title, message, "Prepare Undo"));
     await new RenameLogDialog(viewModel).ShowDialog(owner).ConfigureAwait(true);
     if (viewModel.PreparedUndo is not { } undo)
       return;

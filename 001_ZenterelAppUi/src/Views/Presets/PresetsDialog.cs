@@ -3,6 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Layout;
 using Zenterel.App.Ui.ViewModels.FilterChainPane;
 using Zenterel.App.Ui.ViewModels.Presets;
+using Zenterel.Models.Config;
 using Zenterel.Models.Filters;
 
 namespace Zenterel.App.Ui.Views.Presets;
@@ -47,7 +48,7 @@ public class PresetsDialog : Window
     delete.Click += async (_, _) =>
     {
       if (_list.SelectedItem is not FilterPreset preset
-          || !await new ConfirmDialog("Delete Preset", $"Delete the preset \"{preset.Name}\"?", "Delete").ShowDialog<bool>(this).ConfigureAwait(true))
+          || !await ConfirmDialog.AskAsync(this, ConfirmationKind.DeletePreset, "Delete Preset", $"Delete the preset \"{preset.Name}\"?", "Delete").ConfigureAwait(true))
         return;
       _chain.PresetManager.Remove(preset.Name);
       _Refresh();
