@@ -18,11 +18,12 @@ public partial class FilterChainView : UserControl
     private static readonly DataFormat<FilterChainStepViewModel> s_stepFormat =
         DataFormat.CreateInProcessFormat<FilterChainStepViewModel>("zenterel-filter-chain-step");
 
-    private PointerPressedEventArgs? _press;
+    private readonly PendingDrag _drag;
 
     public FilterChainView()
     {
         InitializeComponent();
+        _drag = new PendingDrag(this, 6);
         StepsList.AddHandler(DragDrop.DragOverEvent, _OnStepsDragOver);
         StepsList.AddHandler(DragDrop.DropEvent, _OnStepsDrop);
     }
@@ -61,25 +62,15 @@ public partial class FilterChainView : UserControl
     }
 
     private void _OnStepPointerPressed(object? sender, PointerPressedEventArgs e) =>
-        _press = e.GetCurrentPoint(this).Properties.IsLeftButtonPressed && e.Source is not CheckBox ? e : null;
+        _drag.Press = e.GetCurrentPoint(this).Properties.IsLeftButtonPressed && e.Source is not CheckBox ? e : null;
 
     private async void _OnStepPointerMoved(object? sender, PointerEventArgs e)
     {
-        if (_press is null || sender is not Control { DataContext: FilterChainStepViewModel step }
-            || !e.GetCurrentPoint(this).Properties.IsLeftButtonPressed)
+        if (sender is not Control { DataContext: FilterChainStepViewModel step } || _drag.TakeIfMoved(e) is not { } press)
         {
             return;
         }
 
-        var start = _press.GetPosition(this);
-        var now = e.GetPosition(this);
-        if (Math.Abs(now.X - start.X) + Math.Abs(now.Y - start.Y) < 6)
-        {
-            return;
-        }
-
-        PointerPressedEventArgs press = _press;
-        _press = null;
         var data = new DataTransfer();
         data.Add(DataTransferItem.Create(s_stepFormat, step));
         await DragDrop.DoDragDropAsync(press, data, DragDropEffects.Move);

@@ -12,11 +12,12 @@ public partial class FilterPaletteView : UserControl
     public static readonly DataFormat<FilterPaletteEntry> EntryFormat =
         DataFormat.CreateInProcessFormat<FilterPaletteEntry>("zenterel-filter-palette-entry");
 
-    private PointerPressedEventArgs? _press;
+    private readonly PendingDrag _drag;
 
     public FilterPaletteView()
     {
         InitializeComponent();
+        _drag = new PendingDrag(this, 6);
     }
 
     private void _OnPaletteDoubleTapped(object? sender, TappedEventArgs e)
@@ -28,25 +29,15 @@ public partial class FilterPaletteView : UserControl
     }
 
     private void _OnPalettePointerPressed(object? sender, PointerPressedEventArgs e) =>
-        _press = e.GetCurrentPoint(this).Properties.IsLeftButtonPressed && _EntryAt(e.Source) is not null ? e : null;
+        _drag.Press = e.GetCurrentPoint(this).Properties.IsLeftButtonPressed && _EntryAt(e.Source) is not null ? e : null;
 
     private async void _OnPalettePointerMoved(object? sender, PointerEventArgs e)
     {
-        if (_press is null || _EntryAt(_press.Source) is not { } entry
-            || !e.GetCurrentPoint(this).Properties.IsLeftButtonPressed)
+        if (_drag.TakeIfMoved(e) is not { } press || _EntryAt(press.Source) is not { } entry)
         {
             return;
         }
 
-        var start = _press.GetPosition(this);
-        var now = e.GetPosition(this);
-        if (Math.Abs(now.X - start.X) + Math.Abs(now.Y - start.Y) < 6)
-        {
-            return;
-        }
-
-        PointerPressedEventArgs press = _press;
-        _press = null;
         var data = new DataTransfer();
         data.Add(DataTransferItem.Create(EntryFormat, entry));
         await DragDrop.DoDragDropAsync(press, data, DragDropEffects.Copy);

@@ -42,8 +42,7 @@ public sealed class RenameListView : UserControl
 
     private readonly DataGrid _grid;
     private RenameListViewModel? _viewModel;
-    private PointerPressedEventArgs? _pressed;
-    private Point _pressedAt;
+    private readonly PendingDrag _drag;
 
     public RenameListView()
     {
@@ -60,6 +59,7 @@ public sealed class RenameListView : UserControl
             GridLinesVisibility = DataGridGridLinesVisibility.Vertical,
             [AutomationProperties.AutomationIdProperty] = "ui.rename-list",
         };
+        _drag = new PendingDrag(_grid, 8);
         _grid.Bind(DataGrid.ItemsSourceProperty, new ReflectionBinding(nameof(RenameListViewModel.Items)));
         _grid.Bind(DataGrid.SelectedItemProperty, new ReflectionBinding(nameof(RenameListViewModel.SelectedItem)) { Mode = BindingMode.TwoWay });
         _grid.Sorting += _OnSorting;
@@ -73,7 +73,7 @@ public sealed class RenameListView : UserControl
         };
         _grid.AddHandler(PointerPressedEvent, _OnGridPointerPressed, RoutingStrategies.Tunnel, handledEventsToo: true);
         _grid.AddHandler(PointerMovedEvent, _OnGridPointerMoved, RoutingStrategies.Tunnel, handledEventsToo: true);
-        _grid.AddHandler(PointerReleasedEvent, (_, _) => _pressed = null, RoutingStrategies.Tunnel, handledEventsToo: true);
+        _grid.AddHandler(PointerReleasedEvent, (_, _) => _drag.Press = null, RoutingStrategies.Tunnel, handledEventsToo: true);
 
         var commands = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 4, Margin = new Thickness(4, 2) };
         commands.Children.Add(_CommandButton("GO", nameof(RenameListViewModel.GoCommand), "Rename the files as the New Name column shows", "ui.rename-list-go"));
@@ -224,25 +224,17 @@ public sealed class RenameListView : UserControl
     private void _OnGridPointerPressed(object? sender, PointerPressedEventArgs e)
     {
         _lastModifiers = e.KeyModifiers;
-        _pressed = e.GetCurrentPoint(_grid).Properties.IsLeftButtonPressed && (e.Source as Control)?.FindAncestorOfType<DataGridRow>() is not null ? e : null;
-        _pressedAt = e.GetPosition(_grid);
+        _drag.Press = e.GetCurrentPoint(_grid).Properties.IsLeftButtonPressed && (e.Source as Control)?.FindAncestorOfType<DataGridRow>() is not null ? e : null;
     }
 
     /// <summary>Dragging a row a few pixels starts a drag of its sample payload (the original full path).</summary>
     private async void _OnGridPointerMoved(object? sender, PointerEventArgs e)
     {
-        if (_pressed is not { } pressed || !e.GetCurrentPoint(_grid).Properties.IsLeftButtonPressed)
+        if (_drag.TakeIfMoved(e) is not { } pressed)
         {
             return;
         }
 
-        Point at = e.GetPosition(_grid);
-        if (Math.Abs(at.X - _pressedAt.X) + Math.Abs(at.Y - _pressedAt.Y) < 8)
-        {
-            return;
-        }
-
-        _pressed = null;
         if ((pressed.Source as Control)?.FindAncestorOfType<DataGridRow>()?.DataContext is RenameListRowViewModel row)
         {
             await DragDrop.DoDragDropAsync(pressed, new RenameListSampleDragPayload(row.FullPath).ToDataTransfer(), DragDropEffects.Copy).ConfigureAwait(true);
