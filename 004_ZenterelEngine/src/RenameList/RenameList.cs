@@ -357,14 +357,7 @@ public sealed class RenameList
         {
             foreach (RenameRunEntry move in folderMoves)
             {
-                if (PathRelations.IsSamePath(path, move.OldPath))
-                {
-                    path = move.NewPath;
-                }
-                else if (PathRelations.IsDescendantOf(path, move.OldPath))
-                {
-                    path = Path.Combine(move.NewPath, Path.GetRelativePath(move.OldPath, path));
-                }
+                path = PathRelations.Rebase(path, move.OldPath, move.NewPath);
             }
 
             return path;

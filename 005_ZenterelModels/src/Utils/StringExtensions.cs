@@ -107,4 +107,13 @@ public static class PathRelations
         string prefix = _Normalize(folder) + Path.DirectorySeparatorChar;
         return _Normalize(path).StartsWith(prefix, PathComparers.IgnoresCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
     }
+
+    /// <summary>
+    /// Where <paramref name="path"/> stands once folder <paramref name="from"/> is moved to <paramref name="to"/>: the
+    /// folder itself becomes <paramref name="to"/>, what lies below it moves along, any other path stays.
+    /// </summary>
+    public static string Rebase(string path, string from, string to) =>
+        IsSamePath(path, from) ? to
+        : IsDescendantOf(path, from) ? Path.Combine(to, Path.GetRelativePath(from, path))
+        : path;
 }

@@ -375,13 +375,13 @@ public sealed partial class RenameListViewModel : ObservableObject
                 for (int earlier = at - 1; earlier >= 0; earlier--)
                 {
                     RenameRunEntry move = undo.Entries[earlier];
-                    if (move.IsDirectory && (PathRelations.IsSamePath(path, move.NewPath) || PathRelations.IsDescendantOf(path, move.NewPath)))
+                    if (move.IsDirectory)
                     {
-                        path = Path.Combine(move.OldPath, Path.GetRelativePath(move.NewPath, path));
+                        path = PathRelations.Rebase(path, move.NewPath, move.OldPath);
                     }
                 }
 
-                return Path.GetFullPath(path);
+                return path;
             }
 
             entries.Add(undo.Entries[at] with { OldPath = Now(undo.Entries[at].OldPath), NewPath = Now(undo.Entries[at].NewPath) });
