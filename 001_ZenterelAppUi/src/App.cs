@@ -63,7 +63,9 @@ public class App : Application
       // when RememberLastFolder is on.
       var seedFolder = startupArgs.InitialFolder ?? _RememberedFileListFolder();
       var licenseService = Services.License.LicenseServiceFactory.CreateForProduction();
-      var geoNamesClient = new GeoNamesClient();
+      var options = Engine.Config.ConfigStore.Options;
+      GeoNamesClient.ConfiguredLanguage = options.GeoNamesLanguage;
+      var geoNamesClient = new GeoNamesClient(options.GeoNamesBaseUrl, options.GeoNamesUsername);
       var mainWindowViewModel = new MainWindowViewModel(
         licenseService,
         seedFolder,

@@ -1,10 +1,13 @@
 // Stand-in (stubs/linux-shell) for the Windows shell that 001's File List uses off Windows: the desktop app compiles
 // this file in (Zenterel.App.Ui.csproj) and FileShellOperations/FileShellOpener.CreateDefault() pick it when not on
 // Windows. Delete moves to the freedesktop.org trash (or deletes for good), copy and move use System.IO, and opening
-// goes through xdg-open; when xdg-open is absent or a step fails, the failure is reported, never a silent success.
+// goes through xdg-open; when xdg-open is absent or fails, the failure is logged as a warning, and thrown to the
+// callers that show it (reportFailures), never a silent success.
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
+
+using Serilog;
 
 namespace Zenterel.App.Ui.Services.Shell;
 
@@ -169,7 +172,8 @@ public sealed class LinuxFileShellOperations : IFileShellOperations
     }
 }
 
-public sealed class LinuxFileShellOpener : IFileShellOpener
+/// <param name="reportFailures">A failure to open throws for the caller to show; without it, it is only logged.</param>
+public sealed class LinuxFileShellOpener(bool reportFailures = false) : IFileShellOpener
 {
     public void OpenWithDefaultApp(string path) => _XdgOpen(path);
 
@@ -182,18 +186,27 @@ public sealed class LinuxFileShellOpener : IFileShellOpener
     public void ShowProperties(string path) =>
         throw new InvalidOperationException("This system has no file properties window to show for " + path + ".");
 
-    private static void _XdgOpen(string target)
+    private void _XdgOpen(string target)
     {
         var startInfo = new ProcessStartInfo("xdg-open") { UseShellExecute = false };
         startInfo.ArgumentList.Add(target);
+        string failure;
         try
         {
             using var process = Process.Start(startInfo)
                 ?? throw new InvalidOperationException("xdg-open could not be started.");
+            // xdg-open hands the target on and exits; one still running (a browser it waits for) has opened it.
+            if (!process.WaitForExit(TimeSpan.FromSeconds(2)) || process.ExitCode == 0)
+                return;
+            failure = $"{target} could not be opened: xdg-open exited with code {process.ExitCode}.";
         }
         catch (Win32Exception ex)
         {
-            throw new InvalidOperationException($"{target} could not be opened: xdg-open is not available ({ex.Message}).", ex);
+            failure = $"{target} could not be opened: xdg-open is not available ({ex.Message}).";
         }
+
+        Log.Warning("{Failure}", failure);
+        if (reportFailures)
+            throw new InvalidOperationException(failure);
     }
 }

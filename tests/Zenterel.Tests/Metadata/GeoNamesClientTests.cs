@@ -12,7 +12,7 @@ public class GeoNamesClientTests
     [Fact]
     public void NearestPlaceComesFromTheLoopbackStandIn()
     {
-        int port = _FreePort();
+        int port = FreePort();
         using Process stub = _StartStandIn(port);
         try
         {
@@ -31,7 +31,7 @@ public class GeoNamesClientTests
         }
     }
 
-    private static int _FreePort()
+    internal static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();

@@ -414,6 +414,38 @@ public class DialogsTests
     }
 
     [AvaloniaFact]
+    public async Task GenerateRenameScriptPastTheFreeCapShowsTheCapDialogAndWritesNothing()
+    {
+        using var temp = new TempFolder();
+        EngineDataPaths.RootOverride = temp.Path;
+        try
+        {
+            ConfigStore.Load(null);
+            var (window, main) = _StartMainWindow();
+            main.FilterChainViewModel.AddStep(new UpperNameTestFilter());
+            await main.RenameListViewModel.AddPathsAsync([.. Enumerable.Range(1, 21).Select(i => temp.File($"files/f{i}.txt"))]);
+            int capShown = 0;
+            main.RenameListViewModel.ShowFreeGoCapAsync = () =>
+            {
+                capShown++;
+                return Task.FromResult(FreeGoCapChoice.Dismiss);
+            };
+
+            await main.GenerateRenameScriptCommand.ExecuteAsync(null);
+
+            Assert.Equal(1, capShown);
+            Assert.Contains("21 were asked", main.RenameListViewModel.StatusText);
+            Assert.Empty(window.OwnedWindows);
+            window.Close();
+        }
+        finally
+        {
+            EngineDataPaths.RootOverride = null;
+            ConfigStore.Reset();
+        }
+    }
+
+    [AvaloniaFact]
     public void ImportSamplesFromThePresetsDialogAddsTheChosenSampleAndKeepsAnExistingName()
     {
         using var temp = new TempFolder();

@@ -194,6 +194,30 @@ public sealed class FileListViewModelTests : IDisposable
         Assert.True(vm.CanGoUp);
     }
 
+    [Fact]
+    public void TheShellStandInHandsALinkToXdgOpenAndOnlyCallersThatShowAFailureGetItThrown()
+    {
+        string? path = Environment.GetEnvironmentVariable("PATH");
+        string bin = Directory.CreateDirectory(Path.Combine(_temp.Path, "bin")).FullName;
+        try
+        {
+            Environment.SetEnvironmentVariable("PATH", bin); // no xdg-open
+            new LinuxFileShellOpener().OpenWithDefaultApp("https://example.com/");
+            Assert.Contains("xdg-open is not available", Assert.Throws<InvalidOperationException>(
+                () => new LinuxFileShellOpener(reportFailures: true).OpenWithDefaultApp("https://example.com/")).Message);
+
+            string xdgOpen = _temp.File("bin/xdg-open", $"#!/bin/sh\necho \"$1\" > '{_temp.Path}/opened'\nexit 3\n");
+            File.SetUnixFileMode(xdgOpen, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            Assert.Contains("exited with code 3", Assert.Throws<InvalidOperationException>(
+                () => new LinuxFileShellOpener(reportFailures: true).OpenWithDefaultApp("https://example.com/")).Message);
+            Assert.Equal("https://example.com/", File.ReadAllText(Path.Combine(_temp.Path, "opened")).Trim());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
+    }
+
     private sealed class RecordingClipboard : ITextClipboard
     {
         public string? Text { get; private set; }

@@ -65,6 +65,29 @@ public class MainWindowStartupTests
         second.Close();
     }
 
+    [AvaloniaFact]
+    public async Task TheGeoNamesLookupAsksTheAddressWithTheUserNameAndLanguageOfTheSettings()
+    {
+        using var temp = new DataRoot();
+        int port = Metadata.GeoNamesClientTests.FreePort();
+        using var listener = new System.Net.HttpListener { Prefixes = { $"http://127.0.0.1:{port}/" } };
+        listener.Start();
+        ConfigStore.Load(null);
+        (ConfigStore.Options.GeoNamesBaseUrl, ConfigStore.Options.GeoNamesUsername, ConfigStore.Options.GeoNamesLanguage) = ($"http://127.0.0.1:{port}", "tester", "de");
+        var window = UiApp.CreateMainWindow([]);
+        var viewModel = (MainWindowViewModel)window.DataContext!;
+        await viewModel.RenameListViewModel.AddPathsAsync([temp.File("a.jpg")]);
+
+        var lookup = Task.Run(() => viewModel.RenameListViewModel.List.Items[0].AttachedGeoNamesLookup.FindNearby(48.8584, 2.2945, null, null));
+        var request = await listener.GetContextAsync().WaitAsync(TimeSpan.FromSeconds(20));
+        request.Response.Close();
+
+        Assert.Equal("/findNearbyPlaceNameJSON", request.Request.Url!.AbsolutePath);
+        Assert.Contains("username=tester&lang=de", request.Request.Url.Query);
+        await Assert.ThrowsAnyAsync<Exception>(() => lookup); // the empty answer is no place
+        window.Close();
+    }
+
     [Fact]
     public void ConfigWithoutAValueIsReportedAndExitsWithOne()
     {

@@ -25,7 +25,7 @@ internal sealed class HelpHost(string? helpDirectory = null, Action<string>? ope
 
         try
         {
-            (open ?? FileShellOpener.CreateDefault().OpenWithDefaultApp)(hash < 0 ? path : new Uri(path).AbsoluteUri + helpFileName[hash..]);
+            (open ?? FileShellOpener.CreateDefault(reportFailures: true).OpenWithDefaultApp)(hash < 0 ? path : new Uri(path).AbsoluteUri + helpFileName[hash..]);
             return true;
         }
         catch (InvalidOperationException)

@@ -36,7 +36,7 @@ public sealed partial class FileListViewModel : ViewModelBase
     public FileListViewModel(string? seedFolder, IFileShellOperations? operations, IFileShellOpener? opener, ITextClipboard? clipboard)
     {
         _operations = operations ?? FileShellOperations.CreateDefault();
-        _opener = opener ?? FileShellOpener.CreateDefault();
+        _opener = opener ?? FileShellOpener.CreateDefault(reportFailures: true);
         _clipboard = clipboard ?? new DesktopTextClipboard();
 
         string? remembered = ConfigStore.FileList?.Mask;

@@ -224,7 +224,7 @@ public sealed partial class MainWindowViewModel
   {
     try
     {
-      FileShellOpener.CreateDefault().OpenWithDefaultApp(url);
+      FileShellOpener.CreateDefault(reportFailures: true).OpenWithDefaultApp(url);
     }
     catch (Exception ex)
     {
@@ -247,7 +247,7 @@ public sealed partial class MainWindowViewModel
       return;
     }
 
-    if (_Owner() is not { } owner)
+    if (!await RenameListViewModel.IsCommitAllowedAsync(renames.Count).ConfigureAwait(true) || _Owner() is not { } owner)
       return;
     bool windows = OperatingSystem.IsWindows();
     var file = await owner.StorageProvider.SaveFilePickerAsync(new FilePickerSaveOptions

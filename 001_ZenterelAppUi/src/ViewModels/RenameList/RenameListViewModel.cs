@@ -283,15 +283,8 @@ public sealed partial class RenameListViewModel : ObservableObject
             return;
         }
 
-        if (!EntitlementProvider().IsCommitAllowed(dryRun: false, RenameCommitCapMode.Capped, count))
+        if (!await IsCommitAllowedAsync(count).ConfigureAwait(true))
         {
-            StatusText = $"A Free license renames up to 20 items in one GO; {count} were asked. Nothing was renamed.";
-            FreeGoCapChoice choice = ShowFreeGoCapAsync is null ? FreeGoCapChoice.Dismiss : await ShowFreeGoCapAsync().ConfigureAwait(true);
-            if (choice == FreeGoCapChoice.UnlockPro && ShowUnlockProAsync is not null)
-            {
-                await ShowUnlockProAsync().ConfigureAwait(true);
-            }
-
             return;
         }
 
@@ -322,6 +315,25 @@ public sealed partial class RenameListViewModel : ObservableObject
 
         _SyncRows();
         StatusText = $"GO: {result.Successes} renamed, {result.Errors} error(s)" + (result.LogId is null ? "." : " (in the rename log).");
+    }
+
+    /// <summary>GO's licence check for <paramref name="count"/> renames (also a rename script's): past the Free cap,
+    /// the status text and the Free cap dialog, and false.</summary>
+    public async Task<bool> IsCommitAllowedAsync(int count)
+    {
+        if (EntitlementProvider().IsCommitAllowed(dryRun: false, RenameCommitCapMode.Capped, count))
+        {
+            return true;
+        }
+
+        StatusText = $"A Free license renames up to 20 items in one GO; {count} were asked. Nothing was renamed.";
+        FreeGoCapChoice choice = ShowFreeGoCapAsync is null ? FreeGoCapChoice.Dismiss : await ShowFreeGoCapAsync().ConfigureAwait(true);
+        if (choice == FreeGoCapChoice.UnlockPro && ShowUnlockProAsync is not null)
+        {
+            await ShowUnlockProAsync().ConfigureAwait(true);
+        }
+
+        return false;
     }
 
     /// <summary>Puts back what the last GO did and previews again.</summary>
