@@ -1,10 +1,14 @@
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
 using Avalonia.Threading;
+using Avalonia.VisualTree;
 
 using Zenterel.App.Ui;
 using UiApp = Zenterel.App.Ui.App;
+using Zenterel.App.Ui.ViewModels.FilterPalette;
 using Zenterel.App.Ui.ViewModels.MainWindow;
 using Zenterel.Engine.Config;
 using Zenterel.Tests.Engine;
@@ -49,10 +53,11 @@ public class MainWindowStartupTests
     }
 
     [AvaloniaFact]
-    public void WindowAndPaneLayoutComeBackOnTheNextStart()
+    public void WindowPaneLayoutAndTheLastFolderComeBackOnTheNextStart()
     {
         using var temp = new DataRoot();
-        var first = _Start(temp, []);
+        string folder = Path.GetDirectoryName(temp.File("pics/a.jpg"))!;
+        var first = _Start(temp, [folder]);
         first.Width = 1000;
         first.GetPaneGrids()[1].ColumnDefinitions[0].Width = new GridLength(3, GridUnitType.Star);
         first.UpdateLayout();
@@ -62,7 +67,31 @@ public class MainWindowStartupTests
         var second = _Start(temp, []);
         Assert.Equal(1000, second.Width);
         Assert.Equal(new GridLength(3, GridUnitType.Star), second.GetPaneGrids()[1].ColumnDefinitions[0].Width);
+        Assert.Equal(folder, ((MainWindowViewModel)second.DataContext!).FileListViewModel.CurrentPath);
         second.Close();
+    }
+
+    [AvaloniaFact]
+    public void AFilterDraggedFromThePaletteOntoTheChainIsAdded()
+    {
+        using var temp = new DataRoot();
+        var window = _Start(temp, []);
+        var group = window.GetVisualDescendants().OfType<TreeViewItem>().First();
+        group.IsExpanded = true;
+        Dispatcher.UIThread.RunJobs();
+        var entry = group.GetVisualDescendants().OfType<TreeViewItem>().First();
+        var steps = window.GetVisualDescendants().OfType<ListBox>().First(list => list.Name == "StepsList");
+        Point from = entry.TranslatePoint(new Point(20, 8), window)!.Value, to = steps.TranslatePoint(new Point(40, 40), window)!.Value;
+
+        window.MouseDown(from, MouseButton.Left);
+        for (var step = 1; step <= 10; step++)
+            window.MouseMove(from + (to - from) * (step / 10.0), RawInputModifiers.LeftMouseButton);
+        window.MouseUp(to, MouseButton.Left);
+        Dispatcher.UIThread.RunJobs();
+
+        var chain = ((MainWindowViewModel)window.DataContext!).FilterChainViewModel;
+        Assert.Equal(((FilterPaletteEntry)entry.DataContext!).FilterClass, Assert.Single(chain.Steps).Filter.GetType());
+        window.Close();
     }
 
     [Fact]

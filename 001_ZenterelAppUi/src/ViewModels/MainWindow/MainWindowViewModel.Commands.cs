@@ -70,7 +70,7 @@ public sealed partial class MainWindowViewModel
       if (await dialog.ShowDialog<UpdateAvailableDialogResult?>(owner).ConfigureAwait(true) == UpdateAvailableDialogResult.Skip)
       {
         ConfigStore.Update.SkippedVersion = available.RemoteVersion;
-        _SaveConfig();
+        SaveConfig();
       }
     }
     else if (result is UpdateCheckResult.StoreManaged)
@@ -79,7 +79,7 @@ public sealed partial class MainWindowViewModel
     }
   }
 
-  private void _SaveConfig()
+  internal void SaveConfig()
   {
     try
     {
@@ -315,7 +315,7 @@ public sealed partial class MainWindowViewModel
           .ShowDialog<bool>(owner).ConfigureAwait(true))
       return;
     ConfigStore.Reset();
-    _SaveConfig();
+    SaveConfig();
     StatusHint = StyledTextDisplay.FromRuns(new StyledTextRun("The settings are back to their defaults."));
   }
 }

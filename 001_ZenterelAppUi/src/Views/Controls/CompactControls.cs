@@ -1,5 +1,6 @@
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Layout;
 
 namespace Zenterel.App.Ui.Views.Controls;
 
@@ -19,7 +20,8 @@ public class CompactRadioButton : RadioButton
   public CompactRadioButton() => MinHeight = 0;
 }
 
-/// <summary>A NumericUpDown with a smaller minimum height, for dense dialogs.</summary>
+/// <summary>A NumericUpDown with a smaller minimum height and no spinner buttons (which would fill the narrow widths the
+/// views give it), for dense dialogs; the Up and Down keys still step the value.</summary>
 public class CompactNumericUpDown : NumericUpDown
 {
   protected override Type StyleKeyOverride => typeof(NumericUpDown);
@@ -28,5 +30,7 @@ public class CompactNumericUpDown : NumericUpDown
   {
     MinHeight = 0;
     Padding = new Thickness(6, 2);
+    ShowButtonSpinner = false;
+    VerticalContentAlignment = VerticalAlignment.Center;
   }
 }

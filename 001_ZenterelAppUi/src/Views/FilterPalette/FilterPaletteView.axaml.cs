@@ -1,5 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Input;
+using Avalonia.Interactivity;
 using Avalonia.VisualTree;
 using Zenterel.App.Ui.ViewModels.FilterPalette;
 
@@ -18,6 +19,8 @@ public partial class FilterPaletteView : UserControl
     {
         InitializeComponent();
         _drag = new PendingDrag(this, 6);
+        // The tree's selection handles the press, so the drag start listens to handled presses too.
+        PaletteTree.AddHandler(PointerPressedEvent, _OnPalettePointerPressed, RoutingStrategies.Tunnel, handledEventsToo: true);
     }
 
     private void _OnPaletteDoubleTapped(object? sender, TappedEventArgs e)

@@ -9,7 +9,7 @@ namespace Zenterel.App.Ui.Views.MainWindow;
 
 /// <summary>
 /// The main window: menu, toolbar, the five panes in splitter grids (File List | Rename List over
-/// Filter Palette | Filter Chain | Filter Editor) and the status bar. Its layout is saved on close.
+/// Filter Palette | Filter Chain | Filter Editor) and the status bar. Its layout and the settings are saved on close.
 /// </summary>
 public partial class MainWindow : Window
 {
@@ -20,7 +20,11 @@ public partial class MainWindow : Window
   {
     InitializeComponent();
     Opened += _OnOpened;
-    Closing += (_, _) => UiSessionPersistence.Save(this, GetPaneGrids());
+    Closing += (_, _) =>
+    {
+      UiSessionPersistence.Save(this, GetPaneGrids());
+      (DataContext as ViewModels.MainWindow.MainWindowViewModel)?.SaveConfig(); // with the last folder the File List opened
+    };
   }
 
   /// <summary>The rich status hint (bound to the view model's StatusHint) shown at the status bar's right.</summary>

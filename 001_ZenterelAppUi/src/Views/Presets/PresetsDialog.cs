@@ -19,7 +19,7 @@ public class PresetsDialog : Window
   {
     _chain = chain;
     Title = "Presets";
-    Width = 420;
+    Width = 600;
     SizeToContent = SizeToContent.Height;
     ShowInTaskbar = false;
     WindowStartupLocation = WindowStartupLocation.CenterOwner;
