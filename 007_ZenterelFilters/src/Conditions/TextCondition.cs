@@ -39,7 +39,7 @@ public sealed record TextCondition(string Value, TextConditionTest Test, string 
 {
     internal override Func<RenameItem, bool> Compile()
     {
-        Formatter value = FormatStringCompiler.CompileOrLiteral(Value);
+        Formatter value = FormatStringCompiler.CompileOrFail(Value);
         Formatter compare = FormatStringCompiler.CompileOrLiteral(Compare);
         StringComparison comparison = CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
         TextConditionTest test = Test;

@@ -20,7 +20,7 @@ public sealed record FormatterFilter(FilterTarget Target, FormatterOptions Optio
 
     public override string Type => "Formatter";
 
-    protected override void _Setup() => _template = FormatStringCompiler.CompileOrLiteral(Options.Template);
+    protected override void _Setup() => _template = FormatStringCompiler.CompileOrFail(Options.Template);
 
     protected override string Transform(string text, RenameItem item) =>
         string.IsNullOrEmpty(Options.Template) ? text : _template(item);

@@ -24,7 +24,7 @@ public sealed record InserterFilter(FilterTarget Target, InserterOptions Options
 
     public override string Type => "Inserter";
 
-    protected override void _Setup() => _text = FormatStringCompiler.CompileOrLiteral(Options.Text);
+    protected override void _Setup() => _text = FormatStringCompiler.CompileOrFail(Options.Text);
 
     protected override string Transform(string text, RenameItem item)
     {

@@ -110,6 +110,11 @@ public class TextFiltersReplaceFormatMiscTests
 
         Assert.Equal("mp3 - song.mp3", Run("song.mp3", new FormatterFilter(s_Name, new FormatterOptions("<file-extension> - <file-name>"), StringApplyScope.Whole)));
         Assert.Equal("song.mp3", Run("song.mp3", new FormatterFilter(s_Name, new FormatterOptions(""), StringApplyScope.Whole)));
+
+        List<RenameItem> halfTyped = Items("song.mp3");
+        FilterTestFiles.Run(halfTyped, new FormatterFilter(s_Name, new FormatterOptions("_<file-"), StringApplyScope.Whole));
+        Assert.Contains("Token '<file-' is not closed with '>'", halfTyped[0].PreviewError?.DisplayMessage);
+        Assert.Equal("a_<file-.mp3", Run("song.mp3", Replacer("song", "a_<file-")));
     }
 
     [Fact]

@@ -78,6 +78,13 @@ public static class FormatStringCompiler
     }
 
     /// <summary>
+    /// For text its editor checks strictly: like <see cref="CompileOrLiteral"/>, but text that does not compile fails
+    /// each item with the message the editor shows.
+    /// </summary>
+    internal static Formatter CompileOrFail(string? text) =>
+        Validate(text, FormatStringValidationMode.Strict) is { } error ? _ => throw new FormatStringException(error) : CompileOrLiteral(text);
+
+    /// <summary>
     /// What a format-string editor shows for <paramref name="text"/> under <paramref name="mode"/>: null when the text is
     /// fine, otherwise the message.
     /// <list type="bullet">
