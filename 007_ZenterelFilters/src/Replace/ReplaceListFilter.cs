@@ -30,7 +30,7 @@ public sealed record ReplaceListFilter(FilterTarget Target, ReplaceListOptions O
             .Select(entry =>
             {
                 (Regex? regex, string? error) = Options.Match.TryToRegex(entry.Search);
-                return (regex, error, FormatStringCompiler.CompileOrLiteral(entry.Replace));
+                return (regex, error, FormatStringCompiler.CompileOrFail(entry.Replace));
             })];
 
     protected override string Transform(string text, RenameItem item)
