@@ -16,7 +16,7 @@ using Zenterel.Utils;
 namespace Zenterel.Metadata.Image;
 
 /// <summary>The pixel size and EXIF values of one image file, read in one pass.</summary>
-public sealed record ImageFileSnapshot(ImageProperties Image, ExifData? Exif);
+public sealed record ImageFileSnapshot(ImageProperties Image, ExifData Exif);
 
 /// <summary>Reads image size and EXIF values with MetadataExtractor (camera file numbers from Canon/Nikon maker notes).</summary>
 public static class ImageFileReader
@@ -65,14 +65,14 @@ public static class ImageFileReader
         return new ImageProperties();
     }
 
-    private static ExifData? _ReadExif(IReadOnlyList<MetadataExtractor.Directory> directories)
+    private static ExifData _ReadExif(IReadOnlyList<MetadataExtractor.Directory> directories)
     {
         ExifIfd0Directory? ifd0 = directories.OfType<ExifIfd0Directory>().FirstOrDefault();
         ExifSubIfdDirectory? sub = directories.OfType<ExifSubIfdDirectory>().FirstOrDefault();
         GpsDirectory? gps = directories.OfType<GpsDirectory>().FirstOrDefault();
         if (ifd0 is null && sub is null && gps is null)
         {
-            return null;
+            return new ExifData();
         }
 
         GeoLocation? location = gps?.GetGeoLocation();

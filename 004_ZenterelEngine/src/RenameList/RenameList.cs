@@ -396,6 +396,7 @@ public sealed class RenameList
         _includedKeys.Remove(NormalizePathKey(prior.FullPath));
         _includedKeys.Add(NormalizePathKey(path));
         item.Original = fresh;
+        item.ClearMetadataCaches();
         item.ResetState();
     }
 

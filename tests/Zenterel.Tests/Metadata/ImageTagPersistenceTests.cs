@@ -87,10 +87,10 @@ public class ImageTagPersistenceTests
     {
         using var files = new SampleFiles();
         // Canon EOS 20D FileInfo: words 1 and 2 pack folder 123, file 4567.
-        string canon = files.Write("canon.jpg", _JpegWithMakerNote("Canon", "Canon EOS 20D", at =>
+        string canon = files.Write("canon.jpg", JpegWithMakerNote("Canon", "Canon EOS 20D", at =>
             [.. _Ifd(0x0093, 3, 3, BitConverter.GetBytes(at + 18)), 0, 0, .. BitConverter.GetBytes((ushort)7889), .. BitConverter.GetBytes((ushort)215)]));
         // Nikon type 2: its own TIFF header; FileInfo bytes 6-7 folder 100, bytes 8-9 file 1234.
-        string nikon = files.Write("nikon.jpg", _JpegWithMakerNote("NIKON CORPORATION", "NIKON D750", _ =>
+        string nikon = files.Write("nikon.jpg", JpegWithMakerNote("NIKON CORPORATION", "NIKON D750", _ =>
             [.. "Nikon\0"u8, 2, 0x10, 0, 0, .. "II*\0"u8, 8, 0, 0, 0, .. _Ifd(0x00B8, 7, 10, BitConverter.GetBytes(26)),
              .. "0100"u8, 0, 0, 100, 0, 0xD2, 0x04]));
 
@@ -103,7 +103,7 @@ public class ImageTagPersistenceTests
         [1, 0, .. BitConverter.GetBytes(tag), .. BitConverter.GetBytes(type), .. BitConverter.GetBytes(count), .. value, 0, 0, 0, 0];
 
     // A JPEG whose EXIF has Make, Model and a maker note built for its offset from the TIFF header.
-    private static byte[] _JpegWithMakerNote(string make, string model, Func<int, byte[]> makerNoteAt)
+    internal static byte[] JpegWithMakerNote(string make, string model, Func<int, byte[]> makerNoteAt)
     {
         byte[] makeBytes = Encoding.ASCII.GetBytes(make + "\0"), modelBytes = Encoding.ASCII.GetBytes(model + "\0");
         int makeAt = 68, modelAt = makeAt + makeBytes.Length, noteAt = modelAt + modelBytes.Length;

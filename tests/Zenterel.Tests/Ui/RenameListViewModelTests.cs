@@ -1,15 +1,27 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
 using Zenterel.App.Ui.ViewModels.About;
 using Zenterel.App.Ui.ViewModels.RenameList;
+using Zenterel.App.Ui.Views.RenameList;
 using Zenterel.Engine.Config;
 using Zenterel.Engine.License;
 using Zenterel.Engine.RenameList;
 using Zenterel.Filters;
+using Zenterel.Filters.Audio;
+using Zenterel.Filters.Formatting;
+using Zenterel.Metadata.Audio;
+using Zenterel.Metadata.Audio.Tags;
 using Zenterel.Metadata.GeoNames;
 using Zenterel.Models.Config;
 using Zenterel.Models.Filters;
 using Zenterel.Models.Rename;
 using Zenterel.Models.RenameList;
 using Zenterel.Models.RenameList.Fields.JpegComment;
+using Zenterel.Models.RenameList.Fields.RiffInfo;
+using Zenterel.Models.Tags.Audio;
+using Zenterel.Tests.Metadata;
 
 namespace Zenterel.Tests.Ui;
 
@@ -223,5 +235,66 @@ public sealed class RenameListViewModelTests : IDisposable
         await _viewModel.GoAsync();
         Assert.True(File.Exists(file));
         Assert.Equal(2, _viewModel.Log.List().Count);
+    }
+
+    private static RenameListField _RiffTitle => RenameListFieldCatalog.All.Single(f => f is { GroupId: RiffInfoRenameListFields.Group, PropertyKey: "INAM" });
+
+    /// <summary>A WAV whose RIFF INFO title is <paramref name="title"/>.</summary>
+    private string _Wav(string name, string title)
+    {
+        string path = _File(name, SampleFiles.Wav());
+        AudioTagOverlay before = TagLibFileAccess.Read(path).Overlay, tagged = before.Clone();
+        tagged.SetField(AudioTagBlockKind.RiffInfo, "INAM", title);
+        AudioTagPersistence.Apply(path, before, tagged);
+        return path;
+    }
+
+    [AvaloniaFact]
+    public async Task Every_catalog_field_makes_a_column_and_the_RIFF_INFO_title_shows_in_its_cell()
+    {
+        await _viewModel.AddPathsAsync([_Wav("song.wav", "Wav Title")]);
+        var window = new Window { Width = 1600, Height = 400, Content = new RenameListView { DataContext = _viewModel } };
+        window.Show();
+
+        _viewModel.ApplyColumns([new(_RiffTitle.OriginalKey), .. RenameListFieldCatalog.All.SelectMany(f => new[] { f.OriginalKey, f.PreviewKey })
+            .Where(k => k != _RiffTitle.OriginalKey).Select(k => new RenameListVisibleColumn(k))]);
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.Equal(4 + 2 * RenameListFieldCatalog.All.Count, window.GetVisualDescendants().OfType<DataGrid>().Single().Columns.Count);
+        Assert.Contains(window.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == "Wav Title");
+        window.Close();
+    }
+
+    [Fact]
+    public async Task A_read_only_EXIF_column_loads_the_EXIF_it_reads()
+    {
+        await _viewModel.AddPathsAsync([_File("canon.jpg", ImageTagPersistenceTests.JpegWithMakerNote("Canon", "Canon EOS 20D", _ => []))]);
+        RenameListField make = RenameListFieldCatalog.All.Single(f => f.DisplayName == "Camera Make");
+
+        Assert.Equal("Canon", _viewModel.Items[0][RenameListRowViewModel.ColumnId(make.OriginalKey)]);
+    }
+
+    [Fact]
+    public async Task After_a_GO_that_writes_a_tag_the_tag_column_and_the_Tag_Remover_read_the_file_again()
+    {
+        await _viewModel.AddPathsAsync([_Wav("song.wav", "Old")]);
+        RenameListRowViewModel row = _viewModel.Items[0];
+        row[RenameListRowViewModel.ColumnId(_RiffTitle.PreviewKey)] = "New";
+        await _viewModel.GoAsync();
+
+        Assert.Equal("New", row[RenameListRowViewModel.ColumnId(_RiffTitle.OriginalKey)]);
+        _viewModel.ApplyChain(new([new FilterChainStep(true, new TagRemoverFilter(new TagRemoverOptions(false, [AudioTagBlockKind.RiffInfo])))]));
+        Assert.Equal(1, _viewModel.ChangeCount);
+    }
+
+    [Fact]
+    public async Task Image_size_tokens_on_a_PNG_without_EXIF_give_its_size()
+    {
+        await _viewModel.AddPathsAsync([_File("plain.png", SampleFiles.Png())]);
+
+        _viewModel.ApplyChain(new([new FilterChainStep(true,
+            new FormatterFilter(new FileNameTarget(), new FormatterOptions("<image-width>x<image-height>"), StringApplyScope.Whole))]));
+
+        Assert.Equal("1x1.png", _viewModel.Items[0].NewName);
     }
 }

@@ -50,12 +50,12 @@ public sealed partial class RenameListRowViewModel : ObservableObject
     [ObservableProperty]
     private string _message = "";
 
-    /// <summary>Column id of a field key, as the view binds it: "Group|Property|O" or "…|P".</summary>
-    public static string ColumnId(RenameListFieldKey key) => $"{key.GroupId}|{key.PropertyKey}|{(key.IsPreview ? "P" : "O")}";
+    /// <summary>Column id of a field key, as the view binds it: "Group|Property|O" or "…|P" (a space as '+': a binding path ends an indexer argument at one).</summary>
+    public static string ColumnId(RenameListFieldKey key) => $"{key.GroupId}|{key.PropertyKey}|{(key.IsPreview ? "P" : "O")}".Replace(' ', '+');
 
     public static RenameListFieldKey KeyOf(string columnId)
     {
-        string[] parts = columnId.Split('|');
+        string[] parts = columnId.Replace('+', ' ').Split('|');
         return new RenameListFieldKey(parts[0], parts[1], parts[2] == "P");
     }
 
@@ -88,6 +88,10 @@ public sealed partial class RenameListRowViewModel : ObservableObject
                 {
                     return value;
                 }
+            }
+            else if (field.MetadataRequirement.HasFlag(RenameListMetadataRequirement.ImageProperties))
+            {
+                RenameItem.EnsureImagePropertiesLoaded();
             }
 
             return field.Resolve(key.IsPreview ? RenameItem.Preview : RenameItem.Original);
