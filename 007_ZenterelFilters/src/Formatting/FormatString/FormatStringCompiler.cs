@@ -81,8 +81,19 @@ public static class FormatStringCompiler
     /// For text its editor checks strictly: like <see cref="CompileOrLiteral"/>, but text that does not compile fails
     /// each item with the message the editor shows.
     /// </summary>
-    internal static Formatter CompileOrFail(string? text) =>
-        Validate(text, FormatStringValidationMode.Strict) is { } error ? _ => throw new FormatStringException(error) : CompileOrLiteral(text);
+    internal static Formatter CompileOrFail(string? text)
+    {
+        if (string.IsNullOrEmpty(text))
+            return EmptyFormatter;
+        try
+        {
+            return Compile(text);
+        }
+        catch (FormatStringException error)
+        {
+            return _ => throw new FormatStringException(error.Message);
+        }
+    }
 
     /// <summary>
     /// What a format-string editor shows for <paramref name="text"/> under <paramref name="mode"/>: null when the text is
