@@ -11,6 +11,7 @@ using Zenterel.App.Ui.Services.Update;
 using Zenterel.App.Ui.ViewModels;
 using Zenterel.App.Ui.ViewModels.MainWindow;
 using Zenterel.App.Ui.Views.Controls;
+using Zenterel.App.Ui.Views.FileList;
 using Zenterel.App.Ui.Views.GridColumnSizing;
 using Zenterel.App.Ui.Views.MainWindow;
 using Zenterel.Engine.Presets;
@@ -35,6 +36,7 @@ public class App : Application
   {
     AvaloniaXamlLoader.Load(this);
     AppChromeFonts.AddResources(Resources);
+    FileListIconTemplates.AddDialogIconsTo(Resources);
   }
 
   public override void OnFrameworkInitializationCompleted()

@@ -1,15 +1,19 @@
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
+using Avalonia.VisualTree;
 
 using Zenterel.App.Ui.Services.FileList;
 using Zenterel.App.Ui.Services.Shell;
+using Zenterel.App.Ui.Services.Update;
 using Zenterel.App.Ui.ViewModels.About;
 using Zenterel.App.Ui.ViewModels.ConsoleCommand;
 using Zenterel.App.Ui.ViewModels.LogDialog;
 using Zenterel.App.Ui.ViewModels.MainWindow;
 using Zenterel.App.Ui.ViewModels.Migration;
 using Zenterel.App.Ui.ViewModels.Options;
+using Zenterel.App.Ui.ViewModels.Update;
 using Zenterel.App.Ui.Views.About;
 using Zenterel.App.Ui.Views.ConsoleCommand;
 using Zenterel.App.Ui.Views.Controls;
@@ -81,6 +85,11 @@ public class DialogsTests
         var viewModel = new UnlockProDialogViewModel(service, new LinuxFileShellOpener(), clipboard, pickLicenseFileAsync: () => Task.FromResult<string?>(file));
         var dialog = new UnlockProDialog(viewModel);
         dialog.Show();
+        // The copy/check icons and the help bulb come from the application's resources.
+        var icons = dialog.FindControl<Button>("CopyMachineCodeButton")!.GetVisualDescendants().Where(c => c.GetType() == typeof(TemplatedControl)).ToList();
+        Assert.Equal(2, icons.Count);
+        Assert.All(icons, icon => Assert.NotNull(((TemplatedControl)icon).Template));
+        Assert.NotNull(dialog.GetVisualDescendants().OfType<Avalonia.Controls.Shapes.Path>().Single(path => path.Parent is Canvas).Data);
 
         await viewModel.OpenLicenseFileCommand.ExecuteAsync(null);
         Assert.Equal(UnlockProDialogViewModel.NotAcceptedMessage, viewModel.ErrorMessage);
@@ -289,6 +298,22 @@ public class DialogsTests
             EngineDataPaths.RootOverride = null;
             ConfigStore.Reset();
         }
+    }
+
+    [AvaloniaFact]
+    public async Task ChocolateyUpdateCopyPutsTheCommandOnTheClipboardAndShowsTheTickInPlaceOfTheCopyIcon()
+    {
+        var clipboard = new FakeClipboard();
+        var viewModel = new UpdateAvailableDialogViewModel(InstallBucket.Chocolatey, "1.0.0", "2.0.0", new LinuxFileShellOpener(), clipboard);
+        var dialog = new UpdateAvailableDialog(viewModel);
+        dialog.Show();
+
+        await viewModel.CopyCommand.ExecuteAsync(null);
+        Dispatcher.UIThread.RunJobs();
+        var icons = dialog.FindControl<Button>("CopyCommandButton")!.GetVisualDescendants().Where(c => c.GetType() == typeof(TemplatedControl));
+        Assert.Equal(UpdateAvailableDialogViewModel.ChocolateyUpgradeCommand, clipboard.Text);
+        Assert.Equal([false, true], icons.Select(icon => icon.IsVisible));
+        dialog.Close();
     }
 
     private static int _FreePort()

@@ -116,9 +116,19 @@ public partial class FileListView : UserControl
   private static Panel CreateThumbnailsPanel() => new VirtualizingWrapPanel { ItemWidth = 124, ItemHeight = 140 };
 }
 
-/// <summary>The icon templates the File List looks up by key (exclude masks and the quick filters), drawn in the chrome's foreground.</summary>
+/// <summary>The icon templates the File List looks up by key (exclude masks and the quick filters), drawn in the chrome's foreground;
+/// also the dialogs' copy and check icons and help bulb, which the application's resources hold for every window.</summary>
 internal static class FileListIconTemplates
 {
+  public static void AddDialogIconsTo(IResourceDictionary resources)
+  {
+    resources["CopyIconTemplate"] = _Icon("M8,7 L20,7 L20,21 L8,21 Z M4,17 L4,3 L16,3 L16,7");
+    resources["CheckIconTemplate"] = _Icon("M4,12.5 L9.5,18 L20,6");
+    resources["FilterEditorBulbGeometry"] = Geometry.Parse(
+      "M8,1 C5.2,1 3,3.2 3,6 C3,7.9 4.1,9.1 5.5,10.2 L5.5,12 L10.5,12 L10.5,10.2 C11.9,9.1 13,7.9 13,6 C13,3.2 10.8,1 8,1 Z " +
+      "M5.8,12.8 L10.2,12.8 L10.2,13.8 L5.8,13.8 Z M6.6,14.4 L9.4,14.4 C9.4,15.2 8.8,15.6 8,15.6 C7.2,15.6 6.6,15.2 6.6,14.4 Z");
+  }
+
   public static void AddTo(IResourceDictionary resources)
   {
     resources["ExcludeMasksIconTemplate"] = _Icon("M3,12 a9,9 0 1 0 18,0 a9,9 0 1 0 -18,0 M5.6,5.6 L18.4,18.4");
