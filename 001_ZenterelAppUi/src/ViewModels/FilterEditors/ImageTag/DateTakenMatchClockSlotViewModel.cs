@@ -62,8 +62,7 @@ internal sealed partial class DateTakenMatchClockSlotViewModel : RenameListItemN
         // Look the file up again by path, because the reloaded list can be reordered or no longer
         // hold it. If it is gone, the index becomes -1 but the card keeps its last path and date.
         SetItemIndex(HasFile ? _FindItemIndex(FullPath) : -1);
-        SyncItemIndexLabel();
-        NotifyNavigationChanged();
+        ApplyCurrentItem();
     }
 
     /// <summary>

@@ -63,8 +63,7 @@ internal sealed partial class DateTakenMatchClockSlotViewModel : RenameListItemN
 	{
 		_ReloadRenameItems();
 		SetItemIndex(HasFile ? _FindItemIndex(FullPath) : -1);
-		SyncItemIndexLabel();
-		NotifyNavigationChanged();
+		ApplyCurrentItem();
 	}
 
 	public void Dispose() => _SetThumbnail(null);
