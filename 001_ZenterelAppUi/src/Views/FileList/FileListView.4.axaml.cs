@@ -23,12 +23,19 @@ public partial class FileListView : UserControl
 
         DataContextChanged += (_, _) =>
         {
+            if (_subscribedViewModel != null)
+                _subscribedViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+
+            _subscribedViewModel = DataContext as FileListViewModel;
+
             if (DataContext is FileListViewModel vm)
             {
                 vm.PropertyChanged += OnViewModelPropertyChanged;
             }
         };
     }
+
+    private FileListViewModel? _subscribedViewModel;
 
     private FileListViewModel? ViewModel => DataContext as FileListViewModel;
 
