@@ -32,7 +32,9 @@ internal static class ShellVerbZenterelLauncher {
             return false;
         }
 
-        NativeMethods.AllowSetForegroundWindow(process.Id);
+        using (process) {
+            NativeMethods.AllowSetForegroundWindow(process.Id);
+        }
 
         return true;
     }
