@@ -185,7 +185,7 @@ public static class ExifPacketIo
     {
         if (originalStars == previewStars) return;
 
-        // Both Windows rating tags (0x4746 and 0x4749 in IFD0) get the same stored value.
+        // Windows rating tags in IFD0: 0x4746 gets the star count, 0x4749 the stored (percent) value.
         var original0 = (ExifTag)(100000 + 0x4746);
         var wmp0 = (ExifTag)(100000 + 0x4749);
         if (previewStars is null or 0)
@@ -196,7 +196,7 @@ public static class ExifPacketIo
         else
         {
             var storedTag = (ushort)WindowsPhotoRating.ToStored(previewStars.Value);
-            image.Properties.Set(original0, storedTag);
+            image.Properties.Set(original0, (ushort)previewStars.Value);
             image.Properties.Set(wmp0, storedTag);
         }
     }
@@ -334,9 +334,8 @@ public static class ExifPacketIo
     private static int? _ReadMappedInteger(ExifLibrary.ImageFile image, ExifLibrary.ExifTag tag, string key)
     {
         var libInt = _ReadInteger(image, tag);
-        return key == nameof(ExifTagBlock.WindowsRating)
-            ? libInt is { } stored ? WindowsPhotoRating.FromStored(stored) : null
-            : libInt;
+        // The Windows rating tag (0x4746) holds the star count; 0 is unrated.
+        return key == nameof(ExifTagBlock.WindowsRating) && libInt is not > 0 ? null : libInt;
     }
 
     private static int? _ReadInteger(ExifLibrary.ImageFile image, ExifLibrary.ExifTag tag)
