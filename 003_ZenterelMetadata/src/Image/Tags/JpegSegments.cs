@@ -218,9 +218,9 @@ public static class JpegSegments
 
         foreach (var segment in segments)
         {
-            if (match(segment))
+            if (!replaced && match(segment))
             {
-                if (!replaced && replacement is { } segmentToUse)
+                if (replacement is { } segmentToUse)
                 {
                     rebuilt.Add(segmentToUse);
                 }
