@@ -27,7 +27,7 @@ public static class PngChunks
 
             var type = Encoding.ASCII.GetString(pngBytes.Slice(offset + 4, 4));
             offset += 8;
-            if (offset + length + 4 > pngBytes.Length)
+            if ((long)offset + length + 4 > pngBytes.Length)
                 throw new InvalidDataException($"Truncated PNG {type} chunk at offset {offset}.");
 
             var data = pngBytes.Slice(offset, length).ToArray();
