@@ -100,9 +100,16 @@ public static class XmpPacketIo
     {
         if (!meta.DoesPropertyExist(schemaNs, name)) return null;
 
-        var textProp = meta.GetLocalizedText(schemaNs, name, null, "x-default");
+        try
+        {
+            var textProp = meta.GetLocalizedText(schemaNs, name, null, "x-default");
 
-        return textProp?.Value.TrimmedOrNull();
+            return textProp?.Value.TrimmedOrNull();
+        }
+        catch (XmpException)
+        {
+            return null;
+        }
     }
 
     /* Walk every array item in the property and join the non-empty ones. Returns null when the
@@ -111,7 +118,16 @@ public static class XmpPacketIo
     {
         if (!meta.DoesPropertyExist(schemaNs, name)) return null;
 
-        var count = meta.CountArrayItems(schemaNs, name);
+        int count;
+
+        try
+        {
+            count = meta.CountArrayItems(schemaNs, name);
+        }
+        catch (XmpException)
+        {
+            return null;
+        }
 
         if (count <= 0) return null;
 
