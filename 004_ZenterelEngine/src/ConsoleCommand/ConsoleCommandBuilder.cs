@@ -83,8 +83,10 @@ public static class ConsoleCommandBuilder
         if (!alwaysQuote && !_NeedsQuotes(value))
             return value;
 
-        // Doubling inner quotes is safe in both cmd.exe and PowerShell contexts.
-        var inner = value.Replace("\"", "\"\"", StringComparison.Ordinal);
+        // Inner quotes are doubled and dollar signs are backtick-escaped, so PowerShell keeps
+        // them literal inside the double-quoted token.
+        var inner = value.Replace("\"", "\"\"", StringComparison.Ordinal)
+            .Replace("$", "`$", StringComparison.Ordinal);
         return "\"" + inner + "\"";
     }
 
