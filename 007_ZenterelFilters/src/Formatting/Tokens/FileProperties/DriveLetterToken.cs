@@ -19,7 +19,7 @@ internal sealed class DriveLetterToken() : IFormatToken
       var root = Path.GetPathRoot(item.Original.DirectoryPath) ?? string.Empty;
       if (root.Length == 0) return string.Empty;
       // UNC root: no drive letter.
-      if (root.StartsWith(@"\\", StringComparison.Ordinal)) return "$";
+      if (root.StartsWith(@"\\", StringComparison.Ordinal)) return string.Empty;
       // The letter is upper-cased, so a root of "c:\" gives "C".
       return char.ToUpperInvariant(root[0]).ToString();
     };
