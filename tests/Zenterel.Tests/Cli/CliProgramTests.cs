@@ -130,5 +130,8 @@ public sealed class CliProgramTests : IDisposable
         Assert.Equal(["/scan dir", "/photos/*.jpg"], parsed.Sources);
         Assert.Equal(new CliArgs(parsed.Sources, "GUI Preset", RenameListAddMode.FilesOnly, true, true, true, true, null,
             LogEventLevel.Information, false, null), parsed);
+        // PowerShell expands $name inside double quotes, so a dollar in a path goes escaped.
+        Assert.EndsWith(" \"/scan `$HOME\"", ConsoleCommandBuilder.Build(new ConsoleCommandRequest("/opt/z/mfrc", "",
+            ["/scan $HOME"], RenameListAddMode.NoSubdirectories, false, false, false, false)));
     }
 }

@@ -2,6 +2,8 @@ using System.Buffers.Binary;
 using System.IO.Hashing;
 using System.Text;
 
+using MetadataExtractor;
+using MetadataExtractor.Formats.Exif;
 using Zenterel.Metadata.Image;
 using Zenterel.Metadata.Image.Tags;
 using Zenterel.Models.Tags.Image;
@@ -14,11 +16,13 @@ public class ImageTagPersistenceTests
     public void JpegExifXmpAndCommentAreWrittenAndReadBack()
     {
         using var files = new SampleFiles();
-        string path = files.Write("photo.jpg", SampleFiles.Jpeg());
+        byte[] jpeg = SampleFiles.Jpeg();
+        string path = files.Write("photo.jpg", [.. jpeg[..2], .. _Com("old"), .. _Com("kept"), .. jpeg[2..]]);
 
         ImageTagOverlay original = ImageTagPersistence.Read(path);
         ImageTagOverlay preview = original.Clone();
         ImageOverlayBlockFieldIo.SetField(preview, ImageTagBlockKind.Exif, ExifTagFields.Artist, "Ann Example");
+        ImageOverlayBlockFieldIo.SetField(preview, ImageTagBlockKind.Exif, ExifTagFields.WindowsRating, "4");
         ImageOverlayBlockFieldIo.SetField(preview, ImageTagBlockKind.Exif, ExifTagFields.DateTaken, "2021-03-04 05:06:07");
         ImageOverlayBlockFieldIo.SetField(preview, ImageTagBlockKind.Xmp, XmpTagFields.Title, "Harbour");
         ImageOverlayBlockFieldIo.SetField(preview, ImageTagBlockKind.JpegComment, "Comment", "shot from the pier");
@@ -28,6 +32,11 @@ public class ImageTagPersistenceTests
         Assert.Equal("Ann Example", reread.Exif?.Artist);
         Assert.Equal("Harbour", XmpTagFields.GetText(reread.Xmp!, XmpTagFields.Title));
         Assert.Equal("shot from the pier", reread.JpegComment?.Comment);
+        // Only the first comment is replaced; the rating tag holds stars, the percent tag the Windows percent.
+        Assert.Equal(["shot from the pier", "kept"], JpegSegments.List(File.ReadAllBytes(path))
+            .Where(segment => segment.Marker == JpegSegments.Com).Select(segment => Encoding.UTF8.GetString(segment.Payload)));
+        var ifd0 = ImageMetadataReader.ReadMetadata(path).OfType<ExifIfd0Directory>().Single();
+        Assert.Equal((4, 4, 75), (reread.Exif?.WindowsRating, ifd0.GetInt32(0x4746), ifd0.GetInt32(0x4749)));
 
         ImageFileSnapshot snapshot = ImageFileReader.Read(path);
         Assert.Equal((1, 1), (snapshot.Image.Width, snapshot.Image.Height));
@@ -97,6 +106,8 @@ public class ImageTagPersistenceTests
         Assert.Equal(("123", "4567"), (ImageFileReader.Read(canon).Exif?.CameraFolderNumber, ImageFileReader.Read(canon).Exif?.CameraFileNumber));
         Assert.Equal(("100", "1234"), (ImageFileReader.Read(nikon).Exif?.CameraFolderNumber, ImageFileReader.Read(nikon).Exif?.CameraFileNumber));
     }
+
+    private static byte[] _Com(string text) => [0xFF, JpegSegments.Com, 0, (byte)(text.Length + 2), .. Encoding.ASCII.GetBytes(text)];
 
     // One little-endian IFD entry (tag, type, count, value or offset) with its count word and a zero next-IFD link.
     private static byte[] _Ifd(ushort tag, ushort type, int count, byte[] value) =>
