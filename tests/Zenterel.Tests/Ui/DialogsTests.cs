@@ -35,7 +35,7 @@ using MainWindow = Zenterel.App.Ui.Views.MainWindow.MainWindow;
 
 namespace Zenterel.Tests.Ui;
 
-/// <summary>The dialogs of issue 16: each opens from the main window's command and does what its view promises.</summary>
+/// <summary>The dialogs: each opens from the main window's command and does what its view promises.</summary>
 [Collection(EngineStaticState.Name)]
 public class DialogsTests
 {

@@ -8,8 +8,6 @@ using Zenterel.Filters.Space;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Space;
 using Zenterel.Filters.Case;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Case;
-// The editors of the metadata filters (issue 14) and those holding a FormatEditor (issue 15): each guard goes when
-// its editors are in the build.
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Formatting;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Misc;
 using Zenterel.App.Ui.ViewModels.FilterEditors.Groups.Replace;

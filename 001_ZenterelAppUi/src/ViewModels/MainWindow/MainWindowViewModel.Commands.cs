@@ -25,7 +25,7 @@ using Zenterel.App.Ui.Services.Update;
 namespace Zenterel.App.Ui.ViewModels.MainWindow;
 
 /// <summary>
-/// Command bodies of the main window's menus; the dialogs are issue 16's (notes/dialogs.md).
+/// Command bodies of the main window's menus and the dialogs they open.
 /// </summary>
 public sealed partial class MainWindowViewModel
 {

@@ -14,8 +14,7 @@ namespace Zenterel.App.Ui.ViewModels.MainWindow;
 
 /// <summary>
 /// The constructor App calls: the pane view models, the services the commands use, the licence
-/// menu header and the Free status hint. The command bodies live in MainWindowViewModel.Commands.cs
-/// (issues 12 and 16).
+/// menu header and the Free status hint. The command bodies live in MainWindowViewModel.Commands.cs.
 /// </summary>
 public sealed partial class MainWindowViewModel
 {

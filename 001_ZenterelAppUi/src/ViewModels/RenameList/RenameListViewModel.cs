@@ -112,7 +112,7 @@ public sealed partial class RenameListViewModel : ObservableObject
     /// <summary>Shows the Free cap dialog (the Rename List view supplies it); without it GO just stops.</summary>
     public Func<Task<FreeGoCapChoice>>? ShowFreeGoCapAsync { get; set; }
 
-    /// <summary>Opens the Unlock dialog when the cap dialog's Unlock choice is taken (the main window supplies it, issue 16).</summary>
+    /// <summary>Opens the Unlock dialog when the cap dialog's Unlock choice is taken (the main window supplies it).</summary>
     public Func<Task>? ShowUnlockProAsync { get; set; }
 
     /// <summary>Shows RenameListProgressDialog for a running add or GO (the view supplies it); it closes on Finished.</summary>

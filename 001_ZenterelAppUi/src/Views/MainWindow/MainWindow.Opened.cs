@@ -19,7 +19,7 @@ public partial class MainWindow
     {
       await _OfferPreviousVersionImportAsync(viewModel).ConfigureAwait(true);
 
-      // Quiet unless a newer version is found; the update dialogs are in MainWindow.OpenedDialogs.cs (issue 16).
+      // Quiet unless a newer version is found; the update dialogs are in MainWindow.OpenedDialogs.cs.
       if (RunStartupUpdateCheckOnOpened && ConfigStore.Update.AutoCheck)
         viewModel.ShowUpdateCheckResult(await viewModel.UpdateChecker.CheckAsync().ConfigureAwait(true), quiet: true);
     }

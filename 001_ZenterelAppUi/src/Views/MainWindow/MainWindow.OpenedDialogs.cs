@@ -1,4 +1,4 @@
-// The previous-version import offer on Opened (MainWindow.Opened.cs calls it) and the update dialogs (issue 16).
+// The previous-version import offer on Opened (MainWindow.Opened.cs calls it) and the update dialogs.
 using Zenterel.App.Ui.Services.Update;
 using Zenterel.App.Ui.ViewModels.MainWindow;
 using Zenterel.App.Ui.ViewModels.Migration;
