@@ -23,7 +23,7 @@ public static class UiScale {
     foreach (var allowedPercent in AllowedPercents)
       if (allowedPercent == percent) return percent;
 
-    return 100;
+    return UiScaleConstants.DefaultPercent;
   }
 
   public static void Register() {

@@ -7,14 +7,14 @@ namespace Zenterel.App.Ui.Views.GridColumnSizing;
 internal readonly struct GridColumnTextFontContext
 {
 	/// <summary>
-	/// Keep 12.0 equal to the grid's FontSize, or measured column widths won't match the rendered
+	/// Keep AppChromeFontSize equal to the grid's FontSize, or measured column widths won't match the rendered
 	/// text.
 	/// </summary>
 	internal static GridColumnTextFontContext AppChrome { get; } =
-		new(AppChromeFonts.AppChromeFamily, 12.0);
+		new(AppChromeFonts.AppChromeFamily, AppChromeFonts.AppChromeFontSize);
 
 	internal static GridColumnTextFontContext AppChromeFixedWidth { get; } =
-		new(AppChromeFonts.AppChromeFixedWidthFamily, 12.0);
+		new(AppChromeFonts.AppChromeFixedWidthFamily, AppChromeFonts.AppChromeFontSize);
 
 	private GridColumnTextFontContext(FontFamily fontFamily, double fontSize)
 	{

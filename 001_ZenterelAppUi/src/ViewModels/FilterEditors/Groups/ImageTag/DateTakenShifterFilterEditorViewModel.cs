@@ -18,8 +18,8 @@ internal sealed partial class DateTakenShifterFilterEditorViewModel : FilterOpti
 	/// These bounds are also cast to int when the amount is clamped, so they must stay within the
 	/// int range.
 	/// </summary>
-	public const decimal AmountMin = -10_000_000m;
-	public const decimal AmountMax = 10_000_000m;
+	public const decimal AmountMin = -TimeShiftDelta.MaxAmount;
+	public const decimal AmountMax = TimeShiftDelta.MaxAmount;
 
 	private static readonly IReadOnlyList<TimeShiftUnit> s_Units =
 	[
