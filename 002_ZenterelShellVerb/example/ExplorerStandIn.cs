@@ -5,7 +5,7 @@ namespace Zenterel.ShellVerb.Example;
 
 internal static class ExplorerStandIn {
     private static int Main(string[] args) {
-        IReadOnlyList<string> paths = ShellVerbFileList.SelectWritablePaths(args.Select(Path.GetFullPath));
+        IReadOnlyList<string> paths = ShellVerbFileList.SelectNonEmptyPaths(args.Select(Path.GetFullPath));
         if (paths.Count == 0) {
             Console.Error.WriteLine("usage: ExplorerStandIn <path>...");
             return 2;

@@ -3,7 +3,7 @@ using System.Text;
 namespace Zenterel.ShellVerb;
 
 internal static class ShellVerbFileList {
-    public static IReadOnlyList<string> SelectWritablePaths(IEnumerable<string> paths) {
+    public static IReadOnlyList<string> SelectNonEmptyPaths(IEnumerable<string> paths) {
         ArgumentNullException.ThrowIfNull(paths);
 
         List<string> result = [];

@@ -123,7 +123,7 @@ internal sealed partial class ShellVerbExecuteCommand : IDropTarget, IExplorerCo
     }
 
     private static void _LaunchFromShellItemArray(nint psiItemArray) {
-        IReadOnlyList<string> paths = ShellVerbFileList.SelectWritablePaths(
+        IReadOnlyList<string> paths = ShellVerbFileList.SelectNonEmptyPaths(
             _CollectFilesystemPaths(psiItemArray)
         );
         if (paths.Count == 0) {

@@ -5,7 +5,7 @@ using Zenterel.Models.Tags.Image;
 
 namespace Zenterel.App.Ui.ViewModels.FilterEditors;
 
-/// <summary>Shared base for editor rows backed by <see cref="Models.Tags.ThreeStateSetterFieldValue" />.</summary>
+/// <summary>Shared base for editor rows backed by <see cref="ThreeStateSetterSpec" />.</summary>
 internal abstract partial class ThreeStateSetterFieldRowViewModel : ObservableObject
 {
     private readonly Action _onChanged;

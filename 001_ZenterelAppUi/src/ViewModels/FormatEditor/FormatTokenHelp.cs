@@ -21,9 +21,9 @@ internal static class FormatTokenHelp
 
     public const string LogicGroupPath = "Logic";
 
-    private static readonly Dictionary<string, string> _groupPathToHelpFile = GroupHelpMapCoverageTest.TokenGroupPathToHelpFile;
+    private static readonly Dictionary<string, string> _groupPathToHelpFile = FormatTokenHelpMap.TokenGroupPathToHelpFile;
 
-    private static readonly Dictionary<string, string> _canonicalNameToHelpFile = GroupHelpMapCoverageTest.TokenCanonicalNameToHelpFile;
+    private static readonly Dictionary<string, string> _canonicalNameToHelpFile = FormatTokenHelpMap.TokenCanonicalNameToHelpFile;
 
     /// <summary>
     /// Built on first use. ToDictionary throws if two catalog entries share a canonical name,
@@ -35,7 +35,7 @@ internal static class FormatTokenHelp
     /// <summary>
     /// The full set of help HTML file names that must exist on disk.
     /// </summary>
-    public static IReadOnlyList<string> AllHelpFileNames { get; } = [..GroupHelpMapCoverageTest.AllRequiredHelpFileNames];
+    public static IReadOnlyList<string> AllHelpFileNames { get; } = [..FormatTokenHelpMap.AllRequiredHelpFileNames];
 
     /// <summary>Raised when a resolved target has no help file.</summary>
     public static event EventHandler<string>? HelpMissing;

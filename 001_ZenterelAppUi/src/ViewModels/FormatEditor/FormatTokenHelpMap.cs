@@ -5,7 +5,7 @@ namespace Zenterel.App.Ui.ViewModels.FormatEditor;
 /// its own page uses its parent's through the picker's common-path rule), a few tokens with a page of their own, and
 /// the list of every page the Help folder must hold.
 /// </summary>
-internal static class GroupHelpMapCoverageTest
+internal static class FormatTokenHelpMap
 {
     public static Dictionary<string, string> TokenGroupPathToHelpFile { get; } = new(StringComparer.OrdinalIgnoreCase)
     {

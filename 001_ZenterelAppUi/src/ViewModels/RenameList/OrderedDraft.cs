@@ -56,15 +56,15 @@ internal sealed class OrderedDraft<TKey, TItem> where TKey : notnull {
 	public int GetInsertIndexBelow() => GetInsertIndexBelow(SelectedIndices);
 	public int GetInsertIndexBelow(IReadOnlyList<int> selectedIndices) {
 		ArgumentNullException.ThrowIfNull(selectedIndices);
-		var topmostSelected = -1;
+		var lastSelected = -1;
 		// Uses the highest valid selected index; with no valid selection the insert point is the
 		// end. For example, selection {2, 5} in 8 items gives 6.
 		foreach(var index in selectedIndices) {
-			if(index > topmostSelected && index >= 0 && index < _items.Count) {
-				topmostSelected = index;
+			if(index > lastSelected && index >= 0 && index < _items.Count) {
+				lastSelected = index;
 			}
 		}
-		return topmostSelected < 0 ? _items.Count : topmostSelected + 1;
+		return lastSelected < 0 ? _items.Count : lastSelected + 1;
 	}
 	public bool TryAdd(TItem item) => TryInsertAt(_items.Count, item);
 	public bool TryInsertAt(int index, TItem item) {
@@ -140,8 +140,7 @@ internal sealed class OrderedDraft<TKey, TItem> where TKey : notnull {
 		if(!ListReorder.TryMoveSelectedTowardNeighbor(_items, selectedItems, offset)) {
 			return false;
 		}
-		List<int> indices = [.. Enumerable.Range(0, _items.Count).Where(index => selectedItems.Contains(_items[index]))];
-		newIndices = indices;
+		newIndices = [.. Enumerable.Range(0, _items.Count).Where(index => selectedItems.Contains(_items[index]))];
 		var newAnchor = preservedAnchorSelected ? _items.FindIndex(item => EqualityComparer<TKey>.Default.Equals(_keyOf(item), trackedAnchor)) : -1;
 		SetSelection(newIndices, newAnchor);
 		return true;
@@ -196,8 +195,7 @@ internal sealed class OrderedDraft<TKey, TItem> where TKey : notnull {
 		return items;
 	}
 	private IReadOnlyList<int> _NormalizeIndices(IReadOnlyList<int> indices) {
-		List<int> normalized = [.. (from index in indices where index >= 0 && index < _items.Count select index).Distinct().OrderBy(index => index)];
-		return normalized;
+		return [.. (from index in indices where index >= 0 && index < _items.Count select index).Distinct().OrderBy(index => index)];
 	}
 	/// <summary>
 	/// The anchor is kept if it is selected, otherwise the last (highest) selected index is used.

@@ -106,10 +106,11 @@ public sealed partial class UpdateAvailableDialogViewModel : ViewModelBase {
 		// full 1500 ms after the latest copy.
 		_copiedResetCts?.Cancel();
 		_copiedResetCts?.Dispose();
-		CancellationTokenSource cts2 = (_copiedResetCts = new CancellationTokenSource());
+		var cts = new CancellationTokenSource();
+		_copiedResetCts = cts;
 		CommandCopied = true;
 		// Not awaited, so the command returns at once while the revert runs in the background.
-		_ClearCopiedAfterDelayAsync(cts2);
+		_ClearCopiedAfterDelayAsync(cts);
 	}
 	/// <summary>Sets <see cref="CommandCopied"/> to false when the delay completes, or on cancellation.</summary>
 	private async Task _ClearCopiedAfterDelayAsync(CancellationTokenSource cts) {

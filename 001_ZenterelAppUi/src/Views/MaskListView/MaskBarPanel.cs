@@ -119,9 +119,9 @@ public sealed class MaskBarPanel : Panel
         // The combo is never measured narrower than its minimum, even if that overflows the line.
         combo.Measure(new Size(Math.Max(comboMinWidth, firstLineComboAvailable), height));
 
-        var secondLineComboAvailable = Math.Max(0, width - excludeWidth - buttonSpacing);
+        var secondLineFiltersAvailable = Math.Max(0, width - excludeWidth - buttonSpacing);
         // Filters is re-measured on the second line, limited to the width left beside exclude.
-        filters.Measure(new Size(secondLineComboAvailable, height));
+        filters.Measure(new Size(secondLineFiltersAvailable, height));
         exclude.Measure(new Size(excludeWidth, height));
 
         var firstLineHeight = Math.Max(label.DesiredSize.Height, combo.DesiredSize.Height);
@@ -159,12 +159,12 @@ public sealed class MaskBarPanel : Panel
         }
 
         var firstLineHeight = Math.Max(label.DesiredSize.Height, combo.DesiredSize.Height);
-        var rightOffset = 0.0;
+        var firstLineX = 0.0;
 
-        rightOffset += _ArrangeChild(label, rightOffset, 0, label.DesiredSize.Width, firstLineHeight);
-        rightOffset += spacing;
+        firstLineX += _ArrangeChild(label, firstLineX, 0, label.DesiredSize.Width, firstLineHeight);
+        firstLineX += spacing;
         // When wrapped, the combo stretches from after the label to the right edge.
-        _ArrangeChild(combo, rightOffset, 0, Math.Max(0, finalSize.Width - rightOffset), firstLineHeight);
+        _ArrangeChild(combo, firstLineX, 0, Math.Max(0, finalSize.Width - firstLineX), firstLineHeight);
 
         var secondLineY = firstLineHeight + lineSpacing;
         var secondLineHeight = Math.Max(filters.DesiredSize.Height, exclude.DesiredSize.Height);

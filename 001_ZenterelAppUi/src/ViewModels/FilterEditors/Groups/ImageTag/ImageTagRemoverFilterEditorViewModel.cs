@@ -89,9 +89,8 @@ internal sealed partial class ImageTagRemoverFilterEditorViewModel : FilterOptio
 	{
 		// One row per catalog choice, in catalog order; every row reports selection changes back
 		// through _OnBlockChanged.
-		List<ImageTagRemoverBlockRowViewModel> blockRows = [.. ImageTagBlockKindChoice.All.Select(
+		BlockRows = [.. ImageTagBlockKindChoice.All.Select(
 			choice => new ImageTagRemoverBlockRowViewModel(choice, _OnBlockChanged))];
-		BlockRows = blockRows;
 
 		// Must run after BlockRows is assigned, because loading walks the rows.
 		SyncFromFilter();

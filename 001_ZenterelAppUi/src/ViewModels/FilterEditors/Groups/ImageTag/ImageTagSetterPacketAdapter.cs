@@ -9,7 +9,7 @@ internal sealed class ImageTagSetterPacketAdapter
 {
   private const string _ExplorerShowsXmpTitleFirst = "Explorer shows XMP Title first if the photo has one.";
 
-  private const string _SupportsImageTag =
+  private const string _ImageTagFileTypeHint =
     "Read and write on JPEG and PNG. Comment also on GIF. " + _ExplorerShowsXmpTitleFirst;
 
   private const string _ExplorerShowsXmpTitleFirstCatalog =
@@ -24,7 +24,7 @@ internal sealed class ImageTagSetterPacketAdapter
   /// load.
   /// </summary>
   private static readonly ImageTagSetterPacketAdapter _ImageTag = new(
-    _SupportsImageTag,
+    _ImageTagFileTypeHint,
     ImageTagFields.All.Select(_ImageTagEditorField).ToArray(),
     "Updates every place the photo already stores a field; adds the main place when none.");
 
@@ -32,19 +32,19 @@ internal sealed class ImageTagSetterPacketAdapter
     // Edit tips drop sentences that repeat under the heading below; catalog tips stay full
     // for UI generate-row text (see _EditorTip and _TrimTrailingSentence).
     "Read and write on JPEG and PNG. " + _ExplorerShowsXmpTitleFirst,
-    ((ImageTagSetterFilterBase)new XmpTagSetterFilter()).PacketFieldKeys
+    new XmpTagSetterFilter().PacketFieldKeys
       .Select(_XmpEditorField)
       .ToArray());
 
   private static readonly ImageTagSetterPacketAdapter _Exif = new(
     "Read on JPEG, PNG, TIFF, WebP, and HEIF/HEIC. Write on JPEG. " + _ExplorerShowsXmpTitleFirst,
-    ((ImageTagSetterFilterBase)new ExifTagSetterFilter()).PacketFieldKeys
+    new ExifTagSetterFilter().PacketFieldKeys
       .Select(_ExifEditorField)
       .ToArray());
 
   private static readonly ImageTagSetterPacketAdapter _Png = new(
     "Read and write on PNG.",
-    ((ImageTagSetterFilterBase)new PngTagSetterFilter()).PacketFieldKeys
+    new PngTagSetterFilter().PacketFieldKeys
       .Select(_PngEditorField)
       .ToArray());
 

@@ -39,11 +39,11 @@ public partial class DateTakenMatchClockSlotView : UserControl
     private void _OnDataContextChanged(object? sender, EventArgs e)
     {
         _slot = DataContext as DateTakenMatchClockSlotViewModel;
-        _ApplyDemoAutomationIds(_slot);
+        _ApplyAutomationIds(_slot);
         _slot?.RefreshRenameItems();
     }
 
-    private void _ApplyDemoAutomationIds(DateTakenMatchClockSlotViewModel? slot)
+    private void _ApplyAutomationIds(DateTakenMatchClockSlotViewModel? slot)
     {
         if (slot is null)
         {
