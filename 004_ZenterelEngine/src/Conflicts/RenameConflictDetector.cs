@@ -26,7 +26,7 @@ public static class RenameConflictDetector
     public static IReadOnlyList<RenameConflict> Find(IReadOnlyList<RenameItem> items)
     {
         var conflicts = new List<RenameConflict>();
-        var targetToItems = items
+        var targetCounts = items
             .Where(i => i.Status != RenameStatus.PreviewError)
             .GroupBy(i => i.Status == RenameStatus.Ready ? i.Preview.FullPath : i.Original.FullPath, PathComparers.Os)
             .ToDictionary(g => g.Key, g => g.Count(), PathComparers.Os);
@@ -40,7 +40,7 @@ public static class RenameConflictDetector
             {
                 conflicts.Add(new(item, RenameConflictKind.InvalidName, $"The new name \"{name}\" is not allowed"));
             }
-            else if (targetToItems[target] > 1)
+            else if (targetCounts[target] > 1)
             {
                 conflicts.Add(new(item, RenameConflictKind.DuplicateTarget, $"Another item also gets the name \"{name}\""));
             }

@@ -23,7 +23,7 @@ public sealed record PngTextFieldTarget : FilterTarget, IImageOverlayFilterTarge
     public string Field
     {
         get => fieldName;
-        init => fieldName = OverlayTargetKeys.Canonical(value, MetadataDecoder.PngKeys);
+        init => fieldName = OverlayTargetKeys.Canonical(value, ImageTagFieldKeys.PngKeys);
     }
 }
 
@@ -64,7 +64,7 @@ public static class OverlayTargetKeys
 }
 
 /// <summary>The field keys each image tag block knows.</summary>
-public static class MetadataDecoder
+public static class ImageTagFieldKeys
 {
     public static IReadOnlyList<string> ExifKeys { get; } = [.. ExifTagFields.All.Select(f => f.Key)];
 

@@ -186,18 +186,18 @@ public static class ExifPacketIo
         if (originalStars == previewStars) return;
 
         // Windows rating tags in IFD0: 0x4746 gets the star count, 0x4749 the stored (percent) value.
-        var original0 = (ExifTag)(100000 + 0x4746);
-        var wmp0 = (ExifTag)(100000 + 0x4749);
+        var starsTag = (ExifTag)(100000 + 0x4746);
+        var percentTag = (ExifTag)(100000 + 0x4749);
         if (previewStars is null or 0)
         {
-            image.Properties.Remove(original0);
-            image.Properties.Remove(wmp0);
+            image.Properties.Remove(starsTag);
+            image.Properties.Remove(percentTag);
         }
         else
         {
-            var storedTag = (ushort)WindowsPhotoRating.ToStored(previewStars.Value);
-            image.Properties.Set(original0, (ushort)previewStars.Value);
-            image.Properties.Set(wmp0, storedTag);
+            var storedPercent = (ushort)WindowsPhotoRating.ToStored(previewStars.Value);
+            image.Properties.Set(starsTag, (ushort)previewStars.Value);
+            image.Properties.Set(percentTag, storedPercent);
         }
     }
 

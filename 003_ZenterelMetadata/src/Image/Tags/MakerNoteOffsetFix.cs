@@ -171,12 +171,12 @@ internal static class MakerNoteOffsetFix
         var ifdLocal = layout.IfdLocal;
         if (ifdLocal < 0 || !visited.Add(ifdLocal)) return;
 
-        var tiff = blob.AsSpan();
+        var makerNote = blob.AsSpan();
         var littleEndian = layout.IfdLittleEndian;
-        var oldImageEnd = originalTiffOffset + (uint)blob.Length;
+        var oldMakerNoteEnd = originalTiffOffset + (uint)blob.Length;
 
         var fields = new List<TiffIfd.Field>();
-        if (!TiffIfd.TryReadFields(tiff, (uint)ifdLocal, littleEndian, fields,
+        if (!TiffIfd.TryReadFields(makerNote, (uint)ifdLocal, littleEndian, fields,
                                    out var nextIfdPointer, out var nextIfdFieldOffset))
             return;
 
@@ -187,24 +187,24 @@ internal static class MakerNoteOffsetFix
             // area and the pointer is redirected there.
             if (field.ByteCount <= 4) continue;
             var pointer = field.ValueOrPointer;
-            if (pointer >= originalTiffOffset && pointer < oldImageEnd)
+            if (pointer >= originalTiffOffset && pointer < oldMakerNoteEnd)
             {
                 var newPointer = (long)pointer + delta;
                 if (newPointer >= 0)
-                    TiffIfd.WriteUInt32(tiff, field.Offset + 8, (uint)newPointer, littleEndian);
+                    TiffIfd.WriteUInt32(makerNote, field.Offset + 8, (uint)newPointer, littleEndian);
             }
             else if (_TryAppendOverflow(originalTiff, pointer, field.ByteCount, extraBudget,
                                         extra, ref extraStart, out var appendedPointer))
             {
-                TiffIfd.WriteUInt32(tiff, field.Offset + 8, appendedPointer, littleEndian);
+                TiffIfd.WriteUInt32(makerNote, field.Offset + 8, appendedPointer, littleEndian);
             }
         }
 
-        if (nextIfdPointer < originalTiffOffset || nextIfdPointer >= oldImageEnd)
+        if (nextIfdPointer < originalTiffOffset || nextIfdPointer >= oldMakerNoteEnd)
             return;
         var translated = (long)nextIfdPointer + delta;
         if (translated < 0) return;
-        TiffIfd.WriteUInt32(tiff, nextIfdFieldOffset, (uint)translated, littleEndian);
+        TiffIfd.WriteUInt32(makerNote, nextIfdFieldOffset, (uint)translated, littleEndian);
 
         _RelocateIfd(blob, layout with { IfdLocal = (int)(nextIfdPointer - originalTiffOffset) },
                      originalTiffOffset, delta, extraBudget, visited, originalTiff,

@@ -286,7 +286,7 @@ public static class SemanticAudioFields
 		field = default;
 
 		// A key that does not parse as an exact ID3v2 frame key maps to nothing.
-		if (!Id3v2FrameIdentity.TryParseExactKey(fieldKey, out var frameId, out _, out var txxxDescription))
+		if (!Id3v2FrameIdentity.TryParseExactKey(fieldKey, out var frameId, out _, out var description))
 			return false;
 
 		// COMM and USLT are checked before the frame-id table because their description decides
@@ -294,7 +294,7 @@ public static class SemanticAudioFields
 		if (string.Equals(frameId, "COMM", StringComparison.Ordinal))
 		{
 			// The semantic `Comment` field covers only the default-description form.
-			if (!string.IsNullOrEmpty(txxxDescription))
+			if (!string.IsNullOrEmpty(description))
 				return false;
 
 			field = SemanticAudioField.Comment;
@@ -304,7 +304,7 @@ public static class SemanticAudioFields
 		if (string.Equals(frameId, "USLT", StringComparison.Ordinal))
 		{
 			// Same rule for USLT: only the empty-description variant is the canonical Lyrics.
-			if (!string.IsNullOrEmpty(txxxDescription))
+			if (!string.IsNullOrEmpty(description))
 				return false;
 
 			field = SemanticAudioField.Lyrics;
@@ -314,7 +314,7 @@ public static class SemanticAudioFields
 		// The description lookup is case-sensitive, and a TXXX whose description is not in the
 		// catalog maps to nothing.
 		if (string.Equals(frameId, "TXXX", StringComparison.Ordinal))
-			return s_TxxxDescriptions.TryGetValue(txxxDescription, out field);
+			return s_TxxxDescriptions.TryGetValue(description, out field);
 
 		// Any other frame maps only when its id is listed, and the parsed description is ignored.
 		return s_Id3v2FrameIds.TryGetValue(frameId, out field);

@@ -18,7 +18,7 @@ namespace Zenterel.Models.Tags.Image
 
     /// <summary>
     /// Catalog of the XMP tags exposed in the Tag Panel, mirroring
-    /// <see cref="PngTagFields" />.
+    /// <see cref="PngTextFields" />.
     /// </summary>
     public static partial class XmpTagFields
     {

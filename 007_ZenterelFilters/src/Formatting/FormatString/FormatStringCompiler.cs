@@ -104,7 +104,7 @@ public static class FormatStringCompiler
     /// <c>EmptyStringAllowed</c>, <c>StrictHintForAudioTagSetter</c>): the text must compile (empty text is fine).</item>
     /// <item>Lenient family (<c>WhenLikelyTokens</c>, <c>Lenient</c>, <c>Relaxed</c>, <c>NameResolutionPreferred</c>,
     /// <c>Pattern</c>): the filter uses text that does not compile literally (<see cref="CompileOrLiteral"/>), so only text
-    /// that likely holds tokens (<see cref="FormatTokenCatalog.ExpandLikelyTokensOnly"/>) must compile.</item>
+    /// that likely holds tokens (<see cref="FormatTokenCatalog.LikelyHoldsTokens"/>) must compile.</item>
     /// <item><see cref="FormatStringValidationMode.ReplaceList"/>: one <c>pattern =&gt; replacement</c> per line; each
     /// replacement must compile.</item>
     /// </list>
@@ -121,7 +121,7 @@ public static class FormatStringCompiler
             case FormatStringValidationMode.Relaxed:
             case FormatStringValidationMode.NameResolutionPreferred:
             case FormatStringValidationMode.Pattern:
-                return FormatTokenCatalog.ExpandLikelyTokensOnly(text) ? _CompileError(text) : null;
+                return FormatTokenCatalog.LikelyHoldsTokens(text) ? _CompileError(text) : null;
             case FormatStringValidationMode.ReplaceList:
                 foreach (string line in text.Split('\n'))
                 {

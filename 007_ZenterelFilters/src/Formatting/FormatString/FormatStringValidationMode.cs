@@ -8,7 +8,7 @@ public enum FormatStringValidationMode
     /// <summary>Always parse the string (strict syntax checking).</summary>
     Always,
 
-    /// <summary>Only when the string matches the same conservative heuristic as <see cref="FormatTokenCatalog.ExpandLikelyTokensOnly"/>.</summary>
+    /// <summary>Only when the string matches the same conservative heuristic as <see cref="FormatTokenCatalog.LikelyHoldsTokens"/>.</summary>
     WhenLikelyTokens,
 
     None,

@@ -29,7 +29,7 @@ public static class FormatTokenCatalog
     /// knows (<c>&lt;file-name&gt;</c>, <c>&lt;counter:…</c>, an unclosed <c>&lt;file-name</c>). Text such as "a &lt; b" or
     /// "&lt;draft&gt;" is not likely tokens.
     /// </summary>
-    public static bool ExpandLikelyTokensOnly(string? text)
+    public static bool LikelyHoldsTokens(string? text)
     {
         if (string.IsNullOrEmpty(text))
             return false;

@@ -24,11 +24,11 @@ public sealed class FormatTokenInfoAttribute : Attribute
     }
 
     /// <summary>
-    /// Shorthand for tokens that have no browser group. Group stays null. Category is the display label; null parts
+    /// Shorthand for tokens that have no browser group. Group stays null. displayName is the display label; null parts
     /// fall back to the token's catalog label, tip and canonical name.
     /// </summary>
-    public FormatTokenInfoAttribute(string? Category = null, string? Description = null, string? DefaultUsage = null)
-        : this(Category, group: null, Description, DefaultUsage)
+    public FormatTokenInfoAttribute(string? displayName = null, string? Description = null, string? DefaultUsage = null)
+        : this(displayName, group: null, Description, DefaultUsage)
     {
     }
 

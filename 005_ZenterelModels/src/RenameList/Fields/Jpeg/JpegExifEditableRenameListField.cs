@@ -9,7 +9,7 @@ internal sealed class JpegExifEditableRenameListField : JpegRenameListField
     public string FieldKey { get; }
 
     public JpegExifEditableRenameListField(ExifTagField field)
-        : base(field.Key, field.Label, defaultWidth: field.Kind == ExifTagFieldKind.Text ? 160 : 80, supportsPreview: true,
+        : base(field.Key, field.Label, defaultWidth: field.Kind == ExifTagFieldKind.Text ? 160 : 80, isWriteSupported: true,
             metadataRequirement: RenameListMetadataRequirement.ImageTags | RenameListMetadataRequirement.ImageProperties,
             writeTarget: new Zenterel.Models.Filters.ExifFieldTarget(field.Key), tip: field.Tip)
     {

@@ -9,7 +9,7 @@ namespace Zenterel.Models.RenameList.Fields.Jpeg;
 /// <param name="propertyKey">Catalog key — e.g. <c>"ExifDirectory*271"</c>, <c>"Gps:Latitude"</c>, <c>"Iptc:Keywords"</c>, <c>"XMP-dc:description-lang=en-US"</c>.</param>
 /// <param name="displayName">Default list Name.</param>
 /// <param name="defaultWidth">List-column default width.</param>
-/// <param name="supportsPreview">True when the cached EXIF thumbnail can render this field's value.</param>
+/// <param name="isWriteSupported">True when edits of the Preview cell are written back.</param>
 /// <param name="metadataRequirement">What must be extracted before this field can resolve.</param>
 /// <param name="writeTarget">Output slot for Set-gestures.</param>
 /// <param name="tip">Optional help-doc URI passed through to the catalog item.</param>
@@ -17,13 +17,13 @@ internal abstract class JpegRenameListField(
     string propertyKey,
     string displayName,
     int? defaultWidth = 80,
-    bool supportsPreview = false,
+    bool isWriteSupported = false,
     RenameListMetadataRequirement metadataRequirement = RenameListMetadataRequirement.ImageProperties,
     FilterTarget? writeTarget = null,
     string? tip = null)
     : RenameListField("Jpeg", @"Image\EXIF", propertyKey, displayName,
         defaultWidth: defaultWidth,
-        isWriteSupported: supportsPreview,
+        isWriteSupported: isWriteSupported,
         isSortable: true,
         metadataRequirement: metadataRequirement,
         writeTarget: writeTarget,

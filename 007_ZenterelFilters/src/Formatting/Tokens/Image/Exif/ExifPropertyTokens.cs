@@ -46,30 +46,30 @@ internal abstract class ExifPropertyTokenBase(IReadOnlyList<string> names, ExifP
   }
 }
 
-[FormatTokenInfo(Category: "Make", Description: "Camera manufacturer from EXIF", DefaultUsage: "exif-make")]
+[FormatTokenInfo(displayName: "Make", Description: "Camera manufacturer from EXIF", DefaultUsage: "exif-make")]
 internal sealed class ExifMakeToken() : ExifPropertyTokenBase(["exif-make"], ExifPropertyField.Make);
 
 [FormatTokenInfo(
-  Category: "GPS Latitude",
+  displayName: "GPS Latitude",
   Description: "GPS latitude in decimal degrees",
   DefaultUsage: "exif-gps-lat")]
 internal sealed class ExifGpsLatitudeToken() : ExifPropertyTokenBase(["exif-gps-lat"], ExifPropertyField.GpsLatitude);
 
 [FormatTokenInfo(
-  Category: "GPS Longitude",
+  displayName: "GPS Longitude",
   Description: "GPS longitude in decimal degrees",
   DefaultUsage: "exif-gps-lon")]
 internal sealed class ExifGpsLongitudeToken() : ExifPropertyTokenBase(["exif-gps-lon"], ExifPropertyField.GpsLongitude);
 
 [FormatTokenInfo(
-  Category: "Camera Folder Number",
+  displayName: "Camera Folder Number",
   Description: "Camera card folder number from MakerNote when present",
   DefaultUsage: "exif-camera-folder-number")]
 internal sealed class ExifCameraFolderNumberToken()
   : ExifPropertyTokenBase(["exif-camera-folder-number"], ExifPropertyField.CameraFolderNumber);
 
 [FormatTokenInfo(
-  Category: "Camera File Number",
+  displayName: "Camera File Number",
   Description: "Camera card file number from MakerNote when present (padded to four places)",
   DefaultUsage: "exif-camera-file-number")]
 internal sealed class ExifCameraFileNumberToken()

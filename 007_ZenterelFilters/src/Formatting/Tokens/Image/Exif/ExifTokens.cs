@@ -176,7 +176,7 @@ internal sealed class ExifFocal35Token : ExifOverlayFieldTokenBase
 /// carries a date format argument such as yyyy-MM-dd.
 /// </summary>
 [FormatTokenInfo(
-  Category: "DateTime",
+  displayName: "DateTime",
   Description: "EXIF DateTime (file date). Not Date Taken. Editable on JPEG; read-only on other image types.",
   DefaultUsage: "exif-datetime:yyyy-MM-dd")]
 internal sealed class ExifDateTimeToken : ExifOverlayDateTokenBase
@@ -192,7 +192,7 @@ internal sealed class ExifDateTimeToken : ExifOverlayDateTokenBase
 }
 
 [FormatTokenInfo(
-  Category: "DateTimeDigitized",
+  displayName: "DateTimeDigitized",
   Description: "EXIF DateTimeDigitized. Not Date Taken. Editable on JPEG; read-only on other image types.",
   DefaultUsage: "exif-datetime-digitized:yyyy-MM-dd")]
 internal sealed class ExifDateTimeDigitizedToken : ExifOverlayDateTokenBase
