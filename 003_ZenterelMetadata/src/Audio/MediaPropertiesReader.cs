@@ -4,7 +4,7 @@ using Zenterel.Models.Media;
 using Zenterel.Utils;
 
 using TagLib;
-using Mp3 = TagLib.Mpeg;
+using Mpeg = TagLib.Mpeg;
 using Mpeg4 = TagLib.Mpeg4;
 
 namespace Zenterel.Metadata.Audio;
@@ -134,7 +134,7 @@ public static class MediaPropertiesReader
         // returned when none is found.
         foreach (TagLib.ICodec codec in properties.Codecs)
         {
-            if (codec is Mp3.AudioHeader header)
+            if (codec is Mpeg.AudioHeader header)
             {
                 // Either a Xing or a VBRI header marks the stream as VBR.
                 bool isVbr = header.XingHeader.Present || header.VBRIHeader.Present;
@@ -160,15 +160,15 @@ public static class MediaPropertiesReader
 
     // Exhaustive switch on the four explicit Mpeg.Version constants — an unexpected
     // value throws UnreachableException as a contract-violation tripwire.
-    private static string _FormatMpegVersion(Mp3.Version version)
+    private static string _FormatMpegVersion(Mpeg.Version version)
     {
         // Unknown yields an empty string rather than null.
         return version switch
         {
-            Mp3.Version.Version1 => "1",
-            Mp3.Version.Version2 => "2",
-            Mp3.Version.Version25 => "2.5",
-            Mp3.Version.Unknown => string.Empty,
+            Mpeg.Version.Version1 => "1",
+            Mpeg.Version.Version2 => "2",
+            Mpeg.Version.Version25 => "2.5",
+            Mpeg.Version.Unknown => string.Empty,
             _ => throw new UnreachableException($"Unexpected MPEG version '{version}'."),
         };
     }

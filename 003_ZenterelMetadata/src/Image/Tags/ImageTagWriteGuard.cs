@@ -105,7 +105,7 @@ public static class ImageTagWriteGuard
 			}
 
 			// The property belongs to a field the user edited.
-			if (Zenterel.Models.Tags.Image.XmpTagFields.TryGetKeyFromMeProperty(propertyPath, out var key)
+			if (Zenterel.Models.Tags.Image.XmpTagFields.TryGetKeyFromXmpPropertyPath(propertyPath, out var key)
 				&& EditedXmpKeys.Contains(key))
 			{
 				return true;
@@ -135,7 +135,7 @@ public static class ImageTagWriteGuard
 
 			return propertyPath.EndsWith("/xml:lang", StringComparison.Ordinal)
 				&& string.Equals(oldValue, "x-default", StringComparison.Ordinal)
-				&& Zenterel.Models.Tags.Image.XmpTagFields.TryGetKeyFromMeProperty(propertyPath, out _);
+				&& Zenterel.Models.Tags.Image.XmpTagFields.TryGetKeyFromXmpPropertyPath(propertyPath, out _);
 		}
 
 		private static bool _IsLeftover(string tagName, string? oldValue, string? newValue)

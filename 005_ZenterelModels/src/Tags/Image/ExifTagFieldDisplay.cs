@@ -13,7 +13,7 @@ public static class ExifTagFieldDisplay
         if (!ExifTagFields.TryGet(key, out var field))
             throw new ArgumentException($"Unrecognized EXIF field '{key}'.", nameof(key));
 
-        if (SkipMeFallback(overlay, key))
+        if (SkipMetadataExtractorFallback(overlay, key))
             return string.Empty;
 
         if (UseOverlay(overlay))
@@ -34,7 +34,7 @@ public static class ExifTagFieldDisplay
             };
         }
 
-        return ExifDataFormatting.Format(exif, MeField(key));
+        return ExifDataFormatting.Format(exif, MetadataExtractorField(key));
     }
 
     public static DateTime? GetDateTaken(ImageTagOverlay overlay, ExifData? exif)
@@ -49,7 +49,7 @@ public static class ExifTagFieldDisplay
         if (UseOverlay(overlay))
             return OverlayDate(overlay, key);
 
-        return ExifDataFormatting.GetDate(exif, MeField(key));
+        return ExifDataFormatting.GetDate(exif, MetadataExtractorField(key));
     }
 
     public static int? GetInteger(ImageTagOverlay overlay, ExifData? exif, string key)
@@ -58,13 +58,13 @@ public static class ExifTagFieldDisplay
         if (!ExifTagFields.TryGet(key, out var field) || field.Kind != ExifTagFieldKind.Integer)
             throw new ArgumentException($"Unrecognized EXIF integer field '{key}'.", nameof(key));
 
-        if (SkipMeFallback(overlay, key))
+        if (SkipMetadataExtractorFallback(overlay, key))
             return null;
 
         if (UseOverlay(overlay))
             return overlay.Exif is null ? null : ExifTagFields.GetInteger(overlay.Exif, key);
 
-        return TryParseInteger(ExifDataFormatting.Format(exif, MeField(key)), field);
+        return TryParseInteger(ExifDataFormatting.Format(exif, MetadataExtractorField(key)), field);
     }
 
     public static ExifRational? GetRational(ImageTagOverlay overlay, ExifData? exif, string key)
@@ -76,7 +76,7 @@ public static class ExifTagFieldDisplay
         if (UseOverlay(overlay))
             return overlay.Exif is null ? null : ExifTagFields.GetRational(overlay.Exif, key);
 
-        return TryParseRational(ExifDataFormatting.Format(exif, MeField(key)), field);
+        return TryParseRational(ExifDataFormatting.Format(exif, MetadataExtractorField(key)), field);
     }
 
     private static DateTime? OverlayDate(ImageTagOverlay overlay, string key) =>
@@ -86,10 +86,10 @@ public static class ExifTagFieldDisplay
         overlay.FileKind == ImageTagFileKind.Jpeg
         && overlay.Exif is not { Unreadable: true };
 
-    private static bool SkipMeFallback(ImageTagOverlay overlay, string key)
+    private static bool SkipMetadataExtractorFallback(ImageTagOverlay overlay, string key)
         => key == nameof(ExifTagBlock.WindowsRating) && !UseOverlay(overlay);
 
-    private static ExifPropertyField MeField(string key) => key switch
+    private static ExifPropertyField MetadataExtractorField(string key) => key switch
     {
         nameof(ExifTagBlock.Artist) => ExifPropertyField.Artist,
         nameof(ExifTagBlock.Copyright) => ExifPropertyField.Copyright,

@@ -23,7 +23,7 @@ namespace Zenterel.Models.Tags.Image
     public static partial class XmpTagFields
     {
         /// <summary>
-        /// These must stay constants, because MePropertyPrefix switches on them as case labels.
+        /// These must stay constants, because XmpPropertyPrefix switches on them as case labels.
         /// </summary>
         public const string DublinCoreNs = "http://purl.org/dc/elements/1.1/";
         public const string XmpNs = "http://ns.adobe.com/xap/1.0/";
@@ -309,7 +309,7 @@ namespace Zenterel.Models.Tags.Image
         /// <c>xmp:Rating</c>) back to the catalog <c>Key</c> it belongs to.
         /// Returns false for a property path that no catalog field owns.
         /// </summary>
-        public static bool TryGetKeyFromMeProperty(string propertyPath, [NotNullWhen(true)] out string? key)
+        public static bool TryGetKeyFromXmpPropertyPath(string propertyPath, [NotNullWhen(true)] out string? key)
         {
             // Null, empty or whitespace paths throw instead of returning false.
             ArgumentException.ThrowIfNullOrWhiteSpace(propertyPath);
@@ -318,7 +318,7 @@ namespace Zenterel.Models.Tags.Image
             // each pairs a namespace with a different property name.
             foreach (var field in All)
             {
-                var prefix = MePropertyPrefix(field);
+                var prefix = XmpPropertyPrefix(field);
                 // A path matches when it equals the prefix or continues with "[" or "/", so
                 // "dc:subject[2]" and "dc:title/x" both match, while "dc:titles" does not, even
                 // though it starts with "dc:title".
@@ -357,7 +357,7 @@ namespace Zenterel.Models.Tags.Image
         /// Only the Dublin Core and XMP namespaces have a prefix, so a catalog entry in any other
         /// namespace throws here when paths are mapped.
         /// </summary>
-        private static string MePropertyPrefix(XmpTagField field) =>
+        private static string XmpPropertyPrefix(XmpTagField field) =>
             field.SchemaNs switch
             {
                 DublinCoreNs => $"dc:{field.PropertyName}",
