@@ -78,9 +78,9 @@ public static partial class CanonCameraFileNumber
             return null;
         }
 
-        var fileIndex = BinaryPrimitives.ReadUInt32LittleEndian(cameraInfo.Slice(_Eos70DFileIndexOffset, 4));
+        var fileIndex = BinaryPrimitives.ReadUInt32LittleEndian(cameraInfo.Slice(_Eos70DFileIndexOffset, _Int32Size));
         var directoryIndex =
-            BinaryPrimitives.ReadUInt32LittleEndian(cameraInfo.Slice(_Eos70DDirectoryIndexOffset, 4));
+            BinaryPrimitives.ReadUInt32LittleEndian(cameraInfo.Slice(_Eos70DDirectoryIndexOffset, _Int32Size));
 
         var file = fileIndex + 1L;
         var directory = (long)directoryIndex - 1L;

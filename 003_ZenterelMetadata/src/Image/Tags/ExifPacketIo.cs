@@ -186,8 +186,8 @@ public static class ExifPacketIo
         if (originalStars == previewStars) return;
 
         // Windows rating tags in IFD0: 0x4746 gets the star count, 0x4749 the stored (percent) value.
-        var starsTag = (ExifTag)(100000 + 0x4746);
-        var percentTag = (ExifTag)(100000 + 0x4749);
+        var starsTag = (ExifTag)(TiffIfd.IfdZeroth + WindowsPhotoRating.TiffTag);
+        var percentTag = (ExifTag)(TiffIfd.IfdZeroth + WindowsPhotoRating.PercentTiffTag);
         if (previewStars is null or 0)
         {
             image.Properties.Remove(starsTag);
@@ -231,10 +231,10 @@ public static class ExifPacketIo
         nameof(ExifTagBlock.WindowsAuthor) => ExifTag.WindowsAuthor,
         nameof(ExifTagBlock.WindowsKeywords) => ExifTag.WindowsKeywords,
         nameof(ExifTagBlock.WindowsComments) => ExifTag.WindowsComment,
-        nameof(ExifTagBlock.WindowsRating) => (ExifTag)(100000 + field.TiffTagType),
+        nameof(ExifTagBlock.WindowsRating) => (ExifTag)(TiffIfd.IfdZeroth + field.TiffTagType),
         nameof(ExifTagBlock.Model) => ExifTag.Model,
         nameof(ExifTagBlock.Software) => ExifTag.Software,
-        nameof(ExifTagBlock.ImageNumber) => (ExifTag)(200000 + field.TiffTagType),
+        nameof(ExifTagBlock.ImageNumber) => (ExifTag)(TiffIfd.IfdExif + field.TiffTagType),
         nameof(ExifTagBlock.Exposure) => ExifTag.ExposureTime,
         nameof(ExifTagBlock.FNumber) => ExifTag.FNumber,
         nameof(ExifTagBlock.Iso) => ExifTag.ISOSpeedRatings,

@@ -139,7 +139,7 @@ public static class ImageTagPersistence
 
 		if (!Equals(original.Xmp, preview.Xmp))
 		{
-			var packet = XmpPacketIo.Apply(original.Xmp, preview.Xmp, 65504);
+			var packet = XmpPacketIo.Apply(original.Xmp, preview.Xmp, XmpPacketIo.MaxJpegXmpPacketBytes);
 			bytes = JpegSegments.ReplaceOrInsertXmp(bytes, packet);
 		}
 

@@ -52,7 +52,7 @@ internal static class MakerNoteOffsetFix
         if (!TiffIfd.TryReadJpegExif(jpeg, out var exif)) return false;
 
         var tiff = exif.Bytes.AsSpan();
-        if (!TiffIfd.TryFindIfdPointer(tiff, exif.Ifd0Offset, exif.LittleEndian, 0x8769, out var exifIfd))
+        if (!TiffIfd.TryFindIfdPointer(tiff, exif.Ifd0Offset, exif.LittleEndian, TiffIfd.TagExifIfd, out var exifIfd))
             return false;
 
         if (!TiffIfd.TryFindIfdPointer(tiff, exifIfd, exif.LittleEndian, 0x927C, out var offset, out var length))
@@ -103,7 +103,7 @@ internal static class MakerNoteOffsetFix
         // Overflow bytes are appended right after the written TIFF block.
         var overflowStart = (uint)written.Tiff.Length;
         // The whole Exif APP1 payload, header included, must stay within 65533 bytes.
-        var extraBudget = 65533 - JpegSegments.ExifApp1Header.Length - written.Tiff.Length;
+        var extraBudget = JpegSegments.MaxSegmentPayloadBytes - JpegSegments.ExifApp1Header.Length - written.Tiff.Length;
         var delta = (int)(written.TiffOffset - original.TiffOffset);
 
         var visited = new HashSet<int>();
@@ -217,7 +217,7 @@ internal static class MakerNoteOffsetFix
                                            out uint extraOffset)
     {
         extraOffset = extraStart;
-        if (pointer == 0 || byteCount > 0xFFFD || pointer > originalTiff.Length)
+        if (pointer == 0 || byteCount > JpegSegments.MaxSegmentPayloadBytes || pointer > originalTiff.Length)
             return false;
         if (byteCount > originalTiff.Length - (int)pointer)
             return false;
@@ -237,7 +237,7 @@ internal static class MakerNoteOffsetFix
 
         foreach (var segment in segments)
         {
-            if (!replaced && segment.Marker == 0xE1 &&
+            if (!replaced && segment.Marker == JpegSegments.App1 &&
                 segment.Payload.Length >= exifHeader.Length + tiffOffset + blob.Length &&
                 segment.Payload.AsSpan(0, exifHeader.Length).SequenceEqual(exifHeader))
             {
@@ -264,11 +264,11 @@ internal static class MakerNoteOffsetFix
 
         foreach (var segment in segments)
         {
-            if (!patched && segment.Marker == 0xE1 &&
+            if (!patched && segment.Marker == JpegSegments.App1 &&
                 segment.Payload.Length >= exifHeader.Length &&
                 segment.Payload.AsSpan(0, exifHeader.Length).SequenceEqual(exifHeader))
             {
-                if (segment.Payload.Length + extra.Length > 0xFFFD)
+                if (segment.Payload.Length + extra.Length > JpegSegments.MaxSegmentPayloadBytes)
                     return jpeg;
                 var payload = new byte[segment.Payload.Length + extra.Length];
                 segment.Payload.CopyTo(payload, 0);

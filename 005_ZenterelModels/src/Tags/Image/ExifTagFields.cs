@@ -134,7 +134,7 @@ public static class ExifTagFields
 			ExifCameraNumberStyle.None),
 		new ExifTagField(
 			WindowsRating,
-			18246,
+			WindowsPhotoRating.TiffTag,
 			ExifTagFieldKind.Integer,
 			"Windows Rating",
 			$"{ReadWrite} Windows photo rating, 1-5 stars. Explorer Details uses this. Empty clears.",
@@ -382,7 +382,7 @@ public static class ExifTagFields
 			tagTypes.Add(field.TiffTagType);
 			if (field.Key == WindowsRating)
 			{
-				tagTypes.Add(18249);
+				tagTypes.Add(WindowsPhotoRating.PercentTiffTag);
 			}
 		}
 
