@@ -26,10 +26,9 @@ public sealed record FilterTargetGroupOption(
         ArgumentNullException.ThrowIfNull(node);
 
         List<FilterTargetGroupOption> path = [];
-        bool found = TryPathTo(roots, node, path);
         // The path runs from a root through the target inclusive, and is empty when the target
         // isn't found.
-        return found ? path : new List<FilterTargetGroupOption>();
+        return TryPathTo(roots, node, path) ? path : new List<FilterTargetGroupOption>();
     }
 
     private static bool TryPathTo(

@@ -62,9 +62,7 @@ public static class AudioTagSetterSeedReader
             // reduced to the single semantic genre. Otherwise the semantic genre is used, then
             // empty.
             string joinedGenre = file.Tag.Genres.JoinOrNull() ?? semantic.Genre ?? string.Empty;
-            AudioTagSetterSeedValues seed = FromSemantic(semantic, joinedGenre);
-
-            values = seed;
+            values = FromSemantic(semantic, joinedGenre);
 
             return AudioTagSetterSeedStatus.Ok;
         }

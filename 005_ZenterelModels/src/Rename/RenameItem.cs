@@ -737,7 +737,7 @@ public sealed class RenameItem
     /// </summary>
     public bool HasPreviewChanges()
     {
-        bool result =
+        return
             !IsPreviewPathUnchanged()
             || Original.Attributes != Preview.Attributes
             || Original.CreationTime != Preview.CreationTime
@@ -748,8 +748,6 @@ public sealed class RenameItem
             || !Original.AudioTagOverlay.Equals(Preview.AudioTagOverlay)
             || !Original.ImageTagOverlay.Equals(Preview.ImageTagOverlay)
             || Original.Office != Preview.Office;
-
-        return result;
     }
 
     /// <summary>

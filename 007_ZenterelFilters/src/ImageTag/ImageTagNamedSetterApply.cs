@@ -53,8 +53,7 @@ internal static class ImageTagNamedSetterApply
             throw new NotSupportedException("Only Comment can be written to GIF files.");
         }
 
-        var exif = overlay.Exif;
-        if (exif?.Unreadable == true)
+        if (overlay.Exif is { Unreadable: true })
         {
             throw new NotSupportedException("EXIF tags cannot be edited on this JPEG because the EXIF block could not be opened.");
         }

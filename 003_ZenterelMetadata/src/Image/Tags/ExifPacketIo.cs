@@ -275,7 +275,7 @@ public static class ExifPacketIo
 
             var carried = TiffIfd.ToSystemEndian(entry.Type, entry.Data, tiff.LittleEndian);
             var libTag = (ExifTag)(location + entry.Tag);
-            image.Properties.Set(new RawExifProperty(libTag, new ExifInterOperability(entry.Tag, (InterOpType)(int)entry.Type, entry.Count, (byte[])carried.Clone())));
+            image.Properties.Set(new RawExifProperty(libTag, new ExifInterOperability(entry.Tag, (InterOpType)entry.Type, entry.Count, (byte[])carried.Clone())));
         }
     }
 

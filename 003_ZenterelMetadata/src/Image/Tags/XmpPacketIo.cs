@@ -102,9 +102,7 @@ public static class XmpPacketIo
 
         try
         {
-            var textProp = meta.GetLocalizedText(schemaNs, name, null, "x-default");
-
-            return textProp?.Value.TrimmedOrNull();
+            return meta.GetLocalizedText(schemaNs, name, null, "x-default")?.Value.TrimmedOrNull();
         }
         catch (XmpException)
         {

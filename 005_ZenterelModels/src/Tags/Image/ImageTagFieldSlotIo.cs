@@ -53,8 +53,7 @@ public static partial class ImageTagFieldSlotIo
 			case ImageTagFieldKind.DateTaken:
 				return _IsDatePresent(overlay, slot);
 			case ImageTagFieldKind.Rating:
-				var rating = _ReadRating(overlay, slot);
-				return rating is > 0;
+				return _ReadRating(overlay, slot) is > 0;
 			default:
 				throw new UnreachableException($"Unexpected Image Tag field kind '{kind}'.");
 		}
