@@ -9,7 +9,6 @@ namespace Zenterel.App.Cli;
 /// <summary>
 /// Console theme that renders plain text in the style of the current log event level and uses a dedicated foreground colour for errors.
 /// </summary>
-/// <remarks>:package:Cli/Support</remarks>
 internal sealed class LevelMatchingTextTheme : ConsoleTheme
 {
     private const string AnsiStyleReset = "\u001b[0m";

@@ -9,7 +9,7 @@ namespace Zenterel.Metadata.Image.Tags;
 
 /// <summary>
 ///   Reads and byte-patches image format-layer tags on a temp file, then verifies
-///   tags the user did not edit kept their original value (INV-IMG-RT-7 / INV-APPLY-IMG-1).
+///   tags the user did not edit kept their original value.
 ///   Wire-framing stays in the packet/chunk/segment modules.
 /// </summary>
 public static class ImageTagPersistence

@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace Zenterel.Metadata.Image.Tags;
 
-/// <summary>Detects writes that corrupt unedited image format-layer tags (INV-IMG-RT-7).</summary>
+/// <summary>Detects writes that corrupt unedited image format-layer tags.</summary>
 public static class ImageTagWriteGuard
 {
 	/// <summary>Pins allowed diffs to fields the user actually edited.</summary>

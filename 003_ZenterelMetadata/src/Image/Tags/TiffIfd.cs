@@ -2,7 +2,7 @@ using System.Buffers.Binary;
 
 namespace Zenterel.Metadata.Image.Tags;
 
-#pragma warning disable SA1516 // Blank line after header - following Exif.cs pattern
+#pragma warning disable SA1516 // Blank line after header
 /// <summary>
 /// Tolerant read-only views over a TIFF container.
 /// </summary>
