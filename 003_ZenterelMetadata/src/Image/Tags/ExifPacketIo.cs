@@ -186,18 +186,18 @@ public static class ExifPacketIo
         if (originalStars == previewStars) return;
 
         // Windows rating tags in IFD0: 0x4746 gets the star count, 0x4749 the stored (percent) value.
-        var original0 = (ExifTag)(100000 + 0x4746);
-        var wmp0 = (ExifTag)(100000 + 0x4749);
+        var starsTag = (ExifTag)(TiffIfd.IfdZeroth + WindowsPhotoRating.TiffTag);
+        var percentTag = (ExifTag)(TiffIfd.IfdZeroth + WindowsPhotoRating.PercentTiffTag);
         if (previewStars is null or 0)
         {
-            image.Properties.Remove(original0);
-            image.Properties.Remove(wmp0);
+            image.Properties.Remove(starsTag);
+            image.Properties.Remove(percentTag);
         }
         else
         {
-            var storedTag = (ushort)WindowsPhotoRating.ToStored(previewStars.Value);
-            image.Properties.Set(original0, (ushort)previewStars.Value);
-            image.Properties.Set(wmp0, storedTag);
+            var storedPercent = (ushort)WindowsPhotoRating.ToStored(previewStars.Value);
+            image.Properties.Set(starsTag, (ushort)previewStars.Value);
+            image.Properties.Set(percentTag, storedPercent);
         }
     }
 
@@ -231,10 +231,10 @@ public static class ExifPacketIo
         nameof(ExifTagBlock.WindowsAuthor) => ExifTag.WindowsAuthor,
         nameof(ExifTagBlock.WindowsKeywords) => ExifTag.WindowsKeywords,
         nameof(ExifTagBlock.WindowsComments) => ExifTag.WindowsComment,
-        nameof(ExifTagBlock.WindowsRating) => (ExifTag)(100000 + field.TiffTagType),
+        nameof(ExifTagBlock.WindowsRating) => (ExifTag)(TiffIfd.IfdZeroth + field.TiffTagType),
         nameof(ExifTagBlock.Model) => ExifTag.Model,
         nameof(ExifTagBlock.Software) => ExifTag.Software,
-        nameof(ExifTagBlock.ImageNumber) => (ExifTag)(200000 + field.TiffTagType),
+        nameof(ExifTagBlock.ImageNumber) => (ExifTag)(TiffIfd.IfdExif + field.TiffTagType),
         nameof(ExifTagBlock.Exposure) => ExifTag.ExposureTime,
         nameof(ExifTagBlock.FNumber) => ExifTag.FNumber,
         nameof(ExifTagBlock.Iso) => ExifTag.ISOSpeedRatings,
@@ -275,7 +275,7 @@ public static class ExifPacketIo
 
             var carried = TiffIfd.ToSystemEndian(entry.Type, entry.Data, tiff.LittleEndian);
             var libTag = (ExifTag)(location + entry.Tag);
-            image.Properties.Set(new RawExifProperty(libTag, new ExifInterOperability(entry.Tag, (InterOpType)(int)entry.Type, entry.Count, (byte[])carried.Clone())));
+            image.Properties.Set(new RawExifProperty(libTag, new ExifInterOperability(entry.Tag, (InterOpType)entry.Type, entry.Count, (byte[])carried.Clone())));
         }
     }
 

@@ -9,7 +9,7 @@ namespace Zenterel.Metadata.Image.Tags;
 
 /// <summary>
 ///   Reads and byte-patches image format-layer tags on a temp file, then verifies
-///   tags the user did not edit kept their original value (INV-IMG-RT-7 / INV-APPLY-IMG-1).
+///   tags the user did not edit kept their original value.
 ///   Wire-framing stays in the packet/chunk/segment modules.
 /// </summary>
 public static class ImageTagPersistence
@@ -139,7 +139,7 @@ public static class ImageTagPersistence
 
 		if (!Equals(original.Xmp, preview.Xmp))
 		{
-			var packet = XmpPacketIo.Apply(original.Xmp, preview.Xmp, 65504);
+			var packet = XmpPacketIo.Apply(original.Xmp, preview.Xmp, XmpPacketIo.MaxJpegXmpPacketBytes);
 			bytes = JpegSegments.ReplaceOrInsertXmp(bytes, packet);
 		}
 

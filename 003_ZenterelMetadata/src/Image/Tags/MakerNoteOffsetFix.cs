@@ -52,7 +52,7 @@ internal static class MakerNoteOffsetFix
         if (!TiffIfd.TryReadJpegExif(jpeg, out var exif)) return false;
 
         var tiff = exif.Bytes.AsSpan();
-        if (!TiffIfd.TryFindIfdPointer(tiff, exif.Ifd0Offset, exif.LittleEndian, 0x8769, out var exifIfd))
+        if (!TiffIfd.TryFindIfdPointer(tiff, exif.Ifd0Offset, exif.LittleEndian, TiffIfd.TagExifIfd, out var exifIfd))
             return false;
 
         if (!TiffIfd.TryFindIfdPointer(tiff, exifIfd, exif.LittleEndian, 0x927C, out var offset, out var length))
@@ -103,7 +103,7 @@ internal static class MakerNoteOffsetFix
         // Overflow bytes are appended right after the written TIFF block.
         var overflowStart = (uint)written.Tiff.Length;
         // The whole Exif APP1 payload, header included, must stay within 65533 bytes.
-        var extraBudget = 65533 - JpegSegments.ExifApp1Header.Length - written.Tiff.Length;
+        var extraBudget = JpegSegments.MaxSegmentPayloadBytes - JpegSegments.ExifApp1Header.Length - written.Tiff.Length;
         var delta = (int)(written.TiffOffset - original.TiffOffset);
 
         var visited = new HashSet<int>();
@@ -171,12 +171,12 @@ internal static class MakerNoteOffsetFix
         var ifdLocal = layout.IfdLocal;
         if (ifdLocal < 0 || !visited.Add(ifdLocal)) return;
 
-        var tiff = blob.AsSpan();
+        var makerNote = blob.AsSpan();
         var littleEndian = layout.IfdLittleEndian;
-        var oldImageEnd = originalTiffOffset + (uint)blob.Length;
+        var oldMakerNoteEnd = originalTiffOffset + (uint)blob.Length;
 
         var fields = new List<TiffIfd.Field>();
-        if (!TiffIfd.TryReadFields(tiff, (uint)ifdLocal, littleEndian, fields,
+        if (!TiffIfd.TryReadFields(makerNote, (uint)ifdLocal, littleEndian, fields,
                                    out var nextIfdPointer, out var nextIfdFieldOffset))
             return;
 
@@ -187,24 +187,24 @@ internal static class MakerNoteOffsetFix
             // area and the pointer is redirected there.
             if (field.ByteCount <= 4) continue;
             var pointer = field.ValueOrPointer;
-            if (pointer >= originalTiffOffset && pointer < oldImageEnd)
+            if (pointer >= originalTiffOffset && pointer < oldMakerNoteEnd)
             {
                 var newPointer = (long)pointer + delta;
                 if (newPointer >= 0)
-                    TiffIfd.WriteUInt32(tiff, field.Offset + 8, (uint)newPointer, littleEndian);
+                    TiffIfd.WriteUInt32(makerNote, field.Offset + 8, (uint)newPointer, littleEndian);
             }
             else if (_TryAppendOverflow(originalTiff, pointer, field.ByteCount, extraBudget,
                                         extra, ref extraStart, out var appendedPointer))
             {
-                TiffIfd.WriteUInt32(tiff, field.Offset + 8, appendedPointer, littleEndian);
+                TiffIfd.WriteUInt32(makerNote, field.Offset + 8, appendedPointer, littleEndian);
             }
         }
 
-        if (nextIfdPointer < originalTiffOffset || nextIfdPointer >= oldImageEnd)
+        if (nextIfdPointer < originalTiffOffset || nextIfdPointer >= oldMakerNoteEnd)
             return;
         var translated = (long)nextIfdPointer + delta;
         if (translated < 0) return;
-        TiffIfd.WriteUInt32(tiff, nextIfdFieldOffset, (uint)translated, littleEndian);
+        TiffIfd.WriteUInt32(makerNote, nextIfdFieldOffset, (uint)translated, littleEndian);
 
         _RelocateIfd(blob, layout with { IfdLocal = (int)(nextIfdPointer - originalTiffOffset) },
                      originalTiffOffset, delta, extraBudget, visited, originalTiff,
@@ -217,7 +217,7 @@ internal static class MakerNoteOffsetFix
                                            out uint extraOffset)
     {
         extraOffset = extraStart;
-        if (pointer == 0 || byteCount > 0xFFFD || pointer > originalTiff.Length)
+        if (pointer == 0 || byteCount > JpegSegments.MaxSegmentPayloadBytes || pointer > originalTiff.Length)
             return false;
         if (byteCount > originalTiff.Length - (int)pointer)
             return false;
@@ -237,7 +237,7 @@ internal static class MakerNoteOffsetFix
 
         foreach (var segment in segments)
         {
-            if (!replaced && segment.Marker == 0xE1 &&
+            if (!replaced && segment.Marker == JpegSegments.App1 &&
                 segment.Payload.Length >= exifHeader.Length + tiffOffset + blob.Length &&
                 segment.Payload.AsSpan(0, exifHeader.Length).SequenceEqual(exifHeader))
             {
@@ -264,11 +264,11 @@ internal static class MakerNoteOffsetFix
 
         foreach (var segment in segments)
         {
-            if (!patched && segment.Marker == 0xE1 &&
+            if (!patched && segment.Marker == JpegSegments.App1 &&
                 segment.Payload.Length >= exifHeader.Length &&
                 segment.Payload.AsSpan(0, exifHeader.Length).SequenceEqual(exifHeader))
             {
-                if (segment.Payload.Length + extra.Length > 0xFFFD)
+                if (segment.Payload.Length + extra.Length > JpegSegments.MaxSegmentPayloadBytes)
                     return jpeg;
                 var payload = new byte[segment.Payload.Length + extra.Length];
                 segment.Payload.CopyTo(payload, 0);
