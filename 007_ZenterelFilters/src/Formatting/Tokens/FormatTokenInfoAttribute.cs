@@ -24,7 +24,7 @@ public sealed class FormatTokenInfoAttribute : Attribute
     }
 
     /// <summary>
-    /// Shorthand for tokens that have no browser group. Group stays null. displayName is the display label; null parts
+    /// Shorthand for tokens that have no browser group. Group stays null. <paramref name="displayName"/> is the display label; null parts
     /// fall back to the token's catalog label, tip and canonical name.
     /// </summary>
     public FormatTokenInfoAttribute(string? displayName = null, string? Description = null, string? DefaultUsage = null)
