@@ -28,7 +28,7 @@ public class ShellVerbFileListTests
     {
         Assert.SkipWhen(OperatingSystem.IsWindows(), "zenterel.exe is a shell script here");
         using var temp = new TempFolder();
-        string example = Path.Combine(_RepoRoot(), "002_ZenterelShellVerb", "example");
+        string example = Path.Combine(_RepoRoot(), "Zenterel.ShellVerb", "example");
         string built = Path.GetDirectoryName(Directory.GetFiles(Path.Combine(example, "bin"), "ExplorerStandIn.dll", SearchOption.AllDirectories)
             .OrderByDescending(File.GetLastWriteTimeUtc).First())!;
         string helper = Directory.CreateDirectory(Path.Combine(temp.Path, "helper")).FullName;
